@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public struct BlockInfo {
+
+	/// <summary>
+	/// Pairs a DataBlock with the position it sits at.
+	/// </summary>
+	public Vector3i position;
+	public DataBlock block;
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+/// <summary>
+/// Declared internal, so it is visible only inside this assembly.
+/// </summary>
+internal enum JoinType
+{
+	CreateGame,
+	JoinGame,
+	JoinRandomGame,
+	JoinOrCreateOnDemand
+}
