@@ -1,0 +1,107 @@
+// Stand-in for the LZMA SDK's range decoder and BitDecoder (the SDK is not available here), written from the LZMA format's description.
+using System.IO;
+
+namespace SevenZip.Compression.RangeCoder
+{
+    public class Decoder
+    {
+        public const uint TopValue = 1 << 24;
+
+        public uint Range;
+        public uint Code;
+        private Stream stream;
+
+        // The stream starts with a zero byte, then the first four code bytes (big-endian).
+        public void Init(Stream stream)
+        {
+            this.stream = stream;
+            Code = 0;
+            Range = 0xFFFFFFFF;
+            if (ReadByte() != 0)
+            {
+                throw new DataErrorException();
+            }
+            for (int i = 0; i < 4; i++)
+            {
+                Code = (Code << 8) | ReadByte();
+            }
+            if (Code == Range)
+            {
+                throw new DataErrorException();
+            }
+        }
+
+        public void Normalize()
+        {
+            if (Range < TopValue)
+            {
+                Range <<= 8;
+                Code = (Code << 8) | ReadByte();
+            }
+        }
+
+        // Bits of equal probability, most significant first.
+        public uint DecodeDirectBits(int numTotalBits)
+        {
+            uint result = 0;
+            for (int i = 0; i < numTotalBits; i++)
+            {
+                Range >>= 1;
+                uint bit = Code >= Range ? 1u : 0u;
+                if (bit == 1)
+                {
+                    Code -= Range;
+                }
+                result = (result << 1) | bit;
+                Normalize();
+            }
+            return result;
+        }
+
+        private uint ReadByte()
+        {
+            int b = stream.ReadByte();
+            if (b < 0)
+            {
+                throw new DataErrorException();
+            }
+            return (uint)b;
+        }
+    }
+
+    // One adaptive bit: prob is the chance of a 0 in 11-bit fixed point, moved by 1/32 of the gap after each bit.
+    public struct BitDecoder
+    {
+        public const int NumBitModelTotalBits = 11;
+        public const uint BitModelTotal = 1 << NumBitModelTotalBits;
+        public const int NumMoveBits = 5;
+
+        private uint prob;
+
+        public void Init()
+        {
+            prob = BitModelTotal >> 1;
+        }
+
+        public uint Decode(Decoder rangeDecoder)
+        {
+            uint bound = (rangeDecoder.Range >> NumBitModelTotalBits) * prob;
+            uint bit;
+            if (rangeDecoder.Code < bound)
+            {
+                rangeDecoder.Range = bound;
+                prob += (BitModelTotal - prob) >> NumMoveBits;
+                bit = 0;
+            }
+            else
+            {
+                rangeDecoder.Range -= bound;
+                rangeDecoder.Code -= bound;
+                prob -= prob >> NumMoveBits;
+                bit = 1;
+            }
+            rangeDecoder.Normalize();
+            return bit;
+        }
+    }
+}

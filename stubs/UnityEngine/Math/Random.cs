@@ -1,0 +1,93 @@
+// Stand-in for UnityEngine.Random (Unity's engine is not available here): the members the game calls, with Unity's semantics.
+using System;
+
+namespace UnityEngine
+{
+    // One generator for the whole game; InitState reseeds it so that a run can be repeated.
+    public static class Random
+    {
+        private static readonly object s_Lock = new object();
+        private static System.Random s_Generator = new System.Random();
+
+        // 2^24 steps: every value in [0, 1] is exactly representable as a float.
+        private const int kSteps = 1 << 24;
+
+        public static void InitState(int seed)
+        {
+            lock (s_Lock)
+            {
+                s_Generator = new System.Random(seed);
+            }
+        }
+
+        // In [0, 1], both ends included.
+        public static float value
+        {
+            get
+            {
+                lock (s_Lock)
+                {
+                    return s_Generator.Next(kSteps + 1) / (float)kSteps;
+                }
+            }
+        }
+
+        // In [min, max], both ends included.
+        public static float Range(float min, float max)
+        {
+            float t = value;
+            return max * t + min * (1f - t);
+        }
+
+        // In [min, max): max is excluded, and min is returned when min == max. With max < min, in (max, min].
+        public static int Range(int min, int max)
+        {
+            if (min == max)
+            {
+                return min;
+            }
+            long span = (long)max - min;
+            long width = Math.Abs(span);
+            long offset;
+            lock (s_Lock)
+            {
+                offset = width <= int.MaxValue
+                    ? s_Generator.Next((int)width)
+                    : Math.Min((long)(s_Generator.NextDouble() * width), width - 1);
+            }
+            return span > 0 ? (int)(min + offset) : (int)(min - offset);
+        }
+
+        // Uniform over the sphere's surface.
+        public static Vector3 onUnitSphere
+        {
+            get
+            {
+                double z;
+                double phi;
+                lock (s_Lock)
+                {
+                    z = s_Generator.NextDouble() * 2.0 - 1.0;
+                    phi = s_Generator.NextDouble() * 2.0 * Math.PI;
+                }
+                double r = Math.Sqrt(1.0 - z * z);
+                return new Vector3((float)(r * Math.Cos(phi)), (float)(r * Math.Sin(phi)), (float)z);
+            }
+        }
+
+        // Uniform over the ball's volume.
+        public static Vector3 insideUnitSphere
+        {
+            get
+            {
+                Vector3 direction = onUnitSphere;
+                double u;
+                lock (s_Lock)
+                {
+                    u = s_Generator.NextDouble();
+                }
+                return direction * (float)Math.Pow(u, 1.0 / 3.0);
+            }
+        }
+    }
+}
