@@ -90,18 +90,24 @@ namespace UnityEngine
                 {
                     return null;
                 }
-                assetDepth++;
-                try
-                {
-                    prefab = builder();
-                }
-                finally
-                {
-                    assetDepth--;
-                }
+                prefab = BuildAsset(builder);
                 prefabs[path] = prefab;
             }
             return prefab;
+        }
+
+        /// <summary>Builds a prefab template: an object outside the scene that gets no messages until instantiated.</summary>
+        public static GameObject BuildAsset(Func<GameObject> builder)
+        {
+            assetDepth++;
+            try
+            {
+                return builder();
+            }
+            finally
+            {
+                assetDepth--;
+            }
         }
 
         /// <summary>Builds objects whose messages wait until the whole batch exists, as a scene's do.</summary>
