@@ -11,7 +11,7 @@ public struct DataBlock
     public byte energy;
     public byte maxEnergy;
 
-    public DataBlock(byte id, Chunk chunkOwned) : this (id, BlockDirection.ZPos)
+    public DataBlock(byte id, Chunk chunkOwned) : this (id, BlockDirection.FORWARD)
     {
         
     }
@@ -31,7 +31,7 @@ public struct DataBlock
             maxEnergy = BlockSet.blockArray[blockID - 1].energy;
         }
     }
-    public DataBlock(Block block) : this(block, BlockDirection.ZPos)
+    public DataBlock(Block block) : this(block, BlockDirection.FORWARD)
     {
         
     }

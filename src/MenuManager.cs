@@ -2,7 +2,6 @@ using Mivalix;
 using Mivalix.Ads;
 using Mivalix.Network;
 using ExitGames.Client.Photon;
-using ExitGames.Client.Photon.LoadBalancing;
 using System;
 using System.Collections.Generic;
 using System.Text;

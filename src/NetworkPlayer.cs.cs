@@ -342,7 +342,7 @@ public class NetworkPlayer : PlayerView {
                     switch (PlayerState) {
                         case CharacterState.Die:
                             if (activeWeaponInfo != null) {
-                                if (GameManager.instance.room.GameMode != Networking.Room.MapGameMode.DeathMatch) {
+                                if (GameManager.instance.room.GameMode != (int)GameMode.GunBeast) {
                                     if (!activeWeaponInfo.Value.weaponBehaviour.noWeapon) {
                                         GameObject weaponDrop = (GameObject)Instantiate(Resources.Load("Weapons/" + activeWeaponInfo.Value.weaponBehaviour.weaponPrefab), transform.position + Vector3.up * 0.2f, Quaternion.identity);
                                         weaponDrop.SetActive(true);
@@ -358,7 +358,7 @@ public class NetworkPlayer : PlayerView {
                             }
                             break;
                         case CharacterState.Spawn:
-                            if (GameManager.instance.room.GameMode != Networking.Room.MapGameMode.DeathMatch) {
+                            if (GameManager.instance.room.GameMode != (int)GameMode.GunBeast) {
                                 if (AssignWeapon != null && boneDefiner != null) {
                                     activeWeaponInfo = AssignWeapon.Invoke(boneDefiner.RightHand.gameObject, Weapon);
                                     PropertyChanged((byte)PlayerProperty.WeaponState); // Fix Invalid Idle Animation
@@ -554,7 +554,7 @@ public class NetworkPlayer : PlayerView {
             Prefs.IncrementInt("Experience", 50);
             Kill++;
             Score += 50;
-            if (GameManager.instance.room.GameMode == Networking.Room.MapGameMode.DeathMatch) {
+            if (GameManager.instance.room.GameMode == (int)GameMode.GunBeast) {
                 playerWeapons.CheckMoveToNextWeapon();
             }
         }

@@ -244,9 +244,8 @@ public class PlayerWeapons : MonoBehaviour {
 		WeaponBehaviour b = go.GetComponent<WeaponBehaviour>();
 
 		b.Build(this, characterController);
-		// This adds the handlers subscribed at this moment; later subscribers to PlayerWeapons are
-		// not forwarded.
-		b.WeaponStateChanged += WeaponStateChanged;
+		// The weapon's state is forwarded to whoever subscribes to PlayerWeapons, now or later.
+		b.WeaponStateChanged += HandleAllWeaponEvents;
 		b.fpsHandAnimation = fpsHandsAnimation;
 		weapons.Add(b);
 		// Only the first weapon starts visible.

@@ -77,30 +77,30 @@ namespace Mivalix.Network
 
         void Update()
         {
-            if (AutoSyncPosition)
+            if (AutoSyncPosition && !isMine)
             {
                 // Lerp factor is deltaTime times LerpSpeed. Example: at 60 fps and a speed of 10,
                 // it closes about one sixth of the gap per frame.
                 t.position = Vector3.Lerp(t.position, correctPos, Time.deltaTime * LerpSpeed);
             }
 
-            if (AutoSyncRotation)
+            if (AutoSyncRotation && !isMine)
             {
                 t.rotation = Quaternion.Slerp(t.rotation, correctRot, Time.deltaTime * LerpSpeed);
             }
 
-            if (AutoSyncScale)
+            if (AutoSyncScale && !isMine)
             {
                 t.localScale = Vector3.Lerp(t.localScale, correctScale, Time.deltaTime * LerpSpeed);
             }
 
-            if (AutoSyncAnimation)
+            if (AutoSyncAnimation && !isMine)
             {
                 for (int i = 0; i < animatorParams.Count; i++)
                 {
                     // Only Lerped float parameters are eased here. Other synced types are set
                     // directly when read.
-                    if (animatorParams[i].synced && animatorParams[i].syncType == SyncType.Lerped && animatorParams[i].type == AnimatorControllerParameterType.Float)
+                    if (animatorParams[i].synced && animatorParams[i].syncType == SyncType.Lerp && animatorParams[i].type == AnimatorControllerParameterType.Float)
                     {
                         AnimatorParam.SetValue(ref animator, animatorParams[i].ID, Mathf.Lerp((float)AnimatorParam.GetValue(animator, animatorParams[i].ID), animatorParams[i].lerpValue, Time.deltaTime * LerpSpeed), animatorParams[i].type);
                     }
@@ -157,7 +157,7 @@ namespace Mivalix.Network
                 {
                     if (animatorParams[i].synced)
                     {
-                        if (animatorParams[i].syncType == SyncType.Lerped && animatorParams[i].type == AnimatorControllerParameterType.Float)
+                        if (animatorParams[i].syncType == SyncType.Lerp && animatorParams[i].type == AnimatorControllerParameterType.Float)
                         {
                             // Lerped floats are stored as targets and eased in Update rather than
                             // applied directly.

@@ -601,6 +601,8 @@ namespace UnityEngine
                 string scene = pendingScene;
                 pendingScene = null;
                 DoLoadScene(scene);
+                // What the new scene's Awake destroyed is gone before its first Start, as in Unity.
+                ProcessDestroys();
             }
         }
 

@@ -85,10 +85,10 @@ namespace SevenZip.Compression.LZMA
             {
                 dictionary = (int)Math.Max(left, 1 << 12);
             }
-            CountingStream output = new CountingStream(outStream);
+            long outStart = outStream.CanSeek ? outStream.Position : 0;
             byte[] buffer = new byte[1 << 16];
             long done = 0;
-            using (SharpLzmaStream lzma = new SharpLzmaStream(new SharpLzmaProperties(endMarker, dictionary, numFastBytes), false, output))
+            using (SharpLzmaStream lzma = new SharpLzmaStream(new SharpLzmaProperties(endMarker, dictionary, numFastBytes), false, outStream))
             {
                 while (inSize < 0 || done < inSize)
                 {
@@ -102,13 +102,9 @@ namespace SevenZip.Compression.LZMA
                     done += read;
                     if (progress != null)
                     {
-                        progress.SetProgress(done, output.written);
+                        progress.SetProgress(done, outStream.CanSeek ? outStream.Position - outStart : -1);
                     }
                 }
-            }
-            if (progress != null)
-            {
-                progress.SetProgress(done, output.written);
             }
         }
 
@@ -127,35 +123,6 @@ namespace SevenZip.Compression.LZMA
             {
                 throw new InvalidParamException();
             }
-        }
-
-        // Counts the coded bytes and leaves the caller's stream open when the coder closes.
-        private class CountingStream : Stream
-        {
-            public long written;
-            private readonly Stream inner;
-
-            public CountingStream(Stream inner)
-            {
-                this.inner = inner;
-            }
-
-            public override bool CanRead { get { return false; } }
-            public override bool CanSeek { get { return false; } }
-            public override bool CanWrite { get { return true; } }
-            public override long Length { get { return written; } }
-            public override long Position { get { return written; } set { throw new NotSupportedException(); } }
-
-            public override void Write(byte[] buffer, int offset, int count)
-            {
-                inner.Write(buffer, offset, count);
-                written += count;
-            }
-
-            public override void Flush() { inner.Flush(); }
-            public override int Read(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
-            public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
-            public override void SetLength(long value) { throw new NotSupportedException(); }
         }
     }
 }

@@ -1,0 +1,180 @@
+using Mivalix;
+using Mivalix.Network;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+
+/// <summary>
+/// The "menu" scene: player name, experience, era and map choice, options, offline play, and
+/// the online lobbies and rooms.
+/// </summary>
+public static class MenuScene
+{
+    public static readonly string[] StoneMapNames = { "Mammoth Valley", "Flint Cliffs", "Lagoon", "Cave Hollow", "Tar Pits", "Boulder Ridge" };
+    public static readonly string[] SteamMapNames = { "Cog Harbour", "Brass Foundry", "Airship Docks", "Rail Yard", "Boiler Works", "Smog Alley" };
+    public static readonly string[] SpaceMapNames = { "Orbital Station", "Crater", "Dome", "Launch Pad", "Asteroid Belt", "Moon Base" };
+
+    public static void Build()
+    {
+        EnsureCommLayer();
+
+        GameObject menuObject = new GameObject("MenuManager");
+        MenuManager menu = menuObject.AddComponent<MenuManager>();
+        menuObject.AddComponent<CommLayerPassive>();
+
+        AdNetAds ads = new GameObject("AdNetAds").AddComponent<AdNetAds>();
+        ads.appName = "blockeras";
+        ads.adPosition = AdNetAds.AdPositions.BOTTOM;
+
+        Transform canvas = Ui.Canvas("MenuCanvas").transform;
+        menu.backgroundImages = new[] { Ui.Image(canvas, "Background") };
+        menu.backgrounds = Art.Sprites("background", 4);
+        menu.logo = Ui.Image(canvas, "Logo");
+        menu.logos = Art.Sprites("logo", 4);
+        menu.musics = Art.Clips("menu_music", 4, 90f);
+        menu.stoneMaps = Art.Sprites("stone_map", 6);
+        menu.steamMaps = Art.Sprites("steam_map", 6);
+        menu.spaceMaps = Art.Sprites("space_map", 6);
+        menu.stoneMapNames = StoneMapNames;
+        menu.steamMapNames = SteamMapNames;
+        menu.spaceMapNames = SpaceMapNames;
+
+        menu.playerNameText = Ui.Input(canvas, "PlayerName", text => menu.SetName());
+        menu.experienceSlider = Ui.Slider(canvas, "Experience", 0f, 1f);
+        menu.experienceNumberText = Ui.Text(canvas, "Level");
+
+        // Offline: the game's own era, or (CLASH) a choice of the three.
+        GameObject offline = Ui.Object(canvas, "Offline");
+        GameObject offlineClash = Ui.Object(canvas, "OfflineClash");
+        Ui.Button(offline.transform, "PlayOffline", "PLAY", () => menu.SetOnlineMode(false), menu.StartGame);
+        Ui.Button(offlineClash.transform, "StoneAge", "STONE AGE", () => menu.SetEra(1));
+        Ui.Button(offlineClash.transform, "SteamPunk", "STEAM PUNK", () => menu.SetEra(2));
+        Ui.Button(offlineClash.transform, "SpaceAge", "SPACE AGE", () => menu.SetEra(3));
+        Ui.Button(offlineClash.transform, "PlayOfflineClash", "PLAY", () => menu.SetOnlineMode(false), menu.StartGame);
+        menu.offlineButtons = new[] { offline, offlineClash };
+
+        menu.mapDefinitions = new[]
+        {
+            MapPanel(canvas, "MapOffline", 1),
+            MapPanel(canvas, "MapCreate", 2),
+            MapPanel(canvas, "MapJoin", 3),
+            MapPanel(canvas, "MapQuick", 4)
+        };
+
+        BuildOptions(canvas, menu);
+        Ui.Button(canvas, "Info", "INFO", menu.InfoClick);
+        Ui.Button(canvas, "Quit", "QUIT", menu.QuitApp);
+
+        BuildOnline(canvas, menu);
+    }
+
+    static void EnsureCommLayer()
+    {
+        // One CommLayerActive for the whole run: a second one would answer every request twice.
+        if (Object.FindObjectOfType<CommLayerActive>() == null)
+        {
+            GameObject commLayer = new GameObject("CommLayer");
+            commLayer.AddComponent<CommLayerActive>();
+            Object.DontDestroyOnLoad(commLayer);
+        }
+    }
+
+    /// <summary>A map carousel: its Animator's next and previous states run ChangeMap.</summary>
+    static MapDefinition MapPanel(Transform canvas, string name, int placement)
+    {
+        GameObject panel = Ui.Object(canvas, name);
+        MapDefinition definition = panel.AddComponent<MapDefinition>();
+        definition.placement = placement;
+        definition.mapRed = Ui.Image(panel.transform, "MapRed");
+        definition.mapBlue = Ui.Image(panel.transform, "MapBlue");
+        definition.splitter = Ui.Image(panel.transform, "Splitter");
+        definition.info = Ui.Text(panel.transform, "Info");
+
+        Animator animator = Ui.Animator(panel);
+        ChangeMap next = ScriptableObject.CreateInstance<ChangeMap>();
+        next.direction = 1;
+        ChangeMap previous = ScriptableObject.CreateInstance<ChangeMap>();
+        previous.direction = -1;
+        animator.AddStateBehaviour("next", next);
+        animator.AddStateBehaviour("previous", previous);
+        Ui.Button(panel.transform, name + "Next", ">", () => animator.SetTrigger("next"));
+        Ui.Button(panel.transform, name + "Previous", "<", () => animator.SetTrigger("previous"));
+        return definition;
+    }
+
+    static void BuildOptions(Transform canvas, MenuManager menu)
+    {
+        GameObject options = Ui.Object(canvas, "Options", false);
+        OptionsManager manager = options.AddComponent<OptionsManager>();
+        manager.musicMixer = new AudioMixerGroup { name = "Music", audioMixer = new AudioMixer { name = "Mixer" } };
+        manager.soundMixer = new AudioMixerGroup { name = "Sound", audioMixer = manager.musicMixer.audioMixer };
+
+        Checked(Ui.Toggle(options.transform, "Sound", manager.OnSoundToggleChanged).gameObject, OptionType.Toggle, Options.SoundOn);
+        Checked(Ui.Toggle(options.transform, "Music", manager.OnMusicToggleChanged, on => menu.PlayMusic()).gameObject, OptionType.Toggle, Options.MusicOn);
+        Checked(Ui.Toggle(options.transform, "Joystick", manager.OnJoystickToggleChanged).gameObject, OptionType.Toggle, Options.JoystickOn);
+        Checked(Ui.Slider(options.transform, "Sensitivity", 0.2f, 3f, manager.OnSensitivityChanged).gameObject, OptionType.Slider, Options.Sensitivity);
+        Ui.Button(options.transform, "CloseOptions", "BACK", () => options.SetActive(false));
+        Ui.Button(canvas, "OptionsButton", "OPTIONS", () => options.SetActive(true));
+    }
+
+    static void Checked(GameObject control, OptionType type, string option)
+    {
+        OptionChecker checker = control.AddComponent<OptionChecker>();
+        checker.optionType = type;
+        checker.option = option;
+    }
+
+    static void BuildOnline(Transform canvas, MenuManager menu)
+    {
+        GameObject online = Ui.Object(canvas, "Online");
+        GameObject onlineClash = Ui.Object(canvas, "OnlineClash");
+        Ui.Button(online.transform, "Connect", "PLAY ONLINE", () => menu.SetOnlineMode(true), menu.Connect);
+        Ui.Button(onlineClash.transform, "ConnectClash", "PLAY ONLINE", () => menu.SetOnlineMode(true), menu.Connect);
+        menu.onlineButtons = new[] { online, onlineClash };
+
+        menu.gettingInformation = Ui.Object(canvas, "GettingInformation", false);
+        Ui.Image(menu.gettingInformation.transform, "Spinner").gameObject.AddComponent<RotateUI>().speed = 4f;
+
+        GameObject lobbies = Ui.Object(canvas, "Lobbies");
+        Ui.Button(lobbies.transform, "TeamDeathmatch", "TEAM DEATHMATCH", () => menu.JoinLobby((int)GameMode.TeamDeathmatch));
+        menu.tdmRoomCount = Ui.Text(lobbies.transform, "TdmRooms", "0");
+        menu.tdmPlayerCount = Ui.Text(lobbies.transform, "TdmPlayers", "0");
+        Ui.Button(lobbies.transform, "CaptureTheFlag", "CAPTURE THE FLAG", () => menu.JoinLobby((int)GameMode.CaptureTheFlag));
+        menu.ctfRoomCount = Ui.Text(lobbies.transform, "CtfRooms", "0");
+        menu.ctfPlayerCount = Ui.Text(lobbies.transform, "CtfPlayers", "0");
+        Ui.Button(lobbies.transform, "GunBeast", "GUN BEAST", () => menu.JoinLobby((int)GameMode.GunBeast));
+        menu.gbRoomCount = Ui.Text(lobbies.transform, "GbRooms", "0");
+        menu.gbPlayerCount = Ui.Text(lobbies.transform, "GbPlayers", "0");
+        Ui.Button(lobbies.transform, "Disconnect", "DISCONNECT", menu.Disconnect);
+
+        GameObject rooms = Ui.Object(canvas, "Rooms");
+        menu.onlineRoomSelectAnimator = Ui.Animator(rooms);
+        menu.roomListParent = Ui.Object(rooms.transform, "RoomList");
+        menu.roomDataPrefab = Engine.BuildAsset(RoomRow);
+        Ui.Button(rooms.transform, "LeaveLobby", "BACK", menu.LeaveLobby);
+        Ui.Button(rooms.transform, "NewRoom", "CREATE ROOM", menu.SetDefaultRoomCreate);
+
+        GameObject create = Ui.Object(canvas, "CreateRoom");
+        menu.onlineCharSelectAnimator = Ui.Animator(create);
+        Ui.Button(create.transform, "RedStoneAge", "RED: STONE AGE", () => menu.SetRedEra(1));
+        Ui.Button(create.transform, "RedSteamPunk", "RED: STEAM PUNK", () => menu.SetRedEra(2));
+        Ui.Button(create.transform, "RedSpaceAge", "RED: SPACE AGE", () => menu.SetRedEra(3));
+        Ui.Button(create.transform, "BlueStoneAge", "BLUE: STONE AGE", () => menu.SetBlueEra(1));
+        Ui.Button(create.transform, "BlueSteamPunk", "BLUE: STEAM PUNK", () => menu.SetBlueEra(2));
+        Ui.Button(create.transform, "BlueSpaceAge", "BLUE: SPACE AGE", () => menu.SetBlueEra(3));
+        Ui.Button(create.transform, "Create", "CREATE", menu.StartOnlineGame);
+    }
+
+    /// <summary>The room list's row template (MenuManager's roomDataPrefab).</summary>
+    static GameObject RoomRow()
+    {
+        GameObject row = Ui.Object(null, "RoomData");
+        RoomInfoManager info = row.AddComponent<RoomInfoManager>();
+        info.roomName = Ui.Text(row.transform, "RoomName");
+        info.mapName = Ui.Text(row.transform, "MapName");
+        info.players = Ui.Text(row.transform, "Players");
+        info.timeLeft = Ui.Text(row.transform, "TimeLeft");
+        info.joinButton = Ui.Button(row.transform, "Join", "JOIN");
+        return row;
+    }
+}

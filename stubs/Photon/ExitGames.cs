@@ -1,0 +1,41 @@
+// Stand-in for ExitGames.Client.Photon's Hashtable and OperationResponse (the Photon SDK is not available here).
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ExitGames.Client.Photon
+{
+    public class Hashtable : Dictionary<object, object>
+    {
+        public Hashtable()
+        {
+        }
+
+        public Hashtable(int capacity) : base(capacity)
+        {
+        }
+
+        /// <summary>A missing key gives null instead of throwing.</summary>
+        public new object this[object key]
+        {
+            get
+            {
+                object value;
+                return key != null && TryGetValue(key, out value) ? value : null;
+            }
+            set { base[key] = value; }
+        }
+
+        public override string ToString()
+        {
+            return "{" + string.Join(", ", this.Select(p => p.Key + "=" + p.Value).ToArray()) + "}";
+        }
+    }
+
+    public class OperationResponse
+    {
+        public byte OperationCode;
+        public short ReturnCode;
+        public string DebugMessage;
+        public Dictionary<byte, object> Parameters = new Dictionary<byte, object>();
+    }
+}
