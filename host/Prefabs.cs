@@ -117,9 +117,11 @@ public static class Prefabs
 
     static GameObject Player()
     {
+        // The body's collider only meets triggers (capsules, flags, siege weapons, dropped
+        // weapons); shots hit the collider of the model, which the local player doesn't keep.
         GameObject player = new GameObject("Player");
         player.tag = "Player";
-        player.layer = PlayerLayer;
+        player.layer = 2;
         player.AddComponent<PhotonTransformView>();
         NetworkPlayer networkPlayer = player.AddComponent<NetworkPlayer>();
         networkPlayer.AutoSyncPosition = networkPlayer.AutoSyncRotation = networkPlayer.AutoSyncScale = networkPlayer.AutoSyncAnimation = false;
@@ -178,6 +180,7 @@ public static class Prefabs
         GameObject travel = Child(player, "TimeTravel", new Vector3(0f, 1f, 0f));
         travel.AddComponent<ParticleSystem>().loop = false;
         GameObject traveller = Child(travel, "TimeTraveller", Vector3.zero);
+        traveller.layer = 2;
         traveller.AddComponent<TimeTraveller>();
         traveller.AddComponent<AudioSource>().clip = Art.Clip("time_travel");
         SphereCollider travellerZone = traveller.AddComponent<SphereCollider>();
@@ -197,6 +200,12 @@ public static class Prefabs
         GameObject model = Child(player, "Model" + (index + 1), Vector3.zero);
         Art.Animation(model, CharacterClips);
         Child(model, "Body", Vector3.zero).AddComponent<SkinnedMeshRenderer>().sharedMaterial = Art.Material("character_" + (index + 1));
+        model.tag = "Player";
+        model.layer = PlayerLayer;
+        CapsuleCollider hitBox = model.AddComponent<CapsuleCollider>();
+        hitBox.center = new Vector3(0f, 0.9f, 0f);
+        hitBox.height = 1.8f;
+        hitBox.radius = 0.3f;
         BoneDefiner bones = model.AddComponent<BoneDefiner>();
         bones.Spine = Child(model, "Spine", new Vector3(0f, 1f, 0f));
         bones.Chest = Child(bones.Spine, "Chest", new Vector3(0f, 0.3f, 0f));

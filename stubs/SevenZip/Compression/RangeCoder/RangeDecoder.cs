@@ -7,25 +7,25 @@ namespace SevenZip.Compression.RangeCoder
     {
         public const uint TopValue = 1 << 24;
 
-        public uint Range;
-        public uint Code;
+        internal uint range;
+        internal uint code;
         private Stream stream;
 
         // The stream starts with a zero byte, then the first four code bytes (big-endian).
         public void Init(Stream stream)
         {
             this.stream = stream;
-            Code = 0;
-            Range = 0xFFFFFFFF;
+            code = 0;
+            range = 0xFFFFFFFF;
             if (ReadByte() != 0)
             {
                 throw new DataErrorException();
             }
             for (int i = 0; i < 4; i++)
             {
-                Code = (Code << 8) | ReadByte();
+                code = (code << 8) | ReadByte();
             }
-            if (Code == Range)
+            if (code == range)
             {
                 throw new DataErrorException();
             }
@@ -33,10 +33,10 @@ namespace SevenZip.Compression.RangeCoder
 
         public void Normalize()
         {
-            if (Range < TopValue)
+            if (range < TopValue)
             {
-                Range <<= 8;
-                Code = (Code << 8) | ReadByte();
+                range <<= 8;
+                code = (code << 8) | ReadByte();
             }
         }
 
@@ -46,11 +46,11 @@ namespace SevenZip.Compression.RangeCoder
             uint result = 0;
             for (int i = 0; i < numTotalBits; i++)
             {
-                Range >>= 1;
-                uint bit = Code >= Range ? 1u : 0u;
+                range >>= 1;
+                uint bit = code >= range ? 1u : 0u;
                 if (bit == 1)
                 {
-                    Code -= Range;
+                    code -= range;
                 }
                 result = (result << 1) | bit;
                 Normalize();
@@ -85,18 +85,18 @@ namespace SevenZip.Compression.RangeCoder
 
         public uint Decode(Decoder rangeDecoder)
         {
-            uint bound = (rangeDecoder.Range >> NumBitModelTotalBits) * prob;
+            uint bound = (rangeDecoder.range >> NumBitModelTotalBits) * prob;
             uint bit;
-            if (rangeDecoder.Code < bound)
+            if (rangeDecoder.code < bound)
             {
-                rangeDecoder.Range = bound;
+                rangeDecoder.range = bound;
                 prob += (BitModelTotal - prob) >> NumMoveBits;
                 bit = 0;
             }
             else
             {
-                rangeDecoder.Range -= bound;
-                rangeDecoder.Code -= bound;
+                rangeDecoder.range -= bound;
+                rangeDecoder.code -= bound;
                 prob -= prob >> NumMoveBits;
                 bit = 1;
             }
