@@ -57,6 +57,7 @@ public static class Commands
         {
             case "help":
                 Console.WriteLine(Help);
+                Console.WriteLine(OnlineCommands.Help);
                 break;
             case "frames":
                 Engine.Run(args.Length > 0 ? int.Parse(args[0]) : 1);
@@ -176,7 +177,7 @@ public static class Commands
     }
 
     /// <summary>The component T on the active object of that name (case-insensitive).</summary>
-    internal static T Find<T>(string name) where T : Component
+    public static T Find<T>(string name) where T : Component
     {
         foreach (T c in UnityEngine.Object.FindObjectsOfType<T>())
         {

@@ -2,6 +2,7 @@ using Mivalix;
 using Mivalix.Network;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
@@ -53,13 +54,8 @@ public static class MenuScene
         Ui.Button(offlineClash.transform, "PlayOfflineClash", "PLAY", () => menu.SetOnlineMode(false), menu.StartGame);
         menu.offlineButtons = new[] { offline, offlineClash };
 
-        menu.mapDefinitions = new[]
-        {
-            MapPanel(canvas, "MapOffline", 1),
-            MapPanel(canvas, "MapCreate", 2),
-            MapPanel(canvas, "MapJoin", 3),
-            MapPanel(canvas, "MapQuick", 4)
-        };
+        menu.mapDefinitions = new MapDefinition[4];
+        menu.mapDefinitions[0] = MapPanel(canvas, "MapOffline", 1);
 
         BuildOptions(canvas, menu);
         Ui.Button(canvas, "Info", "INFO", menu.InfoClick);
@@ -124,38 +120,42 @@ public static class MenuScene
         checker.option = option;
     }
 
+    /// <summary>
+    /// The map carousels stay active (MenuManager reads them whenever an era changes). Connect, then a lobby per game mode with its counts, the lobby's rooms (join one, join
+    /// at random, or create one with its eras): each panel opened by the buttons that lead to it.
+    /// </summary>
     static void BuildOnline(Transform canvas, MenuManager menu)
     {
-        GameObject online = Ui.Object(canvas, "Online");
-        GameObject onlineClash = Ui.Object(canvas, "OnlineClash");
-        Ui.Button(online.transform, "Connect", "PLAY ONLINE", () => menu.SetOnlineMode(true), menu.Connect);
-        Ui.Button(onlineClash.transform, "ConnectClash", "PLAY ONLINE", () => menu.SetOnlineMode(true), menu.Connect);
-        menu.onlineButtons = new[] { online, onlineClash };
-
+        GameObject lobbies = Ui.Object(canvas, "Lobbies", false);
+        GameObject rooms = Ui.Object(canvas, "Rooms", false);
+        GameObject create = Ui.Object(canvas, "CreateRoom", false);
         menu.gettingInformation = Ui.Object(canvas, "GettingInformation", false);
         Ui.Image(menu.gettingInformation.transform, "Spinner").gameObject.AddComponent<RotateUI>().speed = 4f;
 
-        GameObject lobbies = Ui.Object(canvas, "Lobbies");
-        Ui.Button(lobbies.transform, "TeamDeathmatch", "TEAM DEATHMATCH", () => menu.JoinLobby((int)GameMode.TeamDeathmatch));
-        menu.tdmRoomCount = Ui.Text(lobbies.transform, "TdmRooms", "0");
-        menu.tdmPlayerCount = Ui.Text(lobbies.transform, "TdmPlayers", "0");
-        Ui.Button(lobbies.transform, "CaptureTheFlag", "CAPTURE THE FLAG", () => menu.JoinLobby((int)GameMode.CaptureTheFlag));
-        menu.ctfRoomCount = Ui.Text(lobbies.transform, "CtfRooms", "0");
-        menu.ctfPlayerCount = Ui.Text(lobbies.transform, "CtfPlayers", "0");
-        Ui.Button(lobbies.transform, "GunBeast", "GUN BEAST", () => menu.JoinLobby((int)GameMode.GunBeast));
-        menu.gbRoomCount = Ui.Text(lobbies.transform, "GbRooms", "0");
-        menu.gbPlayerCount = Ui.Text(lobbies.transform, "GbPlayers", "0");
-        Ui.Button(lobbies.transform, "Disconnect", "DISCONNECT", menu.Disconnect);
+        GameObject online = Ui.Object(canvas, "Online");
+        GameObject onlineClash = Ui.Object(canvas, "OnlineClash");
+        UnityAction[] connect = { () => menu.SetOnlineMode(true), () => menu.gettingInformation.SetActive(true), menu.Connect, () => lobbies.SetActive(true) };
+        Ui.Button(online.transform, "Connect", "PLAY ONLINE", connect);
+        Ui.Button(onlineClash.transform, "ConnectClash", "PLAY ONLINE", connect);
+        menu.onlineButtons = new[] { online, onlineClash };
 
-        GameObject rooms = Ui.Object(canvas, "Rooms");
+        Lobby(lobbies, rooms, menu, "TeamDeathmatch", GameMode.TeamDeathmatch, out menu.tdmRoomCount, out menu.tdmPlayerCount);
+        Lobby(lobbies, rooms, menu, "CaptureTheFlag", GameMode.CaptureTheFlag, out menu.ctfRoomCount, out menu.ctfPlayerCount);
+        Lobby(lobbies, rooms, menu, "GunBeast", GameMode.GunBeast, out menu.gbRoomCount, out menu.gbPlayerCount);
+        menu.mapDefinitions[2] = MapPanel(canvas, "MapJoin", 3);
+        Ui.Button(lobbies.transform, "Disconnect", "DISCONNECT", menu.Disconnect, () => lobbies.SetActive(false));
+
         menu.onlineRoomSelectAnimator = Ui.Animator(rooms);
         menu.roomListParent = Ui.Object(rooms.transform, "RoomList");
         menu.roomDataPrefab = Engine.BuildAsset(RoomRow);
-        Ui.Button(rooms.transform, "LeaveLobby", "BACK", menu.LeaveLobby);
-        Ui.Button(rooms.transform, "NewRoom", "CREATE ROOM", menu.SetDefaultRoomCreate);
+        MapDefinition quick = MapPanel(canvas, "MapQuick", 4);
+        menu.mapDefinitions[3] = quick;
+        Ui.Button(rooms.transform, "QuickPlay", "QUICK PLAY", () => menu.gettingInformation.SetActive(true), () => JoinRandomRoom(quick));
+        Ui.Button(rooms.transform, "NewRoom", "CREATE ROOM", menu.SetDefaultRoomCreate, () => create.SetActive(true));
+        Ui.Button(rooms.transform, "LeaveLobby", "BACK", menu.LeaveLobby, () => rooms.SetActive(false), () => lobbies.SetActive(true));
 
-        GameObject create = Ui.Object(canvas, "CreateRoom");
         menu.onlineCharSelectAnimator = Ui.Animator(create);
+        menu.mapDefinitions[1] = MapPanel(canvas, "MapCreate", 2);
         Ui.Button(create.transform, "RedStoneAge", "RED: STONE AGE", () => menu.SetRedEra(1));
         Ui.Button(create.transform, "RedSteamPunk", "RED: STEAM PUNK", () => menu.SetRedEra(2));
         Ui.Button(create.transform, "RedSpaceAge", "RED: SPACE AGE", () => menu.SetRedEra(3));
@@ -163,6 +163,21 @@ public static class MenuScene
         Ui.Button(create.transform, "BlueSteamPunk", "BLUE: STEAM PUNK", () => menu.SetBlueEra(2));
         Ui.Button(create.transform, "BlueSpaceAge", "BLUE: SPACE AGE", () => menu.SetBlueEra(3));
         Ui.Button(create.transform, "Create", "CREATE", menu.StartOnlineGame);
+        Ui.Button(create.transform, "CancelCreate", "BACK", () => create.SetActive(false));
+    }
+
+    static void Lobby(GameObject lobbies, GameObject rooms, MenuManager menu, string name, GameMode mode, out Text roomCount, out Text playerCount)
+    {
+        Ui.Button(lobbies.transform, name, name.ToUpperInvariant(), () => menu.gettingInformation.SetActive(true), () => menu.JoinLobby((int)mode), () => lobbies.SetActive(false), () => rooms.SetActive(true));
+        roomCount = Ui.Text(lobbies.transform, name + "Rooms", "0");
+        playerCount = Ui.Text(lobbies.transform, name + "Players", "0");
+    }
+
+    /// <summary>Joins a room of the lobby's mode playing the quick panel's map and the chosen eras, or creates one.</summary>
+    static void JoinRandomRoom(MapDefinition quick)
+    {
+        Prefs.SetInt("Map", quick.id + 1);
+        Networking.JoinRandomRoom(new Scene(Prefs.GetInt("Map") + "," + Prefs.GetInt("RedEra") + "," + Prefs.GetInt("BlueEra"), 16), (GameMode)Prefs.GetInt("GameMode"));
     }
 
     /// <summary>The room list's row template (MenuManager's roomDataPrefab).</summary>
