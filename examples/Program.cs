@@ -57,8 +57,9 @@ public static class Program
         Console.WriteLine("EventExtensions per pass:");
         Print(panel.events);
 
-        Console.WriteLine("GUIUtils.Separate " + rect + " into " + (int)numbers[4] + " x " + (int)numbers[5] + ":");
-        foreach (Rect cell in GUIUtils.Separate(rect, Mathf.Max(1, (int)numbers[4]), Mathf.Max(1, (int)numbers[5])))
+        int columns = Mathf.Max(1, (int)numbers[4]), rows = Mathf.Max(1, (int)numbers[5]);
+        Console.WriteLine("GUIUtils.Separate " + rect + " into " + columns + " x " + rows + ":");
+        foreach (Rect cell in GUIUtils.Separate(rect, columns, rows))
         {
             Console.WriteLine("  " + cell);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -18,8 +19,14 @@ public static class World
         PlayerPrefs.DeleteAll();
         PlayerPrefs.Save();
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        Heyzap.HeyzapStandIn.noAds = false;
         UnityEngine.Random.InitState(7);
+        Engine.frameLength = 1f / 60f;
+        // A new process would start the ads' timers afresh.
+        foreach (string field in new[] { "lastInterstitialShown", "lastRewardAdShown" })
+        {
+            typeof(Mivalix.Ads.AdManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1000f);
+        }
+        Mivalix.Ads.AdManager.isAdShown = false;
         GameHost.Boot("com.example.blockeras." + game);
     }
 
@@ -53,10 +60,19 @@ public static class World
         return GameObject.Find(name);
     }
 
-    /// <summary>Menu → offline game → character 1 and the given weapons → started, one second in.</summary>
+    /// <summary>Menu (if there) → offline game → character 1 and the given weapons → started, one second in.</summary>
     public static void StartOffline(string primary = "Bow", string secondary = "Slingshot", string melee = "Club")
     {
-        Run("click PlayOffline", "frames 5", "click Character1", "click " + primary, "click " + secondary, "click " + melee, "click StartMatch", "frames 60");
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "menu")
+        {
+            Run(Object("PlayOfflineClash") != null ? "click PlayOfflineClash" : "click PlayOffline", "frames 5");
+        }
+        Run("click Character1", "click " + primary, "click " + secondary, "click " + melee, "click StartMatch", "frames 60");
+    }
+
+    public static T Get<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
     }
 
     public static void NoErrors()

@@ -135,13 +135,18 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            // Objects go as when the application ends: their OnDisable and OnDestroy let the
+            // scripts drop what they hold in static state.
+            foreach (GameObject go in objects.ToArray())
+            {
+                if (!go.destroyed && go.transform.parent == null)
+                {
+                    DestroyNow(go);
+                }
+            }
             if (Resetting != null)
             {
                 Resetting();
-            }
-            foreach (GameObject go in objects.ToArray())
-            {
-                MarkDestroyed(go);
             }
             objects.Clear();
             destroyQueue.Clear();
