@@ -56,11 +56,11 @@ public class OfflineTests
         World.Boot();
         string initial = World.Find<InputField>("PlayerName").text;
 
-        World.Run("type PlayerName  ab ");
+        World.Run("type PlayerName  abc ");
         Assert.Equal(initial, World.Find<InputField>("PlayerName").text);
 
-        World.Run("type PlayerName Alice");
-        Assert.Equal("Alice", Prefs.GetString("PlayerName"));
+        World.Run("type PlayerName  abcd ");
+        Assert.Equal("abcd", Prefs.GetString("PlayerName"));
     }
 
     [Fact]
