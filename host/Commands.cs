@@ -20,7 +20,7 @@ public static class Commands
   show                      the scene, time and the active UI (texts, buttons, toggles, sliders, inputs, IMGUI)
   inspect NAME              an object's components and their public values
   block X Y Z               a map cell: block id, energy and direction
-  click NAME                click a button
+  click NAME                click a button (NAME#2: the second one of that name)
   press NAME | release NAME press or release a touch button (fire, jump, reload ...)
   type NAME TEXT            type into an input field and end the edit
   toggle NAME on|off        set a toggle
@@ -176,17 +176,17 @@ public static class Commands
         return rest;
     }
 
-    /// <summary>The component T on the active object of that name (case-insensitive).</summary>
+    /// <summary>The component T on the active object of that name (case-insensitive); NAME#2 is the second of that name.</summary>
     public static T Find<T>(string name) where T : Component
     {
-        foreach (T c in UnityEngine.Object.FindObjectsOfType<T>())
+        string[] parts = name.Split('#');
+        T[] found = UnityEngine.Object.FindObjectsOfType<T>().Where(c => string.Equals(c.name, parts[0], StringComparison.OrdinalIgnoreCase)).ToArray();
+        int index = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;
+        if (index >= found.Length)
         {
-            if (string.Equals(c.name, name, StringComparison.OrdinalIgnoreCase))
-            {
-                return c;
-            }
+            throw new ArgumentException("no active " + typeof(T).Name + " named '" + name + "'");
         }
-        throw new ArgumentException("no active " + typeof(T).Name + " named '" + name + "'");
+        return found[index];
     }
 
     static void Show()

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Mivalix;
 using UnityEngine;
 using Xunit;
 
@@ -78,5 +79,43 @@ public static class World
     public static void NoErrors()
     {
         Assert.Empty(Engine.errors.Select(e => e.ToString()));
+    }
+
+    /// <summary>Menu → connect → a lobby → a new room with the eras → the game scene, as its master.</summary>
+    public static void CreateRoom(GameMode mode, string redEra = "RedStoneAge", string blueEra = "BlueSteamPunk")
+    {
+        Run("click Connect", "frames 5", "click " + mode, "frames 5", "click NewRoom", "click " + redEra, "click " + blueEra, "click Create", "frames 10");
+    }
+
+    /// <summary>Character 1 and a loadout chosen, the player ready and the match on.</summary>
+    public static void StartMatch(string primary = "Bow", string secondary = "Slingshot", string melee = "Club")
+    {
+        Run("click Character1", "click " + primary, "click " + secondary, "click " + melee, "click StartMatch", "frames 30");
+    }
+
+    /// <summary>A remote player joins the room and shows its player (see SpawnRemotePlayer); gives its actor number.</summary>
+    public static int AddRemotePlayer(string name, Team team, Vector3 position)
+    {
+        int actor = PhotonRemote.AddPlayer(name);
+        SpawnRemotePlayer(actor, name, team, position);
+        return actor;
+    }
+
+    /// <summary>
+    /// Remote player ACTOR instantiates its player and answers the sync request with its
+    /// properties (ID, name, team, era, ready, then model); its view is actor × 1000 + 1.
+    /// </summary>
+    public static void SpawnRemotePlayer(int actor, string name, Team team, Vector3 position)
+    {
+        string view = " " + actor + " " + (actor * 1000 + 1) + " ";
+        Run("frames 2", "net spawn " + actor + " NetworkPrefabs/Player " + position.x + " " + position.y + " " + position.z, "frames 2");
+        Run("net rpc" + view + "SyncAllPropertiesRPC \"2:i:" + actor + ";3:s:" + name + ";7:i:" + (int)team + ";8:i:1;14:b:True\"", "frames 2");
+        Run("net rpc" + view + "SyncPropertyRPC b:9 1", "frames 2");
+    }
+
+    /// <summary>The remote side's sent list, one line a message.</summary>
+    public static string Sent()
+    {
+        return string.Join("\n", PhotonRemote.Sent.Select(m => m.ToString()).ToArray());
     }
 }

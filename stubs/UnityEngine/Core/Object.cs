@@ -156,8 +156,7 @@ namespace UnityEngine
                 }
                 foreach (Component c in go.components)
                 {
-                    Behaviour b = c as Behaviour;
-                    if (type.IsInstanceOfType(c) && (b == null || b.enabled))
+                    if (type.IsInstanceOfType(c))
                     {
                         found.Add(c);
                     }
