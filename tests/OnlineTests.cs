@@ -134,4 +134,130 @@ public class OnlineTests
         Assert.StartsWith("Room ", PhotonNetwork.room.name);
         Assert.True(PhotonNetwork.isMasterClient);
     }
+
+    /// <summary>Moves the local player to a cell's centre, looking along yaw and down by pitch.</summary>
+    static void Stand(float x, float z, float yaw = 0f, float pitch = 0f)
+    {
+        PlayerCharacterController controller = Me.GetComponent<PlayerCharacterController>();
+        Me.transform.position = new Vector3(x, 4f, z);
+        controller.SetLook(Quaternion.Euler(0f, yaw, 0f) * Vector3.forward, yaw);
+        controller.mouseLook.ChangeLook(new Vector2(0f, -pitch));
+        World.Run("frames 30");
+    }
+
+    static Team Enemy
+    {
+        get { return Me.Team == Team.Red ? Team.Blue : Team.Red; }
+    }
+
+    [Fact]
+    public void MasterSetsUpTheMatchAndEndsItAtTheTimeLimit()
+    {
+        World.Boot();
+        World.CreateRoom(GameMode.TeamDeathmatch);
+        World.StartMatch();
+
+        Assert.Equal(Me.ownerId, Room.Master);
+        Assert.Equal(2, Object.FindObjectsOfType<SiegeWeapon>().Length);
+        Assert.Equal(1, Room.RedTeamCount + Room.BlueTeamCount);
+        Assert.Contains("Instantiate NetworkPrefabs/Player", World.Sent());
+        Assert.Equal("19:59", World.Find<Text>("Clock").text);
+
+        Engine.frameLength = 1f;
+        World.Run("wait 1200");
+        Assert.Equal(GameManager.GameState.Finished, GameManager.instance.state);
+        Assert.False(PhotonNetwork.room.open);
+        Assert.False(PhotonNetwork.room.visible);
+        Assert.Contains("RPC EndGameRPC on view 1 to Others", World.Sent());
+        Assert.NotNull(World.Object("OnlinePauseMenu"));
+    }
+
+    [Fact]
+    public void ARemotePlayerIsRegisteredClockedAndGivenTheMap()
+    {
+        World.Boot();
+        World.CreateRoom(GameMode.TeamDeathmatch);
+        World.StartMatch();
+        MapManager.instance.ApplyDamage(new Vector3i(10, 3, 10), 1, 100f, false);
+
+        int bob = World.AddRemotePlayer("Bob", Team.Blue, new Vector3(8f, 4f, 8f));
+        Assert.True(GameManager.instance.players.ContainsKey(bob));
+        Assert.Contains("RPC SyncClock on view 1 to player " + bob, World.Sent());
+
+        World.Run("net rpc " + bob + " 2 SynchronizeRequestedNetwork " + bob);
+        Assert.Contains("RPC SynchronizeMapNetwork on view 2 to player " + bob + " ([(10.0, 3.0, 10.0)], [0], [0], [0])", World.Sent());
+    }
+
+    [Fact]
+    public void ARemotePlayersPropertiesShowOnItsNetworkPlayer()
+    {
+        World.Boot();
+        World.CreateRoom(GameMode.TeamDeathmatch);
+        World.StartMatch();
+        int enemy = World.AddRemotePlayer("Eve", Enemy, new Vector3(8f, 4f, 8f));
+        int mate = World.AddRemotePlayer("Tom", Me.Team, new Vector3(9f, 4f, 9f));
+        World.Run("net rpc " + enemy + " " + (enemy * 1000 + 1) + " SyncPropertyRPC b:11 Bow", "net rpc " + enemy + " " + (enemy * 1000 + 1) + " SyncPropertyRPC b:10 2", "frames 2");
+
+        NetworkPlayer eve = GameManager.instance.players[enemy].GetComponent<NetworkPlayer>();
+        Assert.NotNull(eve.boneDefiner.RightHand.transform.Find("Bow(Clone)"));
+        Assert.True(eve.boneDefiner.GetComponent<Animation>().IsPlaying("walk"));
+        Assert.Equal("Eve", eve.boneDefiner.PlayerName.text);
+        Assert.Equal(Color.red, eve.boneDefiner.PlayerName.color);
+        Assert.Equal(Color.green, GameManager.instance.players[mate].GetComponent<NetworkPlayer>().boneDefiner.PlayerName.color);
+    }
+
+    [Fact]
+    public void ShootingARemotePlayerSendsTheDamageToItsOwner()
+    {
+        World.Boot();
+        World.CreateRoom(GameMode.TeamDeathmatch);
+        World.StartMatch();
+        int enemy = World.AddRemotePlayer("Eve", Enemy, new Vector3(12.5f, 4f, 12.5f));
+        Stand(12.5f, 8.5f, 0f, 15f);
+        Assert.Equal("cross_red", World.Find<Canvas>("GameCanvas").GetComponentsInChildren<Image>().First(i => i.name == "cross_blue").sprite.name);
+
+        World.Run("net clear", "key f tap", "frames 2");
+        Assert.Contains("RPC GotDamageNetwork on view " + (enemy * 1000 + 1) + " to player " + enemy, World.Sent());
+    }
+
+    [Fact]
+    public void ShotDeadTheDeathIsCountedAndTheRespawnFollowsAnAd()
+    {
+        World.Boot();
+        World.CreateRoom(GameMode.TeamDeathmatch);
+        World.StartMatch();
+        int enemy = World.AddRemotePlayer("Eve", Enemy, new Vector3(8f, 4f, 8f));
+
+        World.Run("net rpc " + enemy + " " + Me.viewID + " GotDamageNetwork f:100 f:10 v:8,5,8 v:0,0,1 " + enemy, "frames 2");
+        Assert.Equal(CharacterState.Die, Me.PlayerState);
+        Assert.Equal(1, Me.Death);
+        Assert.Contains("RPC ConfirmKillRPC on view " + Me.viewID + " to player " + enemy, World.Sent());
+
+        // The interstitial loaded at death shows at once; the die screen waits for it.
+        World.Run("frames 3");
+        Assert.True(AdManager.isAdShown);
+        World.Run("wait 3.6");
+        Assert.False(World.Find<Button>("Respawn").interactable);
+        World.Run("wait 3.6", "net clear", "click Respawn", "wait 1");
+        Assert.False(Me.IsAlive);
+        World.Run("wait 1.1");
+        Assert.True(Me.IsAlive);
+        Assert.Contains("RPC ReviveRPC on view " + Me.viewID + " to Others", World.Sent());
+    }
+
+    [Fact]
+    public void AKillGivesExperienceKillsScoreAndTheTeamsPoint()
+    {
+        World.Boot();
+        World.CreateRoom(GameMode.TeamDeathmatch);
+        World.StartMatch();
+        int enemy = World.AddRemotePlayer("Eve", Enemy, new Vector3(8f, 4f, 8f));
+
+        World.Run("net rpc " + enemy + " " + Me.viewID + " ConfirmKillRPC", "frames 2");
+
+        Assert.Equal(50, Prefs.GetInt("Experience"));
+        Assert.Equal(1, Me.Kill);
+        Assert.Equal(50, Me.Score);
+        Assert.Equal(1, Me.Team == Team.Red ? Room.RedTeamScore : Room.BlueTeamScore);
+    }
 }
