@@ -328,7 +328,8 @@ public static class Prefabs
         weapon.mouseLook = barrel.AddComponent<MouseLook>();
         weapon.mouseLook.minimumY = -30f;
         weapon.mouseLook.maximumY = 45f;
-        weapon.muzzle = Child(barrel, "Muzzle", new Vector3(0f, 0f, 1.5f)).transform;
+        // The muzzle is outside the mount zone, which a projectile would otherwise meet at once.
+        weapon.muzzle = Child(barrel, "Muzzle", new Vector3(0f, 0f, 3f)).transform;
         GameObject view = Child(barrel, "SiegeCamera", new Vector3(0f, 0.6f, -2.5f), "MainCamera");
         view.AddComponent<Camera>();
         weapon.cameraTransform = view.transform;

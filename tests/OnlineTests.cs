@@ -260,4 +260,214 @@ public class OnlineTests
         Assert.Equal(50, Me.Score);
         Assert.Equal(1, Me.Team == Team.Red ? Room.RedTeamScore : Room.BlueTeamScore);
     }
+
+    static string Rpc(int actor, int view, string call)
+    {
+        return "net rpc " + actor + " " + view + " " + call;
+    }
+
+    [Fact]
+    public void CaptureTheFlagPickUpCaptureDropReturnAndWinAtTwo()
+    {
+        World.Boot();
+        World.CreateRoom(GameMode.CaptureTheFlag);
+        World.StartMatch();
+        int enemy = World.AddRemotePlayer("Eve", Enemy, new Vector3(12f, 4f, 20f));
+        Assert.Equal("0/2", World.Find<Text>("RedFlags").text);
+        FlagManager mine = Me.Team == Team.Red ? GameManager.instance.redFlag : GameManager.instance.blueFlag;
+        FlagManager theirs = mine.otherFlag;
+        Vector3 theirBase = theirs.transform.position, myBase = mine.transform.position;
+
+        Stand(theirBase.x, theirBase.z);
+        Assert.Equal(Me.ID, theirs.CarrierPlayerID);
+        Stand(myBase.x, myBase.z);
+        Assert.Equal(1, Me.Team == Team.Red ? Room.RedTeamScore : Room.BlueTeamScore);
+        Assert.Equal(-1, theirs.CarrierPlayerID);
+        Assert.Equal(theirBase, theirs.transform.position);
+        Assert.Equal(250, Me.Score);
+
+        Stand(theirBase.x, theirBase.z);
+        Stand(12.5f, 12.5f);
+        World.Run(Rpc(enemy, Me.viewID, "GotDamageNetwork f:100 f:1 v:12,5,12 v:0,0,1 " + enemy), "frames 3");
+        Assert.Equal(-1, theirs.CarrierPlayerID);
+        Assert.Equal(new Vector3(12.5f, 4f, 12.5f), theirs.transform.position);
+        World.Run("wait 20.5");
+        Assert.Equal(theirBase, theirs.transform.position);
+
+        World.Run("wait 7.5", "click Respawn", "wait 2.1");
+        Stand(theirBase.x, theirBase.z);
+        Stand(myBase.x, myBase.z);
+        Assert.Equal("2/2", (Me.Team == Team.Red ? GameManager.instance.redFlagText : GameManager.instance.blueFlagText).text);
+        Assert.Equal(Me.Team == Team.Red ? 2 : 3, Room.Winner);
+        Assert.Equal(GameManager.GameState.Finished, GameManager.instance.state);
+    }
+
+    [Fact]
+    public void TeamDeathmatchScoreboardOrdersThePlayersAndTenKillsWin()
+    {
+        World.Boot();
+        World.CreateRoom(GameMode.TeamDeathmatch);
+        World.StartMatch();
+        int mate = World.AddRemotePlayer("Tom", Me.Team, new Vector3(8f, 4f, 8f));
+        int enemy = World.AddRemotePlayer("Eve", Enemy, new Vector3(16f, 4f, 16f));
+        World.Run(Rpc(mate, mate * 1000 + 1, "SyncPropertyRPC b:4 3"), Rpc(mate, mate * 1000 + 1, "SyncPropertyRPC b:13 300"), Rpc(enemy, enemy * 1000 + 1, "SyncPropertyRPC b:4 2"));
+
+        World.Run("click Pause");
+        Transform myBoard = GameObject.Find(Me.Team == Team.Red ? "RedBoardPlayers" : "BlueBoardPlayers").transform;
+        Assert.Equal(new[] { "Tom", Me.Name }, Enumerable.Range(0, myBoard.childCount).Select(i => myBoard.GetChild(i).GetComponent<PlayerInfo>().playerName.text));
+        Assert.Equal("3", World.Find<Text>(Me.Team == Team.Red ? "RedScore" : "BlueScore").text);
+        Assert.Equal("2", World.Find<Text>(Me.Team == Team.Red ? "BlueScore" : "RedScore").text);
+        World.Run("click Resume");
+
+        for (int kill = 0; kill < 6; kill++)
+        {
+            World.Run(Rpc(enemy, Me.viewID, "ConfirmKillRPC"));
+        }
+        Assert.Equal(GameManager.GameState.Started, GameManager.instance.state);
+        World.Run(Rpc(enemy, Me.viewID, "ConfirmKillRPC"), "frames 2");
+        Assert.Equal(GameManager.GameState.Finished, GameManager.instance.state);
+        Assert.Equal(Me.Team == Team.Red ? 2 : 3, Room.Winner);
+    }
+
+    [Fact]
+    public void GunBeastAdvancesThroughTheErasWeaponsByKillsAndEnds()
+    {
+        World.Boot();
+        World.CreateRoom(GameMode.GunBeast);
+        World.Run("click Character1", "frames 40");
+        int enemy = World.AddRemotePlayer("Eve", Team.Gray, new Vector3(8f, 4f, 8f));
+        PlayerWeapons loadout = Me.GetComponentInChildren<PlayerWeapons>();
+        Assert.Equal(Team.Gray, Me.Team);
+        Assert.Equal("Slingshot", loadout.currentWeapon.weaponName);
+        Assert.Contains("takes no touches", World.Run("press WeaponSwitchButton"));
+
+        for (int kill = 1; kill <= 35; kill++)
+        {
+            World.Run(Rpc(enemy, Me.viewID, "ConfirmKillRPC"), "frames 40");
+            if (kill == 8)
+            {
+                Assert.Equal("Blowgun", loadout.currentWeapon.weaponName);
+            }
+        }
+        Assert.Equal("StoneAxe", loadout.currentWeapon.weaponName);
+        World.Run(Rpc(enemy, Me.viewID, "ConfirmKillRPC"), "frames 2");
+        Assert.Equal(Me.ownerId, Room.Winner);
+        Assert.Equal(GameManager.GameState.Finished, GameManager.instance.state);
+    }
+
+    [Fact]
+    public void ABusyOrLeavingMasterIsReplacedByTheLowestPing()
+    {
+        World.Boot();
+        World.Run("click Connect", "frames 5", "net seed TeamDeathmatch Alpha 1,1,1 8 2", "click TeamDeathmatch", "frames 5", "click Join", "frames 10");
+        World.SpawnRemotePlayer(1, "Host", Team.Red, new Vector3(6f, 4f, 6f));
+        World.SpawnRemotePlayer(2, "Ann", Team.Blue, new Vector3(7f, 4f, 7f));
+        World.Run("net rpc 1 1 SyncAllPropertiesRPC \"0:i:1;2:i:1;3:i:1;8:i:8\"", "frames 3");
+        World.StartMatch();
+        World.Run(Rpc(2, 2001, "SyncPropertyRPC b:6 f:40"), Rpc(1, 1001, "SyncPropertyRPC b:1 true"));
+        Me.Ping = 60f;
+
+        World.Run(Rpc(1, 1, "SelectNewMaster"));
+        Assert.Equal(2, Room.Master);
+
+        World.Run(Rpc(2, 2001, "SyncPropertyRPC b:6 f:80"), "net leave 2", "frames 3");
+        Assert.Equal(Me.ownerId, Room.Master);
+    }
+
+    [Fact]
+    public void ASiegeWeaponIsMountedSteeredAndFired()
+    {
+        World.Boot();
+        World.CreateRoom(GameMode.TeamDeathmatch);
+        World.StartMatch();
+        SiegeWeapon siege = Object.FindObjectsOfType<SiegeWeapon>()[0];
+        Stand(siege.transform.position.x + 1.5f, siege.transform.position.z, -90f);
+        Assert.NotNull(World.Object("MountButton"));
+
+        World.Run("key e tap");
+        Assert.Equal(CharacterState.ControlDevice, Me.PlayerState);
+        Assert.Equal(Me.ID, siege.ControllingPlayer);
+        Assert.True(siege.isMine);
+        Assert.Same(siege.controllableCameraTransform, Camera.main.transform);
+
+        World.Run("axis Horizontal 1", "frames 30", "axis Horizontal 0", "frames 30");
+        Assert.InRange(siege.transform.eulerAngles.y, 20f, 40f);
+
+        World.Run("net clear", "key f tap");
+        Assert.NotNull(World.Object(siege.projectileName + "(Clone)"));
+        Assert.Contains("RPC FireSiegeWeaponNetwork on view " + Me.viewID + " to Others", World.Sent());
+
+        World.Run("key e tap");
+        Assert.Equal(-1, siege.ControllingPlayer);
+        Assert.Equal(CharacterState.Idle, Me.PlayerState);
+    }
+
+    [Fact]
+    public void PausingTheAppDisconnectsUnlessAnAdShowsAndQuittingDisconnects()
+    {
+        World.Boot();
+        World.CreateRoom(GameMode.TeamDeathmatch);
+        World.StartMatch();
+        AdManager.LoadInterstitial();
+        World.Run("frames 3");
+        Assert.True(AdManager.isAdShown);
+
+        World.Run("net clear", "pause");
+        Assert.True(Me.Busy);
+        Assert.False(PhotonNetwork.isMessageQueueRunning);
+        Assert.Contains("RPC SelectNewMaster on view 1 to Others", World.Sent());
+        World.Run("resume");
+        Assert.True(PhotonNetwork.isMessageQueueRunning);
+        Assert.False(Me.Busy);
+
+        World.Run("wait 4");
+        Assert.Contains("[Scene] menu loaded", World.Run("pause", "frames 5"));
+        Assert.False(PhotonNetwork.connected);
+
+        World.Boot();
+        World.CreateRoom(GameMode.TeamDeathmatch);
+        World.Run("quit", "frames 0");
+        Engine.quitRequested = false;
+        World.Run("frames 3");
+        Assert.False(PhotonNetwork.connected);
+    }
+
+    [Fact]
+    public void LeavingTheRoomOrLosingTheConnectionGoesBackToTheMenu()
+    {
+        World.Boot();
+        World.CreateRoom(GameMode.TeamDeathmatch);
+        World.StartMatch();
+        Assert.Contains("[Scene] menu loaded", World.Run("click Pause", "click LeaveMatch", "frames 5"));
+        Assert.Null(PhotonNetwork.room);
+        World.Run("frames 3");
+        Assert.False(PhotonNetwork.connected);
+
+        World.Boot();
+        World.CreateRoom(GameMode.TeamDeathmatch);
+        World.StartMatch();
+        Assert.Contains("[Scene] menu loaded", World.Run("net drop", "frames 5"));
+        Assert.False(PhotonNetwork.connected);
+    }
+
+    [Fact]
+    public void EraZonesSwitchWhenCrossingTheOtherTeamsCapsule()
+    {
+        World.Boot("CLASH");
+        World.CreateRoom(GameMode.TeamDeathmatch, "RedStoneAge", "BlueSpaceAge");
+        World.StartMatch();
+        bool red = Me.Team == Team.Red;
+        string mySky = red ? "sky_stone" : "sky_space", theirSky = red ? "sky_space" : "sky_stone";
+        Assert.Equal(mySky, RenderSettings.skybox.name);
+        GameObject myCapsule = World.Object(red ? "RedCapsule" : "BlueCapsule"), theirCapsule = World.Object(red ? "BlueCapsule" : "RedCapsule");
+        Assert.False(myCapsule.GetComponent<SphereCollider>().enabled);
+        Assert.True(myCapsule.GetComponent<TextureScroll>().isMyZone);
+
+        World.Run("net clear");
+        Stand(theirCapsule.transform.position.x, theirCapsule.transform.position.z);
+        Assert.Equal(theirSky, RenderSettings.skybox.name);
+        Assert.Contains("RPC PlayTravelSoundNetwork", World.Sent());
+        Stand(12.5f, 4.5f);
+        Assert.Equal(mySky, RenderSettings.skybox.name);
+    }
 }

@@ -84,7 +84,7 @@ public static class World
     /// <summary>Menu → connect → a lobby → a new room with the eras → the game scene, as its master.</summary>
     public static void CreateRoom(GameMode mode, string redEra = "RedStoneAge", string blueEra = "BlueSteamPunk")
     {
-        Run("click Connect", "frames 5", "click " + mode, "frames 5", "click NewRoom", "click " + redEra, "click " + blueEra, "click Create", "frames 10");
+        Run(Object("ConnectClash") != null ? "click ConnectClash" : "click Connect", "frames 5", "click " + mode, "frames 5", "click NewRoom", "click " + redEra, "click " + blueEra, "click Create", "frames 10");
     }
 
     /// <summary>Character 1 and a loadout chosen, the player ready and the match on.</summary>
