@@ -1,0 +1,224 @@
+using System.Collections.Generic;
+using System.Linq;
+using ExitGames.Client.Photon;
+using Mivalix;
+using Mivalix.Network;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The rules that the online jobs rest on.</summary>
+public class OnlineRuleTests
+{
+    static NetworkPlayer Me
+    {
+        get { return GameManager.instance.levelManager.networkPlayer; }
+    }
+
+    static RoomView Room
+    {
+        get { return GameManager.instance.room; }
+    }
+
+    static void MasterOfAStartedMatch(GameMode mode = GameMode.TeamDeathmatch)
+    {
+        World.Boot();
+        World.CreateRoom(mode);
+        World.StartMatch();
+    }
+
+    static NetworkPlayer Remote(int actor)
+    {
+        return GameManager.instance.players[actor].GetComponent<NetworkPlayer>();
+    }
+
+    [Fact]
+    public void NewMasterHasTheLowestPingAmongThoseNotBusyTheFirstOnATie()
+    {
+        MasterOfAStartedMatch();
+        int a = World.AddRemotePlayer("A", Team.Red, new Vector3(6f, 4f, 6f));
+        int b = World.AddRemotePlayer("B", Team.Blue, new Vector3(7f, 4f, 7f));
+        Me.Ping = 50f;
+        World.Run("net rpc " + a + " " + (a * 1000 + 1) + " SyncPropertyRPC b:6 f:20", "net rpc " + b + " " + (b * 1000 + 1) + " SyncPropertyRPC b:6 f:20");
+
+        GameManager.instance.ChooseNewMaster();
+        Assert.Equal(a, Room.Master);
+
+        foreach (PlayerView view in GameManager.instance.players.Values)
+        {
+            view.properties.Set((byte)PlayerProperty.Busy, true);
+        }
+        GameManager.instance.ChooseNewMaster();
+        Assert.Equal(a, Room.Master);
+    }
+
+    [Fact]
+    public void TeamsAreBalancedAndGunBeastHasNone()
+    {
+        MasterOfAStartedMatch();
+        Room.RedTeamCount = 3;
+        Room.BlueTeamCount = 1;
+        GameManager.instance.AssignTeam();
+        Assert.Equal(Team.Blue, Me.Team);
+        Assert.Equal(2, Room.BlueTeamCount);
+
+        Room.RedTeamCount = 1;
+        GameManager.instance.AssignTeam();
+        Assert.Equal(Team.Red, Me.Team);
+        Assert.Equal(2, Room.RedTeamCount);
+
+        Prefs.SetInt("GameMode", (int)GameMode.GunBeast);
+        GameManager.instance.AssignTeam();
+        Assert.Equal(Team.Gray, Me.Team);
+        Assert.Equal(2, Room.RedTeamCount);
+    }
+
+    [Fact]
+    public void TimeLimitsDependOnTheMode()
+    {
+        MasterOfAStartedMatch();
+        var limits = new Dictionary<GameMode, float> { { GameMode.CaptureTheFlag, 1200 }, { GameMode.Deathmatch, 0 }, { GameMode.GunBeast, 1200 }, { GameMode.TeamDeathmatch, 1200 }, { GameMode.ZombieInfection, 0 } };
+        foreach (KeyValuePair<GameMode, float> limit in limits)
+        {
+            Room.GameMode = (int)limit.Key;
+            Assert.Equal(limit.Value, GameManager.instance.TimeLimit());
+        }
+    }
+
+    [Fact]
+    public void ScoreUpdatesMakeTheMasterDeclareTheWinner()
+    {
+        MasterOfAStartedMatch(GameMode.CaptureTheFlag);
+        Room.BlueTeamScore = 1;
+        Assert.Equal(GameManager.GameState.Started, GameManager.instance.state);
+        Assert.Equal("1/2", GameManager.instance.blueFlagText.text);
+
+        // Both teams reaching the points in one update: red is written last and wins.
+        Room.properties.Set((byte)RoomProperty.RedTeamScore, 2);
+        Room.BlueTeamScore = 2;
+        Assert.Equal(2, Room.Winner);
+        Assert.Equal(GameManager.GameState.Finished, GameManager.instance.state);
+    }
+
+    [Fact]
+    public void ScoreboardOrdersByScoreKeepingTiesInOrder()
+    {
+        MasterOfAStartedMatch();
+        Me.Team = Team.Red;
+        int a = World.AddRemotePlayer("A", Team.Red, new Vector3(6f, 4f, 6f));
+        int b = World.AddRemotePlayer("B", Team.Red, new Vector3(7f, 4f, 7f));
+        Me.Score = 100;
+        World.Run("net rpc " + a + " " + (a * 1000 + 1) + " SyncPropertyRPC b:13 100", "net rpc " + b + " " + (b * 1000 + 1) + " SyncPropertyRPC b:13 200");
+
+        World.Run("click Pause");
+        Transform board = GameObject.Find("RedBoardPlayers").transform;
+        Assert.Equal(new[] { "B", Me.Name, "A" }, Enumerable.Range(0, board.childCount).Select(i => board.GetChild(i).GetComponent<PlayerInfo>().playerName.text));
+    }
+
+    [Fact]
+    public void GunBeastStepsNeedOneKillFewerEachWeapon()
+    {
+        World.Boot();
+        World.CreateRoom(GameMode.GunBeast);
+        World.Run("click Character1", "frames 40");
+        PlayerWeapons loadout = Me.GetComponentInChildren<PlayerWeapons>();
+
+        int[] steps = { 8, 7, 6 };
+        string[] weapons = { "Blowgun", "Bow", "SpearThrower" };
+        for (int step = 0; step < steps.Length; step++)
+        {
+            for (int kill = 1; kill < steps[step]; kill++)
+            {
+                loadout.CheckMoveToNextWeapon();
+            }
+            World.Run("frames 40");
+            Assert.NotEqual(weapons[step], loadout.currentWeapon.weaponName);
+            loadout.CheckMoveToNextWeapon();
+            World.Run("frames 40");
+            Assert.Equal(weapons[step], loadout.currentWeapon.weaponName);
+        }
+    }
+
+    [Fact]
+    public void FlagsArePickedByLivingEnemiesAndCapturedOnlyAtHome()
+    {
+        MasterOfAStartedMatch(GameMode.CaptureTheFlag);
+        FlagManager mine = Me.Team == Team.Red ? GameManager.instance.redFlag : GameManager.instance.blueFlag;
+        FlagManager theirs = mine.otherFlag;
+        Vector3 home = mine.transform.position;
+
+        Me.transform.position = home;
+        World.Run("frames 10");
+        Assert.Equal(-1, mine.CarrierPlayerID);
+
+        Me.GetComponent<PlayerHealth>().TakeDamage(1000f, 0f, home, Vector3.forward);
+        Me.transform.position = theirs.transform.position;
+        World.Run("frames 10");
+        Assert.Equal(-1, theirs.CarrierPlayerID);
+
+        Me.GetComponent<PlayerHealth>().Revive(false);
+        Me.transform.position = new Vector3(12.5f, 4f, 20.5f);
+        World.Run("frames 10");
+        Me.transform.position = theirs.transform.position;
+        World.Run("frames 10");
+        Assert.Equal(Me.ID, theirs.CarrierPlayerID);
+
+        // With its own flag away from home, the carrier scores nothing there.
+        mine.transform.position = new Vector3(12.5f, 4f, 8.5f);
+        Me.transform.position = home;
+        World.Run("frames 10");
+        Assert.Equal(0, Room.RedTeamScore + Room.BlueTeamScore);
+        Assert.Equal(Me.ID, theirs.CarrierPlayerID);
+    }
+
+    [Fact]
+    public void RandomJoinTakesOnlyOpenRoomsOfTheModeAndMapWithSpaceLeft()
+    {
+        RoomInfo room = new RoomInfo("A", true, true, 4, 2, "1,1,2", GameMode.CaptureTheFlag, 0);
+        Assert.True(room.MatchesFilter("1,1,2", GameMode.CaptureTheFlag));
+        Assert.False(room.MatchesFilter("1,1,1", GameMode.CaptureTheFlag));
+        Assert.False(room.MatchesFilter("1,1,2", GameMode.TeamDeathmatch));
+
+        World.Boot();
+        World.Run("click Connect", "frames 5", "net seed CaptureTheFlag Full 1,1,1 1 2 2", "net seed CaptureTheFlag Free 1,1,1 1 1 2", "click CaptureTheFlag", "frames 5");
+        Networking.JoinRandomRoom(new Scene("1,1,1", 16), GameMode.CaptureTheFlag);
+        World.Run("frames 3");
+        Assert.Equal("Free", PhotonNetwork.room.name);
+    }
+
+    [Fact]
+    public void PropertiesSurviveTheirSerializedForm()
+    {
+        PropertyBase properties = new PropertyBase(null);
+        properties.Set(1, 42);
+        properties.Set(2, 1.25f);
+        properties.Set(3, "a;b:c%d e");
+        properties.Set(4, true);
+
+        PropertyBase copy = new PropertyBase(null);
+        copy.Deserialize(properties.Serialize());
+
+        Assert.Equal(new object[] { 42, 1.25f, "a;b:c%d e", true }, copy.Select(p => p.Value));
+    }
+
+    [Fact]
+    public void ShotsHurtEnemiesAndGrayPlayersButNotTeammates()
+    {
+        MasterOfAStartedMatch();
+        int mate = World.AddRemotePlayer("Tom", Me.Team, new Vector3(8f, 4f, 8f));
+        int enemy = World.AddRemotePlayer("Eve", Me.Team == Team.Red ? Team.Blue : Team.Red, new Vector3(10f, 4f, 8f));
+        int gray = World.AddRemotePlayer("Gus", Team.Gray, new Vector3(12f, 4f, 8f));
+
+        foreach (int actor in new[] { mate, enemy, gray })
+        {
+            Transform target = Remote(actor).boneDefiner.transform;
+            RaycastHit hit;
+            Physics.Raycast(target.position + new Vector3(0f, 1f, -3f), Vector3.forward, out hit, 10f);
+            Damage.HitObject(hit, Vector3.forward, 30f, 1f);
+        }
+
+        Assert.True(Remote(mate).GetComponent<PlayerHealth>().isAlive);
+        Assert.Contains("GotDamageNetwork on view " + (enemy * 1000 + 1), World.Sent());
+        Assert.Contains("GotDamageNetwork on view " + (gray * 1000 + 1), World.Sent());
+        Assert.DoesNotContain("GotDamageNetwork on view " + (mate * 1000 + 1), World.Sent());
+    }
+}
