@@ -234,7 +234,8 @@ public static class Commands
         foreach (Component c in go.GetComponents<Component>())
         {
             Console.WriteLine("  " + c.GetType().Name);
-            for (Type t = c.GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
+            // The header line already gives the transform's place.
+            for (Type t = c.GetType(); !(c is Transform) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (MemberInfo m in t.GetMembers(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
                 {
