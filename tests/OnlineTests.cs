@@ -32,13 +32,14 @@ public class OnlineTests
             World.Run("click Connect", "frames 5");
             Assert.True(PhotonNetwork.connected);
             Assert.Equal("eu", Prefs.GetString("PhotonRegion"));
+            Assert.Equal(CloudRegionCode.eu, PhotonNetwork.PhotonServerSettings.PreferredRegion);
             Assert.Null(World.Object("GettingInformation"));
         }
 
         World.Boot();
         World.Run("click Connect", "frames 5");
         Assert.True(PhotonNetwork.connected);
-        Assert.Equal("us", Prefs.GetString("PhotonRegion", "us"));
+        Assert.Equal(CloudRegionCode.us, PhotonNetwork.PhotonServerSettings.PreferredRegion);
 
         World.Boot();
         string output = World.Run("internet off", "click Connect", "frames 2");

@@ -8,7 +8,6 @@ namespace Heyzap
     {
         public static void Start(string publisher_id, int options)
         {
-            HeyzapStandIn.started = true;
         }
 
         public static void ShowMediationTestSuite()

@@ -17,11 +17,6 @@ namespace Heyzap
         /// <summary>Seconds of Time.realtimeSinceStartup that a shown ad stays up before "hide".</summary>
         public static float adDuration = 3f;
 
-        /// <summary>Whether HeyzapAds.Start was called.</summary>
-        public static bool started;
-
-        static int showing;
-
         internal sealed class Channel
         {
             internal Action<string, string> listener;
@@ -53,7 +48,6 @@ namespace Heyzap
                 }
                 string tag = available[available.Count - 1];
                 available.RemoveAt(available.Count - 1);
-                showing++;
                 Report(this, "show", tag, 0f);
                 if (incentivized)
                 {
@@ -81,12 +75,6 @@ namespace Heyzap
             Engine.Resetting += Reset;
         }
 
-        /// <summary>Whether an ad is up (from Show until its "hide").</summary>
-        public static bool isShowing
-        {
-            get { return showing > 0; }
-        }
-
         // Clears the pending ads and the settings; the display listeners stay, as the game registers them once.
         static void Reset()
         {
@@ -95,11 +83,9 @@ namespace Heyzap
             {
                 c.available.Clear();
             }
-            showing = 0;
             noAds = false;
             incompleteRewardedVideo = false;
             adDuration = 3f;
-            started = false;
         }
 
         static void Report(Channel channel, string state, string tag, float delay)
@@ -119,10 +105,6 @@ namespace Heyzap
                 if (e.state == "available")
                 {
                     e.channel.available.Add(e.tag);
-                }
-                else if (e.state == "hide")
-                {
-                    showing = Mathf.Max(0, showing - 1);
                 }
                 if (e.channel.listener == null)
                 {

@@ -6,14 +6,6 @@ namespace ExitGames.Client.Photon
 {
     public class Hashtable : Dictionary<object, object>
     {
-        public Hashtable()
-        {
-        }
-
-        public Hashtable(int capacity) : base(capacity)
-        {
-        }
-
         /// <summary>A missing key gives null instead of throwing.</summary>
         public new object this[object key]
         {
@@ -33,9 +25,5 @@ namespace ExitGames.Client.Photon
 
     public class OperationResponse
     {
-        public byte OperationCode;
-        public short ReturnCode;
-        public string DebugMessage;
-        public Dictionary<byte, object> Parameters = new Dictionary<byte, object>();
     }
 }

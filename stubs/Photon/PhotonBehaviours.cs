@@ -6,10 +6,6 @@ namespace Photon
 {
     public class MonoBehaviour : UnityEngine.MonoBehaviour
     {
-        public PhotonView photonView
-        {
-            get { return GetComponent<PhotonView>() ?? GetComponentInParent<PhotonView>(); }
-        }
     }
 
     public class PunBehaviour : MonoBehaviour

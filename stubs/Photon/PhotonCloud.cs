@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using ExitGames.Client.Photon;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -337,7 +336,7 @@ internal static class PhotonCloud
         }
         if (here)
         {
-            Execute(view, method, args, new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time, view));
+            Execute(view, method, args, new PhotonMessageInfo());
         }
     }
 
@@ -474,11 +473,11 @@ internal static class PhotonCloud
         }
         int[] ids = AllocateIds(PhotonNetwork.room.data, owner, prefab.GetComponentsInChildren<PhotonView>(true).Length);
         PhotonRemote.Record(new PhotonRemote.SentMessage(PhotonRemote.SentKind.Instantiate, ids[0], prefabName, "Others", owner, new object[] { position, rotation, group, ids, data }));
-        return Spawn(prefab, position, rotation, ids, owner, owner, PhotonNetwork.player);
+        return Spawn(prefab, position, rotation, ids, owner, owner);
     }
 
     // The clone has had Awake and OnEnable; its views get their ids and owner before Start.
-    internal static GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation, int[] ids, int owner, int creator, PhotonPlayer sender)
+    internal static GameObject Spawn(GameObject prefab, Vector3 position, Quaternion rotation, int[] ids, int owner, int creator)
     {
         GameObject go = (GameObject)Object.Instantiate(prefab, position, rotation);
         PhotonView[] found = go.GetComponentsInChildren<PhotonView>(true);
@@ -489,7 +488,7 @@ internal static class PhotonCloud
             Register(found[i]);
         }
         objects.Add(new NetObject { go = go, creator = creator });
-        Engine.SendToObject(go, "OnPhotonInstantiate", new PhotonMessageInfo(sender, PhotonNetwork.time, found[0]));
+        Engine.SendToObject(go, "OnPhotonInstantiate", new PhotonMessageInfo());
         return go;
     }
 
@@ -529,7 +528,7 @@ internal static class PhotonCloud
             }
             // The game's NetworkView casts the stream it is handed to its NetworkStream, so streams are made as one.
             PhotonStream stream = new Mivalix.Network.NetworkStream(true, null);
-            PhotonMessageInfo info = new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time, view);
+            PhotonMessageInfo info = new PhotonMessageInfo();
             foreach (UnityEngine.MonoBehaviour b in Observers(view))
             {
                 Engine.Send(b, "OnPhotonSerializeView", stream, info);
@@ -541,10 +540,10 @@ internal static class PhotonCloud
         }
     }
 
-    internal static void ReadStream(PhotonView view, object[] data, PhotonPlayer sender)
+    internal static void ReadStream(PhotonView view, object[] data)
     {
         PhotonStream stream = new Mivalix.Network.NetworkStream(false, data);
-        PhotonMessageInfo info = new PhotonMessageInfo(sender, PhotonNetwork.time, view);
+        PhotonMessageInfo info = new PhotonMessageInfo();
         foreach (UnityEngine.MonoBehaviour b in Observers(view))
         {
             Engine.Send(b, "OnPhotonSerializeView", stream, info);

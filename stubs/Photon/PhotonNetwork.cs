@@ -22,8 +22,6 @@ public static class PhotonNetwork
 
     internal static void ResetClient()
     {
-        PhotonServerSettings.AppID = null;
-        PhotonServerSettings.PreferredRegion = CloudRegionCode.none;
         messageQueueRunning = true;
         connecting = false;
         connected = false;

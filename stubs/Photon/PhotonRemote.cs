@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using ExitGames.Client.Photon;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 using UnityEngine;
 
@@ -34,8 +33,6 @@ public static class PhotonRemote
         public readonly int player;
         /// <summary>The RPC's arguments, the stream's values, or an instantiation's position, rotation, group, view ids and data.</summary>
         public readonly object[] args;
-        /// <summary>When it was sent, in Time.realtimeSinceStartup.</summary>
-        public readonly float time;
 
         public SentMessage(SentKind kind, int viewId, string name, string target, int player, object[] args)
         {
@@ -45,7 +42,6 @@ public static class PhotonRemote
             this.target = target;
             this.player = player;
             this.args = args ?? new object[0];
-            time = Time.realtimeSinceStartup;
         }
 
         public override string ToString()
@@ -237,7 +233,7 @@ public static class PhotonRemote
             PhotonView view = PhotonCloud.InRoom(r) ? TargetView(viewId, "RPC \"" + method + "\"") : null;
             if (view != null)
             {
-                PhotonCloud.Execute(view, method, values, new PhotonMessageInfo(p, PhotonNetwork.time, view));
+                PhotonCloud.Execute(view, method, values, new PhotonMessageInfo());
             }
         });
         return true;
@@ -257,7 +253,7 @@ public static class PhotonRemote
             PhotonView view = PhotonCloud.InRoom(r) ? TargetView(viewId, "stream") : null;
             if (view != null)
             {
-                PhotonCloud.ReadStream(view, data, p);
+                PhotonCloud.ReadStream(view, data);
             }
         });
         return true;
@@ -278,35 +274,14 @@ public static class PhotonRemote
         {
             if (PhotonCloud.InRoom(r) && r.players.Contains(p))
             {
-                PhotonCloud.Spawn(prefab, position, rotation, ids, owner, owner, p);
+                PhotonCloud.Spawn(prefab, position, rotation, ids, owner, owner);
             }
         });
         return ids[0];
     }
 
-    /// <summary>Sets properties of the current room as another client would (a null value removes the key): OnPhotonCustomRoomPropertiesChanged.</summary>
-    public static bool SetRoomProperties(Hashtable properties)
-    {
-        if (PhotonNetwork.room == null || properties == null)
-        {
-            Debug.LogWarning("PhotonRemote.SetRoomProperties: the client is not in a room");
-            return false;
-        }
-        PhotonCloud.CloudRoom r = PhotonNetwork.room.data;
-        Hashtable changed = PhotonCloud.Copy(properties);
-        PhotonCloud.Merge(r, changed);
-        PhotonCloud.Post(() =>
-        {
-            if (PhotonCloud.InRoom(r))
-            {
-                PhotonCloud.Call("OnPhotonCustomRoomPropertiesChanged", changed);
-            }
-        });
-        return true;
-    }
-
-    /// <summary>Drops the client's connection: it leaves any room, OnConnectionFail(cause), then OnDisconnectedFromPhoton.</summary>
-    public static bool DropConnection(DisconnectCause cause = DisconnectCause.DisconnectByServerTimeout)
+    /// <summary>Drops the client's connection: it leaves any room, OnConnectionFail(DisconnectByServerTimeout), then OnDisconnectedFromPhoton.</summary>
+    public static bool DropConnection()
     {
         if (!PhotonNetwork.connected)
         {
@@ -320,7 +295,7 @@ public static class PhotonRemote
             {
                 PhotonCloud.Drop();
                 dropped = true;
-                PhotonCloud.Call("OnConnectionFail", cause);
+                PhotonCloud.Call("OnConnectionFail", DisconnectCause.DisconnectByServerTimeout);
             }
         });
         PhotonCloud.Post(() =>

@@ -15,18 +15,8 @@ public enum PhotonTargets
 
 public enum DisconnectCause
 {
-    DisconnectByServerUserLimit,
     ExceptionOnConnect,
-    DisconnectByServerTimeout,
-    DisconnectByServerLogic,
-    Exception,
-    InvalidAuthentication,
-    MaxCcuReached,
-    InvalidRegion,
-    SecurityExceptionOnConnect,
-    DisconnectByClientTimeout,
-    InternalReceiveException,
-    AuthenticationTicketExpired
+    DisconnectByServerTimeout
 }
 
 // Marks a method that PhotonView.RPC may call; not sealed, as the game derives its NetworkRPC from it.
@@ -37,26 +27,6 @@ public class PunRPC : Attribute
 
 public struct PhotonMessageInfo
 {
-    public readonly PhotonPlayer sender;
-    public readonly PhotonView photonView;
-    readonly double time;
-
-    public PhotonMessageInfo(PhotonPlayer player, double timestamp, PhotonView view)
-    {
-        sender = player;
-        time = timestamp;
-        photonView = view;
-    }
-
-    public double timestamp
-    {
-        get { return time; }
-    }
-
-    public override string ToString()
-    {
-        return string.Format("[PhotonMessageInfo: Sender='{0}' Senttime={1}]", sender, time);
-    }
 }
 
 public class ServerSettings

@@ -135,20 +135,10 @@ public class TypedLobby
     {
         get { return string.IsNullOrEmpty(Name) && Type == LobbyType.Default; }
     }
-
-    public override string ToString()
-    {
-        return string.Format("lobby '{0}'[{1}]", Name, Type);
-    }
 }
 
 public class TypedLobbyInfo : TypedLobby
 {
     public int PlayerCount;
     public int RoomCount;
-
-    public override string ToString()
-    {
-        return string.Format("TypedLobbyInfo '{0}'[{1}] rooms: {2} players: {3}", Name, Type, RoomCount, PlayerCount);
-    }
 }

@@ -74,8 +74,6 @@ public class ChunkRenderer : MonoBehaviour
     public Material[] originalMaterials;
 
     internal Chunk chunk;
-    // Faces of the chunk's blocks that border an empty cell or a see-through one of another kind: what a mesh would hold.
-    internal int visibleFaces;
 
     private static readonly Vector3i[] neighbours =
     {
@@ -109,7 +107,6 @@ public class ChunkRenderer : MonoBehaviour
                 }
             }
         }
-        visibleFaces = faces;
         GetComponent<Renderer>().enabled = faces > 0;
     }
 }

@@ -35,8 +35,6 @@ namespace UnityEngine
         [SerializeField]
         float speedValue = 1f;
         [SerializeField]
-        float lengthValue;
-        [SerializeField]
         internal bool playing;
         [SerializeField]
         internal bool queued;
@@ -45,10 +43,9 @@ namespace UnityEngine
         [SerializeField]
         internal int queueTicket;
 
-        internal AnimationState(string name, float length)
+        internal AnimationState(string name)
         {
             nameValue = name;
-            lengthValue = length;
         }
 
         public string name
@@ -74,11 +71,6 @@ namespace UnityEngine
             get { return speedValue; }
             set { speedValue = value; }
         }
-
-        public float length
-        {
-            get { return lengthValue; }
-        }
     }
 
     // A queued clip (CompleteOthers) starts as soon as no other clip of its layer plays (with
@@ -95,15 +87,10 @@ namespace UnityEngine
             get { return states.Find(s => s.name == name); }
         }
 
-        public bool isPlaying
-        {
-            get { return states.Exists(s => s.playing); }
-        }
-
         public void AddClip(AnimationClip clip, string newName)
         {
             states.RemoveAll(s => s.name == newName);
-            states.Add(new AnimationState(newName, clip != null ? clip.length : 0f));
+            states.Add(new AnimationState(newName));
         }
 
         public bool IsPlaying(string name)
@@ -123,12 +110,12 @@ namespace UnityEngine
             return true;
         }
 
-        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer)
+        public void CrossFade(string animation, float fadeLength, PlayMode mode = PlayMode.StopSameLayer)
         {
             Play(animation, mode);
         }
 
-        public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
+        public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
         {
             AnimationState state = Find(animation);
             if (state == null)

@@ -26,12 +26,6 @@ namespace UnityEngine
         string nameValue = string.Empty;
         [SerializeField]
         AnimatorControllerParameterType typeValue = AnimatorControllerParameterType.Float;
-        [SerializeField]
-        float defaultFloatValue;
-        [SerializeField]
-        int defaultIntValue;
-        [SerializeField]
-        bool defaultBoolValue;
 
         public string name
         {
@@ -48,24 +42,6 @@ namespace UnityEngine
         {
             get { return typeValue; }
             set { typeValue = value; }
-        }
-
-        public float defaultFloat
-        {
-            get { return defaultFloatValue; }
-            set { defaultFloatValue = value; }
-        }
-
-        public int defaultInt
-        {
-            get { return defaultIntValue; }
-            set { defaultIntValue = value; }
-        }
-
-        public bool defaultBool
-        {
-            get { return defaultBoolValue; }
-            set { defaultBoolValue = value; }
         }
     }
 
@@ -130,20 +106,10 @@ namespace UnityEngine
             stateBehaviours.Add(new StateBehaviour { trigger = trigger, behaviour = behaviour });
         }
 
-        public bool GetBool(string name)
-        {
-            return GetBool(StringToHash(name));
-        }
-
         public bool GetBool(int id)
         {
             Parameter p = Find(id, AnimatorControllerParameterType.Bool);
             return p != null && p.boolValue;
-        }
-
-        public void SetBool(string name, bool value)
-        {
-            SetBool(StringToHash(name), value);
         }
 
         public void SetBool(int id, bool value)
@@ -155,20 +121,10 @@ namespace UnityEngine
             }
         }
 
-        public float GetFloat(string name)
-        {
-            return GetFloat(StringToHash(name));
-        }
-
         public float GetFloat(int id)
         {
             Parameter p = Find(id, AnimatorControllerParameterType.Float);
             return p != null ? p.floatValue : 0f;
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            SetFloat(StringToHash(name), value);
         }
 
         public void SetFloat(int id, float value)
@@ -180,20 +136,10 @@ namespace UnityEngine
             }
         }
 
-        public int GetInteger(string name)
-        {
-            return GetInteger(StringToHash(name));
-        }
-
         public int GetInteger(int id)
         {
             Parameter p = Find(id, AnimatorControllerParameterType.Int);
             return p != null ? p.intValue : 0;
-        }
-
-        public void SetInteger(string name, int value)
-        {
-            SetInteger(StringToHash(name), value);
         }
 
         public void SetInteger(int id, int value)

@@ -70,11 +70,6 @@ namespace UnityEngine
             }
         }
 
-        public void Stop()
-        {
-            playStart = playEnd = oneShotEnd = -1f;
-        }
-
         bool CanPlay()
         {
             if (!isActiveAndEnabled)

@@ -26,12 +26,6 @@ namespace UnityEngine
             set { gameObjectValue.name = value; }
         }
 
-        public string tag
-        {
-            get { return gameObjectValue.tag; }
-            set { gameObjectValue.tag = value; }
-        }
-
         public bool CompareTag(string tag)
         {
             return gameObjectValue.CompareTag(tag);
@@ -40,11 +34,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return gameObjectValue.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return gameObjectValue.GetComponent(type);
         }
 
         public T[] GetComponents<T>()
@@ -130,15 +119,6 @@ namespace UnityEngine
             coroutines.Clear();
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.Stop();
-                coroutines.Remove(routine);
-            }
-        }
-
         public void Invoke(string methodName, float time)
         {
             invocations.Add(new Engine.Invocation(methodName, Time.time + time, -1f));
@@ -147,26 +127,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             invocations.Add(new Engine.Invocation(methodName, Time.time + time, repeatRate));
-        }
-
-        public void CancelInvoke()
-        {
-            invocations.Clear();
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            invocations.RemoveAll(i => i.method == methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return invocations.Exists(i => i.method == methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

@@ -745,7 +745,7 @@ namespace UnityEngine
 
         #region Instantiate
 
-        internal static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent)
+        internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
             if (original == null)
             {
@@ -762,10 +762,6 @@ namespace UnityEngine
             {
                 CopySerialized(sources[i], created[i], map);
                 FillSerializedDefaults(created[i]);
-            }
-            if (parent != null)
-            {
-                clone.transform.SetParent(parent, false);
             }
             if (position.HasValue)
             {

@@ -21,11 +21,6 @@ namespace UnityEngine
             set { objectName = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return instanceID;
-        }
-
         static bool IsNull(Object o)
         {
             return ReferenceEquals(o, null) || o.destroyed;
@@ -70,29 +65,19 @@ namespace UnityEngine
             return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")";
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Engine.Clone(original, null, null, null);
-        }
-
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            return Engine.Clone(original, position, rotation, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Engine.Clone(original, null, null, parent);
+            return Engine.Clone(original, position, rotation);
         }
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Engine.Clone(original, null, null, null);
+            return (T)Engine.Clone(original, null, null);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Engine.Clone(original, position, rotation, null);
+            return (T)Engine.Clone(original, position, rotation);
         }
 
         public static void Destroy(Object obj)
@@ -107,14 +92,6 @@ namespace UnityEngine
                 return;
             }
             Engine.QueueDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj))
-            {
-                Engine.DestroyNow(obj);
-            }
         }
 
         public static void DontDestroyOnLoad(Object target)

@@ -59,17 +59,17 @@ namespace UnityEngine
             return Values.TryGetValue(key, out value) && value is T ? (T)value : defaultValue;
         }
 
-        public static int GetInt(string key, int defaultValue = 0)
+        public static int GetInt(string key, int defaultValue)
         {
             return Get(key, defaultValue);
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
+        public static float GetFloat(string key, float defaultValue)
         {
             return Get(key, defaultValue);
         }
 
-        public static string GetString(string key, string defaultValue = "")
+        public static string GetString(string key, string defaultValue)
         {
             return Get(key, defaultValue);
         }
@@ -87,11 +87,6 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Values[key] = value;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
         }
 
         public static void DeleteKey(string key)

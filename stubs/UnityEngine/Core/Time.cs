@@ -14,8 +14,6 @@ namespace UnityEngine
             get { return inFixedStep ? fixedDeltaTime : frameDeltaTime; }
         }
 
-        public static float unscaledDeltaTime { get; private set; }
-
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
         public static float timeScale { get; set; } = 1f;
@@ -29,7 +27,6 @@ namespace UnityEngine
         internal static void Advance(float frameLength)
         {
             frameCount++;
-            unscaledDeltaTime = frameLength;
             frameDeltaTime = frameLength * timeScale;
             time += frameDeltaTime;
             timeSinceLevelLoad += frameDeltaTime;
@@ -40,7 +37,6 @@ namespace UnityEngine
         {
             time = 0f;
             frameDeltaTime = 0f;
-            unscaledDeltaTime = 0f;
             timeScale = 1f;
             timeSinceLevelLoad = 0f;
             realtimeSinceStartup = 0f;

@@ -188,20 +188,13 @@ namespace UnityEngine
             return Find(name);
         }
 
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
+        public void Rotate(Vector3 eulers)
         {
             Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                localRotationValue = localRotationValue * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
+            localRotationValue = localRotationValue * q;
         }
 
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
+        public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
             if (relativeTo == Space.Self)
             {
@@ -222,11 +215,6 @@ namespace UnityEngine
             }
         }
 
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
-        }
-
         public Vector3 TransformDirection(Vector3 direction)
         {
             return rotation * direction;
@@ -235,21 +223,6 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 point)
         {
             return localToWorldMatrix.MultiplyPoint3x4(point);
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            return localToWorldMatrix.MultiplyVector(vector);
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public Vector3 InverseTransformPoint(Vector3 point)
-        {
-            return worldToLocalMatrix.MultiplyPoint3x4(point);
         }
 
         public Vector3 InverseTransformVector(Vector3 vector)

@@ -6,9 +6,6 @@ namespace UnityEngine
 {
     public sealed class GUILayoutOption
     {
-        internal GUILayoutOption()
-        {
-        }
     }
 
     [Serializable]

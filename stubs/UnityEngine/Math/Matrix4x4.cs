@@ -26,19 +26,6 @@ namespace UnityEngine
 
         public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 
-        public static Matrix4x4 identity
-        {
-            get
-            {
-                Matrix4x4 m = new Matrix4x4();
-                m.m00 = 1f;
-                m.m11 = 1f;
-                m.m22 = 1f;
-                m.m33 = 1f;
-                return m;
-            }
-        }
-
         // Scales, then rotates, then translates.
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {

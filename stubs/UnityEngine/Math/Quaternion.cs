@@ -227,19 +227,6 @@ namespace UnityEngine
                 (float)(wa * a.w + wb * b.w)));
         }
 
-        // Straight blend along the shorter arc, normalized; t is clamped to 0..1.
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float wa = 1f - t;
-            float wb = Dot(a, b) < 0f ? -t : t;
-            return Normalize(new Quaternion(
-                wa * a.x + wb * b.x,
-                wa * a.y + wb * b.y,
-                wa * a.z + wb * b.z,
-                wa * a.w + wb * b.w));
-        }
-
         public static Quaternion Inverse(Quaternion rotation)
         {
             float n = Dot(rotation, rotation);
@@ -300,17 +287,6 @@ namespace UnityEngine
                 (1f - (yy + zz)) * point.x + (xy - wz) * point.y + (xz + wy) * point.z,
                 (xy + wz) * point.x + (1f - (xx + zz)) * point.y + (yz - wx) * point.z,
                 (xz - wy) * point.x + (yz + wx) * point.y + (1f - (xx + yy)) * point.z);
-        }
-
-        // As Unity: the same rotation when the dot product exceeds 0.999999 (q and -q compare unequal).
-        public static bool operator ==(Quaternion lhs, Quaternion rhs)
-        {
-            return Dot(lhs, rhs) > 1f - kEpsilon;
-        }
-
-        public static bool operator !=(Quaternion lhs, Quaternion rhs)
-        {
-            return !(lhs == rhs);
         }
 
         public bool Equals(Quaternion other)

@@ -57,37 +57,5 @@ namespace UnityEngine
             }
             return span > 0 ? (int)(min + offset) : (int)(min - offset);
         }
-
-        // Uniform over the sphere's surface.
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z;
-                double phi;
-                lock (s_Lock)
-                {
-                    z = s_Generator.NextDouble() * 2.0 - 1.0;
-                    phi = s_Generator.NextDouble() * 2.0 * Math.PI;
-                }
-                double r = Math.Sqrt(1.0 - z * z);
-                return new Vector3((float)(r * Math.Cos(phi)), (float)(r * Math.Sin(phi)), (float)z);
-            }
-        }
-
-        // Uniform over the ball's volume.
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 direction = onUnitSphere;
-                double u;
-                lock (s_Lock)
-                {
-                    u = s_Generator.NextDouble();
-                }
-                return direction * (float)Math.Pow(u, 1.0 / 3.0);
-            }
-        }
     }
 }

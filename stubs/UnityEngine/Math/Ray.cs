@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Ray (Unity's engine is not available here): the members the game calls, with Unity's semantics.
-using System.Globalization;
-
 namespace UnityEngine
 {
     public struct Ray
@@ -25,16 +23,6 @@ namespace UnityEngine
         {
             get { return m_Direction; }
             set { m_Direction = value.normalized; }
-        }
-
-        public Vector3 GetPoint(float distance)
-        {
-            return m_Origin + m_Direction * distance;
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "Origin: {0}, Dir: {1}", m_Origin, m_Direction);
         }
     }
 }

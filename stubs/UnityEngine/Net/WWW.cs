@@ -32,18 +32,6 @@ namespace UnityEngine
             thread.Start();
         }
 
-        public bool isDone
-        {
-            get
-            {
-                if (!done && clock.ElapsedMilliseconds >= TimeoutMilliseconds)
-                {
-                    Cancel("Request timeout");
-                }
-                return done;
-            }
-        }
-
         public string error
         {
             get { return done ? errorValue : null; }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Collider, SphereCollider, BoxCollider and CapsuleCollider (Unity's engine is not available here): shapes placed in world space by the transform.
+// Stand-in for UnityEngine.Collider, SphereCollider and CapsuleCollider (Unity's engine is not available here): shapes placed in world space by the transform.
 namespace UnityEngine
 {
     public class Collider : Component
@@ -39,12 +39,6 @@ namespace UnityEngine
         [SerializeField]
         float radiusValue = 0.5f;
 
-        public Vector3 center
-        {
-            get { return centerValue; }
-            set { centerValue = value; }
-        }
-
         public float radius
         {
             get { return radiusValue; }
@@ -59,33 +53,6 @@ namespace UnityEngine
         }
     }
 
-    public class BoxCollider : Collider
-    {
-        [SerializeField]
-        Vector3 centerValue;
-        [SerializeField]
-        Vector3 sizeValue = Vector3.one;
-
-        public Vector3 center
-        {
-            get { return centerValue; }
-            set { centerValue = value; }
-        }
-
-        public Vector3 size
-        {
-            get { return sizeValue; }
-            set { sizeValue = value; }
-        }
-
-        internal override Physics.Shape WorldShape()
-        {
-            Vector3 e = Vector3.Scale(sizeValue, transform.lossyScale) * 0.5f;
-            Vector3 c = transform.TransformPoint(centerValue);
-            return new Physics.Shape { isBox = true, a = c, b = c, rotation = transform.rotation, extents = new Vector3(Mathf.Abs(e.x), Mathf.Abs(e.y), Mathf.Abs(e.z)) };
-        }
-    }
-
     public class CapsuleCollider : Collider
     {
         [SerializeField]
@@ -94,6 +61,7 @@ namespace UnityEngine
         float radiusValue = 0.5f;
         [SerializeField]
         float heightValue = 2f;
+        // The axis of the height: 0, 1, 2 for X, Y, Z.
         [SerializeField]
         int directionValue = 1;
 
@@ -113,13 +81,6 @@ namespace UnityEngine
         {
             get { return heightValue; }
             set { heightValue = value; }
-        }
-
-        // The axis of the height: 0, 1, 2 for X, Y, Z.
-        public int direction
-        {
-            get { return directionValue; }
-            set { directionValue = value; }
         }
 
         internal override Physics.Shape WorldShape()

@@ -16,14 +16,11 @@ namespace UnityEngine
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
 
-        /// <summary>A collider in world space: the segment a-b swept by radius, or an oriented box (center a).</summary>
+        /// <summary>A collider in world space: the segment a-b swept by radius.</summary>
         internal struct Shape
         {
-            internal bool isBox;
             internal Vector3 a, b;
             internal float radius;
-            internal Quaternion rotation;
-            internal Vector3 extents;
         }
 
         // Trigger pairs that overlapped at the last fixed step.
@@ -34,7 +31,7 @@ namespace UnityEngine
             Engine.Resetting += () => touching.Clear();
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             hitInfo = new RaycastHit();
             Vector3 d = direction.normalized;
@@ -46,10 +43,9 @@ namespace UnityEngine
             foreach (Collider c in Colliders())
             {
                 float t;
-                Vector3 normal;
-                if (Queried(c, layerMask, queryTriggerInteraction) && RayHits(c.WorldShape(), origin, d, out t, out normal) && t <= maxDistance && (!found || t < hitInfo.distance))
+                if (Queried(c, layerMask, queryTriggerInteraction) && RayHits(c.WorldShape(), origin, d, out t) && t <= maxDistance && (!found || t < hitInfo.distance))
                 {
-                    hitInfo = new RaycastHit(c, origin + d * t, normal, t);
+                    hitInfo = new RaycastHit(c, origin + d * t, t);
                     found = true;
                 }
             }
@@ -57,7 +53,7 @@ namespace UnityEngine
         }
 
         // Only the start of the sweep: the colliders within radius of origin, reported as Unity reports
-        // a sweep's initial overlaps (distance 0, point zero, normal against the direction).
+        // a sweep's initial overlaps (distance 0, point zero).
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction)
         {
             List<RaycastHit> hits = new List<RaycastHit>();
@@ -66,7 +62,7 @@ namespace UnityEngine
                 Shape s = c.WorldShape();
                 if (Queried(c, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal) && (origin - ClosestOnCore(s, origin)).magnitude <= s.radius + radius)
                 {
-                    hits.Add(new RaycastHit(c, Vector3.zero, -direction.normalized, 0f));
+                    hits.Add(new RaycastHit(c, Vector3.zero, 0f));
                 }
             }
             return hits.ToArray();
@@ -170,16 +166,10 @@ namespace UnityEngine
             return len2 < 1e-12f ? a : a + ab * Mathf.Clamp01(Vector3.Dot(p - a, ab) / len2);
         }
 
-        // The nearest point to p of the shape's segment or box (p itself inside the box).
+        // The nearest point to p of the shape's segment.
         static Vector3 ClosestOnCore(Shape s, Vector3 p)
         {
-            if (!s.isBox)
-            {
-                return ClosestOnSegment(s.a, s.b, p);
-            }
-            Vector3 local = Quaternion.Inverse(s.rotation) * (p - s.a);
-            local = new Vector3(Mathf.Clamp(local.x, -s.extents.x, s.extents.x), Mathf.Clamp(local.y, -s.extents.y, s.extents.y), Mathf.Clamp(local.z, -s.extents.z, s.extents.z));
-            return s.a + s.rotation * local;
+            return ClosestOnSegment(s.a, s.b, p);
         }
 
         static float CoreDistance(Shape s, Vector3 p)
@@ -192,16 +182,6 @@ namespace UnityEngine
             if ((Middle(s) - Middle(t)).magnitude > Reach(s) + Reach(t))
             {
                 return false;
-            }
-            if (s.isBox && t.isBox)
-            {
-                return BoxesOverlap(s, t);
-            }
-            if (s.isBox)
-            {
-                Shape swap = s;
-                s = t;
-                t = swap;
             }
             // The distance from a point of s's segment to t's core is convex along the segment: ternary search.
             float lo = 0f, hi = 1f;
@@ -228,48 +208,13 @@ namespace UnityEngine
         // The radius of a sphere around Middle that holds the shape.
         static float Reach(Shape s)
         {
-            return s.isBox ? s.extents.magnitude : (s.b - s.a).magnitude * 0.5f + s.radius;
-        }
-
-        // Separating axis test: the boxes' 3 + 3 face normals and the 9 cross products of their edges.
-        static bool BoxesOverlap(Shape s, Shape t)
-        {
-            Vector3[] u = { s.rotation * Vector3.right, s.rotation * Vector3.up, s.rotation * Vector3.forward };
-            Vector3[] v = { t.rotation * Vector3.right, t.rotation * Vector3.up, t.rotation * Vector3.forward };
-            List<Vector3> axes = new List<Vector3>(u.Concat(v));
-            foreach (Vector3 x in u)
-            {
-                foreach (Vector3 y in v)
-                {
-                    axes.Add(Vector3.Cross(x, y));
-                }
-            }
-            Vector3 d = t.a - s.a;
-            foreach (Vector3 axis in axes)
-            {
-                if (axis.sqrMagnitude > 1e-8f && Mathf.Abs(Vector3.Dot(d, axis)) > Projected(s.extents, u, axis) + Projected(t.extents, v, axis))
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-
-        static float Projected(Vector3 extents, Vector3[] axes, Vector3 axis)
-        {
-            return extents.x * Mathf.Abs(Vector3.Dot(axes[0], axis)) + extents.y * Mathf.Abs(Vector3.Dot(axes[1], axis)) + extents.z * Mathf.Abs(Vector3.Dot(axes[2], axis));
+            return (s.b - s.a).magnitude * 0.5f + s.radius;
         }
 
         // Where the ray (unit direction d) enters the shape; a ray starting inside hits nothing, as in Unity.
-        static bool RayHits(Shape s, Vector3 o, Vector3 d, out float distance, out Vector3 normal)
+        static bool RayHits(Shape s, Vector3 o, Vector3 d, out float distance)
         {
             distance = Mathf.Infinity;
-            normal = Vector3.zero;
-            return s.isBox ? RayHitsBox(s, o, d, ref distance, ref normal) : RayHitsCapsule(s, o, d, ref distance, ref normal);
-        }
-
-        static bool RayHitsCapsule(Shape s, Vector3 o, Vector3 d, ref float distance, ref Vector3 normal)
-        {
             if (CoreDistance(s, o) < s.radius)
             {
                 return false;
@@ -300,8 +245,6 @@ namespace UnityEngine
             {
                 return false;
             }
-            Vector3 p = o + d * distance;
-            normal = (p - ClosestOnSegment(s.a, s.b, p)).normalized;
             return true;
         }
 
@@ -316,54 +259,6 @@ namespace UnityEngine
             }
             float t = -b - Mathf.Sqrt(disc);
             return t >= 0f ? t : Mathf.Infinity;
-        }
-
-        static bool RayHitsBox(Shape s, Vector3 o, Vector3 d, ref float distance, ref Vector3 normal)
-        {
-            Quaternion inverse = Quaternion.Inverse(s.rotation);
-            Vector3 lo = inverse * (o - s.a), ld = inverse * d;
-            float enter = float.NegativeInfinity, exit = Mathf.Infinity;
-            int axis = -1;
-            bool inside = true;
-            for (int i = 0; i < 3; i++)
-            {
-                float oi = At(lo, i), di = At(ld, i), e = At(s.extents, i);
-                inside &= Mathf.Abs(oi) < e;
-                if (Mathf.Abs(di) < 1e-9f)
-                {
-                    if (Mathf.Abs(oi) > e)
-                    {
-                        return false;
-                    }
-                    continue;
-                }
-                float t1 = (-e - oi) / di, t2 = (e - oi) / di;
-                if (t1 > t2)
-                {
-                    float swap = t1;
-                    t1 = t2;
-                    t2 = swap;
-                }
-                if (t1 > enter)
-                {
-                    enter = t1;
-                    axis = i;
-                }
-                exit = Mathf.Min(exit, t2);
-            }
-            if (inside || axis < 0 || enter > exit || enter < 0f)
-            {
-                return false;
-            }
-            float sign = At(ld, axis) > 0f ? -1f : 1f;
-            distance = enter;
-            normal = s.rotation * (axis == 0 ? Vector3.right : axis == 1 ? Vector3.up : Vector3.forward) * sign;
-            return true;
-        }
-
-        static float At(Vector3 v, int i)
-        {
-            return i == 0 ? v.x : i == 1 ? v.y : v.z;
         }
 
         #endregion

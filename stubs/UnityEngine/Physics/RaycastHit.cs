@@ -5,14 +5,12 @@ namespace UnityEngine
     {
         Collider m_Collider;
         Vector3 m_Point;
-        Vector3 m_Normal;
         float m_Distance;
 
-        internal RaycastHit(Collider collider, Vector3 point, Vector3 normal, float distance)
+        internal RaycastHit(Collider collider, Vector3 point, float distance)
         {
             m_Collider = collider;
             m_Point = point;
-            m_Normal = normal;
             m_Distance = distance;
         }
 
@@ -24,11 +22,6 @@ namespace UnityEngine
         public Vector3 point
         {
             get { return m_Point; }
-        }
-
-        public Vector3 normal
-        {
-            get { return m_Normal; }
         }
 
         public float distance

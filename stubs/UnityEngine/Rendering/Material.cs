@@ -142,12 +142,6 @@ namespace UnityEngine
             }
         }
 
-        public float GetFloat(string name)
-        {
-            FloatProperty p = floats.Find(f => f.name == name);
-            return p == null ? 0f : p.value;
-        }
-
         TextureProperty TextureSlot(string name)
         {
             TextureProperty p = textures.Find(t => t.name == name);

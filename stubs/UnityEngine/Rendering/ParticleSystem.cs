@@ -85,12 +85,6 @@ namespace UnityEngine
             get { return playing && (loopValue || Time.time < playStart + durationValue); }
         }
 
-        // How many particles Emit has made: none die here, as nothing is simulated.
-        public int particleCount
-        {
-            get { return emitted; }
-        }
-
         // As in Unity, Play and Stop act on the child systems too.
         public void Play()
         {

@@ -5,20 +5,14 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB4444 = 2,
         RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5,
-        RGB565 = 7
+        RGBA32 = 4
     }
 
     public enum TextureWrapMode
     {
         Repeat,
-        Clamp,
-        Mirror,
-        MirrorOnce
+        Clamp
     }
 
     public class Texture : Object

@@ -27,16 +27,6 @@ namespace UnityEngine.Events
                 Calls.Add(call);
             }
         }
-
-        internal void Remove(Delegate call)
-        {
-            Calls.RemoveAll(d => d.Equals(call));
-        }
-
-        public void RemoveAllListeners()
-        {
-            Calls.Clear();
-        }
     }
 
     [Serializable]
@@ -45,11 +35,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            Remove(call);
         }
 
         public void Invoke()
@@ -68,11 +53,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Remove(call);
         }
 
         public void Invoke(T0 arg0)

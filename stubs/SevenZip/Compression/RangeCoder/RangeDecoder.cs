@@ -25,10 +25,6 @@ namespace SevenZip.Compression.RangeCoder
             {
                 code = (code << 8) | ReadByte();
             }
-            if (code == range)
-            {
-                throw new DataErrorException();
-            }
         }
 
         public void Normalize()
@@ -38,24 +34,6 @@ namespace SevenZip.Compression.RangeCoder
                 range <<= 8;
                 code = (code << 8) | ReadByte();
             }
-        }
-
-        // Bits of equal probability, most significant first.
-        public uint DecodeDirectBits(int numTotalBits)
-        {
-            uint result = 0;
-            for (int i = 0; i < numTotalBits; i++)
-            {
-                range >>= 1;
-                uint bit = code >= range ? 1u : 0u;
-                if (bit == 1)
-                {
-                    code -= range;
-                }
-                result = (result << 1) | bit;
-                Normalize();
-            }
-            return result;
         }
 
         private uint ReadByte()
