@@ -142,6 +142,7 @@ public class SiegeWeapon : Mivalix.Network.NetworkView, IControllable
 
     public void TriggerUp(int action)
     {
+        // Firing happens on press and hold; releasing the trigger only stops the holds.
     }
 
     private void Fire()

@@ -95,7 +95,24 @@ namespace UnityEngine
         public static float GetAxis(string axisName)
         {
             float value;
-            return axes.TryGetValue(axisName, out value) ? value : 0f;
+            if (axes.TryGetValue(axisName, out value) && value != 0f)
+            {
+                return value;
+            }
+            // Unity's default input manager: WASD and the arrow keys drive Horizontal and Vertical.
+            switch (axisName)
+            {
+                case "Horizontal":
+                    return Held("d", "right") - Held("a", "left");
+                case "Vertical":
+                    return Held("w", "up") - Held("s", "down");
+            }
+            return 0f;
+        }
+
+        static float Held(string key, string arrow)
+        {
+            return Is(key) || Is(arrow) ? 1f : 0f;
         }
 
         public static bool GetMouseButton(int button)
