@@ -56,6 +56,7 @@ public static class Program
         Print(Engine.guiDraws);
         Console.WriteLine("EventExtensions per pass:");
         Print(panel.events);
+        Console.WriteLine("GUIUtils.GetStateObject: " + panel.state);
 
         int columns = Mathf.Max(1, (int)numbers[4]), rows = Mathf.Max(1, (int)numbers[5]);
         Console.WriteLine("GUIUtils.Separate " + rect + " into " + columns + " x " + rows + ":");
@@ -120,11 +121,15 @@ public class Panel : MonoBehaviour
 {
     public Rect area;
     public List<string> events = new List<string>();
+    public string state;
     Vector2 scroll;
 
     void OnGUI()
     {
         Event e = Event.current;
+        List<string> first = GUIUtils.GetStateObject<List<string>>(1), again = GUIUtils.GetStateObject<List<string>>(1), other = GUIUtils.GetStateObject<List<string>>(2);
+        first.Add(e.type.ToString());
+        state = "id 1 keeps one object across calls and passes (" + string.Join(", ", again.ToArray()) + "), id 2 has its own (" + other.Count + " entries)";
         events.Add(e.type + ": IsMouseDown " + e.IsMouseDown() + ", IsMouseDown(1) " + e.IsMouseDown(1) + ", IsMouseUp " + e.IsMouseUp() + ", IsMouseDrag " + e.IsMouseDrag() + ", IsScrollWheel " + e.IsScrollWheel());
         using (new AreaLayout(area))
         using (new Group(new Rect(5f, 5f, area.width - 10f, area.height - 10f)))

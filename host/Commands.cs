@@ -45,6 +45,10 @@ public static class Commands
         {
             Execute(words[0].ToLowerInvariant(), words.Skip(1).ToArray(), line.Trim());
         }
+        catch (IndexOutOfRangeException)
+        {
+            Console.WriteLine("! '" + words[0] + "' needs more arguments; type 'help'");
+        }
         catch (Exception e)
         {
             Console.WriteLine("! " + e.Message);
@@ -95,7 +99,7 @@ public static class Commands
                 Engine.Step();
                 break;
             case "toggle":
-                Find<Toggle>(args[0]).isOn = args[1] == "on";
+                Find<Toggle>(args[0]).isOn = OnOff(args[1]);
                 Engine.Step();
                 break;
             case "slide":
@@ -105,6 +109,10 @@ public static class Commands
             case "key":
                 string state = args[args.Length - 1];
                 string key = string.Join(" ", args.Take(args.Length - 1).ToArray());
+                if (key.Length == 0 || (state != "tap" && state != "down" && state != "up"))
+                {
+                    throw new ArgumentException("usage: key NAME down|up|tap");
+                }
                 if (state == "tap")
                 {
                     Input.SetKey(key, true);
@@ -137,9 +145,13 @@ public static class Commands
                 Engine.Step();
                 break;
             case "touchscreen":
-                Input.touchSupported = args[0] == "on";
+                Input.touchSupported = OnOff(args[0]);
                 break;
             case "ads":
+                if (args[0] != "incomplete")
+                {
+                    OnOff(args[0]);
+                }
                 Heyzap.HeyzapStandIn.noAds = args[0] == "off";
                 Heyzap.HeyzapStandIn.incompleteRewardedVideo = args[0] == "incomplete";
                 break;
@@ -158,6 +170,15 @@ public static class Commands
                 }
                 break;
         }
+    }
+
+    internal static bool OnOff(string word)
+    {
+        if (word != "on" && word != "off")
+        {
+            throw new ArgumentException("say on or off");
+        }
+        return word == "on";
     }
 
     internal static float Float(string text)
@@ -197,11 +218,12 @@ public static class Commands
             if (c is Button)
             {
                 Text label = c.GetComponentInChildren<Text>();
-                Console.WriteLine("  [button] " + c.name + (label != null ? " \"" + label.text.Replace("\n", " ") + "\"" : "") + (((Button)c).interactable ? "" : " (locked)"));
+                WeaponStartManager tile = c.GetComponentInParent<WeaponStartManager>();
+                Console.WriteLine("  [button] " + c.name + (label != null ? " \"" + label.text.Replace("\n", " ") + "\"" : "") + (((Button)c).interactable ? "" : " (locked)") + (tile != null && tile.locked ? " (reward video)" : ""));
             }
             else if (c is Text && c.GetComponentInParent<Button>() == null)
             {
-                Console.WriteLine("  [text] " + c.name + ": " + ((Text)c).text.Replace("\n", " "));
+                Console.WriteLine("  [text] " + c.transform.parent.name + "/" + c.name + ": " + ((Text)c).text.Replace("\n", " "));
             }
             else if (c is Toggle)
             {

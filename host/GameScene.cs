@@ -147,18 +147,16 @@ public static class GameScene
 
     static void BuildSelection(Transform ui, LevelManager level)
     {
-        GameObject characters = Ui.Object(ui, "CharacterSelection");
+        GameObject characters = Ui.SlidingPanel(ui, "CharacterSelection", out level.charSelectAnimator);
         level.characterSelectionUI = characters;
-        level.charSelectAnimator = Ui.Animator(characters, "slideInFromDown", "slideOutToUp");
         for (int i = 1; i <= 3; i++)
         {
             int character = i;
             Ui.Button(characters.transform, "Character" + i, "CHARACTER " + i, () => level.SetCharacterModel(character));
         }
 
-        GameObject weapons = Ui.Object(ui, "WeaponSelection");
+        GameObject weapons = Ui.SlidingPanel(ui, "WeaponSelection", out level.weaponSelectAnimator);
         level.weaponSelectionUI = weapons;
-        level.weaponSelectAnimator = Ui.Animator(weapons, "slideInFromDown", "slideOutToUp");
         List<Weapons.Data> offered = new List<Weapons.Data>();
         if (Constants.gameMode == Game.CLASH)
         {
@@ -183,8 +181,7 @@ public static class GameScene
         }
         Ui.Button(weapons.transform, "StartMatch", "START", level.StartPlayer);
 
-        GameObject reward = Ui.Object(ui, "RewardVideo");
-        level.rewardVideoAnimator = Ui.Animator(reward, "slideInFromDown");
+        GameObject reward = Ui.SlidingPanel(ui, "RewardVideo", out level.rewardVideoAnimator);
         level.rewardVideoButton = Ui.Button(reward.transform, "RewardVideoButton", "GET IT FREE", level.StartWatchingRewardVideo);
         Ui.Image(level.rewardVideoButton.transform, "Image");
     }

@@ -24,7 +24,7 @@ public static class MenuScene
         menuObject.AddComponent<CommLayerPassive>();
 
         AdNetAds ads = new GameObject("AdNetAds").AddComponent<AdNetAds>();
-        ads.appName = "blockeras";
+        ads.appName = "game";
         ads.adPosition = AdNetAds.AdPositions.BOTTOM;
 
         Transform canvas = Ui.Canvas("MenuCanvas").transform;

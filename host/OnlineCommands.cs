@@ -32,7 +32,7 @@ public static class OnlineCommands
     {
         if (command == "internet")
         {
-            Application.internetReachability = args[0] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+            Application.internetReachability = Commands.OnOff(args[0]) ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
             return true;
         }
         if (command != "net" || args.Length == 0)
@@ -63,7 +63,8 @@ public static class OnlineCommands
                 break;
             case "spawn":
                 Vector3 position = words.Count > 5 ? new Vector3(Commands.Float(words[3]), Commands.Float(words[4]), Commands.Float(words[5])) : Vector3.zero;
-                Console.WriteLine("view " + PhotonRemote.Spawn(int.Parse(words[1]), words[2], position, Quaternion.identity));
+                int viewId = PhotonRemote.Spawn(int.Parse(words[1]), words[2], position, Quaternion.identity);
+                Console.WriteLine(viewId > 0 ? "view " + viewId : "! refused");
                 break;
             case "rpc":
                 Report(PhotonRemote.SendRpc(int.Parse(words[1]), int.Parse(words[2]), words[3], words.Skip(4).Select(Parse).ToArray()), "sent");
@@ -90,7 +91,8 @@ public static class OnlineCommands
                 Report(PhotonRemote.DropConnection(), "connection dropped");
                 break;
             default:
-                return false;
+                Console.WriteLine("Unknown command 'net " + words[0] + "'; type 'help'.");
+                return true;
         }
         Engine.Step();
         return true;

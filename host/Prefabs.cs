@@ -321,7 +321,6 @@ public static class Prefabs
         go.tag = "Controllable";
         SiegeWeapon weapon = go.AddComponent<SiegeWeapon>();
         weapon.AutoSyncScale = weapon.AutoSyncAnimation = false;
-        weapon.TransferOwnershipOnMasterChange = true;
         weapon.projectileName = name + "Shot";
         weapon.attachPosition = Child(go, "Seat", new Vector3(0f, 0f, -1.5f)).transform;
         GameObject barrel = Child(go, "Barrel", new Vector3(0f, 1.2f, 0f));

@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-    public const string DefaultBundle = "com.example.blockeras.STONE";
+    public const string DefaultBundle = "com.example.game.STONE";
 
     public static int Main(string[] args)
     {

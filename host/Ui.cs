@@ -82,6 +82,20 @@ public static class Ui
         return field;
     }
 
+    /// <summary>
+    /// A panel that slides in and out: its container's Animator shows it on "slideInFromDown"
+    /// and hides it on "slideOutToUp", as the slide animations do; it starts hidden.
+    /// </summary>
+    public static GameObject SlidingPanel(Transform parent, string name, out Animator animator)
+    {
+        GameObject container = Object(parent, name + "Slide");
+        GameObject panel = Object(container.transform, name, false);
+        animator = Animator(container, "slideInFromDown", "slideOutToUp");
+        animator.AddStateBehaviour("slideInFromDown", Slide.Create(panel, true));
+        animator.AddStateBehaviour("slideOutToUp", Slide.Create(panel, false));
+        return panel;
+    }
+
     /// <summary>An Animator with the triggers the scripts set.</summary>
     public static Animator Animator(GameObject go, params string[] triggers)
     {
@@ -91,6 +105,26 @@ public static class Ui
             animator.AddParameter(trigger, AnimatorControllerParameterType.Trigger);
         }
         return animator;
+    }
+}
+
+/// <summary>The end state of a slide animation: its panel shown or hidden.</summary>
+public class Slide : StateMachineBehaviour
+{
+    public GameObject panel;
+    public bool show;
+
+    public static Slide Create(GameObject panel, bool show)
+    {
+        Slide slide = CreateInstance<Slide>();
+        slide.panel = panel;
+        slide.show = show;
+        return slide;
+    }
+
+    public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        panel.SetActive(show);
     }
 }
 

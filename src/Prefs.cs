@@ -49,9 +49,9 @@ public static class Prefs
         SetInt(key, value ? 1 : 0, save);
     }
 
-    public static void IncrementInt(string key, int amount = 1, bool save = false)
+    public static void IncrementInt(string key, int amount)
     {
-        SetInt(key, GetInt(key) + amount, save);
+        SetInt(key, GetInt(key) + amount);
     }
 
     private static void Save(bool save)

@@ -24,16 +24,8 @@ public class ProjectileAmmoManager : MonoBehaviour
     public float muzzleVelocity = 1f;
     public float distance = 30f;
 
-    [HideInInspector]
-    public bool ownedByMe;
-
-    [HideInInspector]
-    public Team team;
-
     public void Fire(Vector3 direction, bool ownedByMe, Team team)
     {
-        this.ownedByMe = ownedByMe;
-        this.team = team;
         GetComponent<ProjectileAmmo>().Build(blastPrefab, bulletMask, transform.position + direction.normalized * distance, damage, force, muzzleVelocity, distance);
     }
 }

@@ -67,7 +67,6 @@ public class SiegeWeapon : Mivalix.Network.NetworkView, IControllable
         get { return mouseLook; }
     }
 
-    // syncvar
     public int ControllingPlayer
     {
         get { return (int)properties.Get((byte)SiegeWeaponProperty.ControllingPlayer, -1); }
@@ -195,5 +194,6 @@ public class SiegeWeapon : Mivalix.Network.NetworkView, IControllable
     {
         this.properties.Deserialize(properties);
         State = SyncState.Synced;
+        OnStateSynced();
     }
 }

@@ -252,7 +252,7 @@ public class OfflineTests
     public void LauncherFiresAProjectileThatBlastsOnACapsule()
     {
         World.Boot();
-        World.Run("click PlayOffline", "frames 5");
+        World.Run("click PlayOffline", "frames 5", "click Character1");
         World.Find<WeaponStartManager>("BoulderLauncherTile").Activate();
         World.StartOffline("BoulderLauncher");
         World.Run("wait 2.5");
@@ -313,7 +313,7 @@ public class OfflineTests
     public void RestInterstitialAndRewardedWeapon()
     {
         World.Boot();
-        World.Run("click PlayOffline", "frames 5", "click BoulderLauncher", "frames 3");
+        World.Run("click PlayOffline", "frames 5", "click Character1", "click BoulderLauncher", "frames 3");
         Assert.Equal("GET IT\nFREE FOR\nTHIS TIME", World.Find<Button>("RewardVideoButton").GetComponentInChildren<Text>().text);
 
         Heyzap.HeyzapStandIn.incompleteRewardedVideo = true;

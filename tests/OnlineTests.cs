@@ -363,7 +363,7 @@ public class OnlineTests
         World.Run("click Connect", "frames 5", "net seed TeamDeathmatch Alpha 1,1,1 8 2", "click TeamDeathmatch", "frames 5", "click Join", "frames 10");
         World.SpawnRemotePlayer(1, "Host", Team.Red, new Vector3(6f, 4f, 6f));
         World.SpawnRemotePlayer(2, "Ann", Team.Blue, new Vector3(7f, 4f, 7f));
-        World.Run("net rpc 1 1 SyncAllPropertiesRPC \"0:i:1;2:i:1;3:i:1;8:i:8\"", "frames 3");
+        World.Run("net rpc 1 1 SyncAllPropertiesRPC \"0:i:1;2:i:1;3:i:1;8:i:8\"", "frames 3", "net rpc 1 2 SynchronizeMapNetwork v[]:10,3,10 b[]:0 b[]:0 b[]:0");
         World.StartMatch();
         World.Run(Rpc(2, 2001, "SyncPropertyRPC b:6 f:40"), Rpc(1, 1001, "SyncPropertyRPC b:1 true"));
         Me.Ping = 60f;

@@ -16,7 +16,7 @@ public static class World
 {
     public static void Boot(string game = "STONE")
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "blockeras-tests");
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "unity-game-tests");
         PlayerPrefs.DeleteAll();
         PlayerPrefs.Save();
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -28,7 +28,7 @@ public static class World
             typeof(Mivalix.Ads.AdManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1000f);
         }
         Mivalix.Ads.AdManager.isAdShown = false;
-        GameHost.Boot("com.example.blockeras." + game);
+        GameHost.Boot("com.example.game." + game);
     }
 
     /// <summary>Runs typed commands, one a line, and gives what they printed.</summary>
@@ -68,7 +68,11 @@ public static class World
         {
             Run(Object("PlayOfflineClash") != null ? "click PlayOfflineClash" : "click PlayOffline", "frames 5");
         }
-        Run("click Character1", "click " + primary, "click " + secondary, "click " + melee, "click StartMatch", "frames 60");
+        if (Object("CharacterSelection") != null)
+        {
+            Run("click Character1");
+        }
+        Run("click " + primary, "click " + secondary, "click " + melee, "click StartMatch", "frames 60");
     }
 
     public static T Get<T>(object target, string field)

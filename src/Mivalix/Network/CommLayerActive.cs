@@ -209,7 +209,7 @@ namespace Mivalix.Network
 			}
 			else
 			{
-				OnCallCreateRoom(new RoomInfo(RoomInfo.RandomRoomName(), true, true, map.MaxPlayers, 0, map.SceneName, gameMode, PhotonNetwork.time));
+				OnCallCreateRoom(new RoomInfo(RoomInfo.RandomRoomName(), false, false, map.MaxPlayers, 0, map.SceneName, gameMode, PhotonNetwork.time));
 			}
 		}
 		void OnCallJoinRandomWithModeAndMap(Scene map, GameMode gameMode)

@@ -40,7 +40,7 @@ namespace UnityEngine
                     dataPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
                     if (string.IsNullOrEmpty(dataPath))
                     {
-                        dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "blockeras");
+                        dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "unity-game");
                     }
                     Directory.CreateDirectory(dataPath);
                 }
