@@ -134,6 +134,11 @@ public class OnlineTests
         World.Run("click Connect", "frames 5", "net seed TeamDeathmatch Other 2,1,1 8 2", "click TeamDeathmatch", "frames 5", "click QuickPlay", "frames 5");
         Assert.StartsWith("Room ", PhotonNetwork.room.name);
         Assert.True(PhotonNetwork.isMasterClient);
+        Assert.False(PhotonNetwork.room.visible);
+        World.Run("frames 10");
+        World.StartMatch();
+        Assert.True(PhotonNetwork.room.visible);
+        Assert.Equal(2, Object.FindObjectsOfType<SiegeWeapon>().Length);
     }
 
     /// <summary>Moves the local player to a cell's centre, looking along yaw and down by pitch.</summary>
