@@ -19,7 +19,7 @@ public static class Commands
   wait S                    run frames for S seconds
   show                      the scene, time and the active UI (texts, buttons, toggles, sliders, inputs, IMGUI)
   inspect NAME              an object's components and their public values
-  block X Y Z               a map cell: block id, energy and direction
+  block X Y Z               a map cell: block id, energy, direction and light
   click NAME                click a button (NAME#2: the second one of that name)
   press NAME | release NAME press or release a touch button (fire, jump, reload ...)
   type NAME TEXT            type into an input field and end the edit
@@ -201,7 +201,7 @@ public static class Commands
     public static T Find<T>(string name) where T : Component
     {
         string[] parts = name.Split('#');
-        T[] found = UnityEngine.Object.FindObjectsOfType<T>().Where(c => string.Equals(c.name, parts[0], StringComparison.OrdinalIgnoreCase)).ToArray();
+        T[] found = UnityEngine.Object.FindObjectsOfType<T>().Where(c => OnScreen(c) && string.Equals(c.name, parts[0], StringComparison.OrdinalIgnoreCase)).ToArray();
         int index = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;
         if (index >= found.Length)
         {
@@ -210,10 +210,24 @@ public static class Commands
         return found[index];
     }
 
+    /// <summary>False under a disabled Canvas, which draws nothing and takes no clicks.</summary>
+    static bool OnScreen(Component c)
+    {
+        for (Transform t = c.transform; t != null; t = t.parent)
+        {
+            Canvas canvas = t.GetComponent<Canvas>();
+            if (canvas != null && !canvas.enabled)
+            {
+                return false;
+            }
+        }
+        return true;
+    }
+
     static void Show()
     {
         Console.WriteLine("scene: " + SceneManager.GetActiveScene().name + "  time: " + Time.timeSinceLevelLoad.ToString("0.00", CultureInfo.InvariantCulture) + " s  frame: " + Time.frameCount);
-        foreach (Component c in UnityEngine.Object.FindObjectsOfType<Component>())
+        foreach (Component c in UnityEngine.Object.FindObjectsOfType<Component>().Where(OnScreen))
         {
             if (c is Button)
             {
@@ -335,7 +349,8 @@ public static class Commands
         {
             throw new InvalidOperationException("no map is loaded");
         }
-        DataBlock block = Map.instance.GetBlock(new Vector3i(x, y, z));
-        Console.WriteLine("block (" + x + ", " + y + ", " + z + "): id " + block.blockID + " " + block + " energy " + block.energy + "/" + block.maxEnergy + " direction " + block.direction);
+        Vector3i pos = new Vector3i(x, y, z);
+        DataBlock block = Map.instance.GetBlock(pos);
+        Console.WriteLine("block (" + x + ", " + y + ", " + z + "): id " + block.blockID + " " + block + " energy " + block.energy + "/" + block.maxEnergy + " direction " + block.direction + " light " + LightComputerUtils.ComputeLight(pos, SunLightmap.instance, Map.instance));
     }
 }

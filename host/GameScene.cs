@@ -181,7 +181,7 @@ public static class GameScene
         }
         Ui.Button(weapons.transform, "StartMatch", "START", level.StartPlayer);
 
-        GameObject reward = Ui.SlidingPanel(ui, "RewardVideo", out level.rewardVideoAnimator);
+        GameObject reward = Ui.SlidingPanel(weapons.transform, "RewardVideo", out level.rewardVideoAnimator);
         level.rewardVideoButton = Ui.Button(reward.transform, "RewardVideoButton", "GET IT FREE", level.StartWatchingRewardVideo);
         Ui.Image(level.rewardVideoButton.transform, "Image");
     }

@@ -76,9 +76,9 @@ public static class MenuScene
     }
 
     /// <summary>A map carousel: its Animator's next and previous states run ChangeMap.</summary>
-    static MapDefinition MapPanel(Transform canvas, string name, int placement)
+    static MapDefinition MapPanel(Transform parent, string name, int placement)
     {
-        GameObject panel = Ui.Object(canvas, name);
+        GameObject panel = Ui.Object(parent, name);
         MapDefinition definition = panel.AddComponent<MapDefinition>();
         definition.placement = placement;
         definition.mapRed = Ui.Image(panel.transform, "MapRed");
@@ -121,14 +121,15 @@ public static class MenuScene
     }
 
     /// <summary>
-    /// The map carousels stay active (MenuManager reads them whenever an era changes). Connect, then a lobby per game mode with its counts, the lobby's rooms (join one, join
-    /// at random, or create one with its eras): each panel opened by the buttons that lead to it.
+    /// Connect, then a lobby per game mode with its counts, the lobby's rooms (join one, join at
+    /// random, or create one with its eras): each panel opened by the buttons that lead to it and
+    /// holding its own map carousel.
     /// </summary>
     static void BuildOnline(Transform canvas, MenuManager menu)
     {
         GameObject lobbies = Ui.Object(canvas, "Lobbies", false);
-        GameObject rooms = Ui.Object(canvas, "Rooms", false);
-        GameObject create = Ui.Object(canvas, "CreateRoom", false);
+        Canvas rooms = Ui.Panel(canvas, "Rooms");
+        Canvas create = Ui.Panel(canvas, "CreateRoom");
         menu.gettingInformation = Ui.Object(canvas, "GettingInformation", false);
         Ui.Image(menu.gettingInformation.transform, "Spinner").gameObject.AddComponent<RotateUI>().speed = 4f;
 
@@ -142,20 +143,20 @@ public static class MenuScene
         Lobby(lobbies, rooms, menu, "TeamDeathmatch", GameMode.TeamDeathmatch, out menu.tdmRoomCount, out menu.tdmPlayerCount);
         Lobby(lobbies, rooms, menu, "CaptureTheFlag", GameMode.CaptureTheFlag, out menu.ctfRoomCount, out menu.ctfPlayerCount);
         Lobby(lobbies, rooms, menu, "GunBeast", GameMode.GunBeast, out menu.gbRoomCount, out menu.gbPlayerCount);
-        menu.mapDefinitions[2] = MapPanel(canvas, "MapJoin", 3);
+        menu.mapDefinitions[2] = MapPanel(rooms.transform, "MapJoin", 3);
         Ui.Button(lobbies.transform, "Disconnect", "DISCONNECT", menu.Disconnect, () => lobbies.SetActive(false));
 
-        menu.onlineRoomSelectAnimator = Ui.Animator(rooms);
+        menu.onlineRoomSelectAnimator = Ui.Animator(rooms.gameObject);
         menu.roomListParent = Ui.Object(rooms.transform, "RoomList");
         menu.roomDataPrefab = Engine.BuildAsset(RoomRow);
-        MapDefinition quick = MapPanel(canvas, "MapQuick", 4);
+        MapDefinition quick = MapPanel(rooms.transform, "MapQuick", 4);
         menu.mapDefinitions[3] = quick;
         Ui.Button(rooms.transform, "QuickPlay", "QUICK PLAY", () => menu.gettingInformation.SetActive(true), () => JoinRandomRoom(quick));
-        Ui.Button(rooms.transform, "NewRoom", "CREATE ROOM", menu.SetDefaultRoomCreate, () => create.SetActive(true));
-        Ui.Button(rooms.transform, "LeaveLobby", "BACK", menu.LeaveLobby, () => rooms.SetActive(false), () => lobbies.SetActive(true));
+        Ui.Button(rooms.transform, "NewRoom", "CREATE ROOM", menu.SetDefaultRoomCreate, () => create.enabled = true);
+        Ui.Button(rooms.transform, "LeaveLobby", "BACK", menu.LeaveLobby, () => rooms.enabled = false, () => lobbies.SetActive(true));
 
-        menu.onlineCharSelectAnimator = Ui.Animator(create);
-        menu.mapDefinitions[1] = MapPanel(canvas, "MapCreate", 2);
+        menu.onlineCharSelectAnimator = Ui.Animator(create.gameObject);
+        menu.mapDefinitions[1] = MapPanel(create.transform, "MapCreate", 2);
         Ui.Button(create.transform, "RedStoneAge", "RED: STONE AGE", () => menu.SetRedEra(1));
         Ui.Button(create.transform, "RedSteamPunk", "RED: STEAM PUNK", () => menu.SetRedEra(2));
         Ui.Button(create.transform, "RedSpaceAge", "RED: SPACE AGE", () => menu.SetRedEra(3));
@@ -163,12 +164,12 @@ public static class MenuScene
         Ui.Button(create.transform, "BlueSteamPunk", "BLUE: STEAM PUNK", () => menu.SetBlueEra(2));
         Ui.Button(create.transform, "BlueSpaceAge", "BLUE: SPACE AGE", () => menu.SetBlueEra(3));
         Ui.Button(create.transform, "Create", "CREATE", menu.StartOnlineGame);
-        Ui.Button(create.transform, "CancelCreate", "BACK", () => create.SetActive(false));
+        Ui.Button(create.transform, "CancelCreate", "BACK", () => create.enabled = false);
     }
 
-    static void Lobby(GameObject lobbies, GameObject rooms, MenuManager menu, string name, GameMode mode, out Text roomCount, out Text playerCount)
+    static void Lobby(GameObject lobbies, Canvas rooms, MenuManager menu, string name, GameMode mode, out Text roomCount, out Text playerCount)
     {
-        Ui.Button(lobbies.transform, name, name.ToUpperInvariant(), () => menu.gettingInformation.SetActive(true), () => menu.JoinLobby((int)mode), () => lobbies.SetActive(false), () => rooms.SetActive(true));
+        Ui.Button(lobbies.transform, name, name.ToUpperInvariant(), () => menu.gettingInformation.SetActive(true), () => menu.JoinLobby((int)mode), () => lobbies.SetActive(false), () => rooms.enabled = true);
         roomCount = Ui.Text(lobbies.transform, name + "Rooms", "0");
         playerCount = Ui.Text(lobbies.transform, name + "Players", "0");
     }

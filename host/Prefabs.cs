@@ -148,7 +148,8 @@ public static class Prefabs
         crosshair.minSpread = 8f;
         crosshair.spreadMultiplier = 2f;
 
-        GameObject camera = Child(player, "Camera", new Vector3(0f, 1.6f, 0f), "MainCamera");
+        // StepManager rests the camera half a unit above its place: the eye at 1.6.
+        GameObject camera = Child(player, "Camera", new Vector3(0f, 1.1f, 0f), "MainCamera");
         camera.AddComponent<Camera>();
         camera.AddComponent<MouseLook>();
         Art.Animation(camera, "CameraDrop");

@@ -23,6 +23,17 @@ public static class Ui
         return Object(null, name).AddComponent<Canvas>();
     }
 
+    /// <summary>
+    /// A panel kept active but off screen until its Canvas is enabled, as a slid-out panel is:
+    /// MenuManager reads the map carousels on the online panels whenever an era changes.
+    /// </summary>
+    public static Canvas Panel(Transform parent, string name)
+    {
+        Canvas panel = Object(parent, name).AddComponent<Canvas>();
+        panel.enabled = false;
+        return panel;
+    }
+
     public static Text Text(Transform parent, string name, string text = "")
     {
         Text t = Object(parent, name).AddComponent<Text>();

@@ -53,9 +53,8 @@ public static class MapRayIntersection {
 				tMax.z += tDelta.z;
 				pos.z += sign.z;
 			}
-			// This measures to the cell's minimum corner, not the entry point. Origin
-			// (0.5,0.5,0.5) hitting cell (3,0,0) gives about 2.6, while the ray entered at 2.5.
-			hitDistance = Vector3.Distance((Vector3)pos, ray.origin);
+			// The ray length where it entered the cell.
+			hitDistance = currDist;
 			DataBlock block = map.GetBlock(pos);
 
 			// Fluid, empty and permeable cells let the ray pass.

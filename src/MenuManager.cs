@@ -91,9 +91,6 @@ public class MenuManager : NetworkBehaviour
         Application.targetFrameRate = 60;
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
         
-        // The third argument is passed as true here; this runs on every menu load, so the stored
-        // value read by PopulateExperience is zero at that point.
-        Prefs.SetInt("Experience", 0, true);
 
         if (Prefs.GetString("PlayerName", string.Empty) == string.Empty)
         {

@@ -49,7 +49,8 @@ public class MapTests
         Assert.Equal(new Vector3i(10, 3, 10), pos);
         Assert.Equal(new Vector3i(10, 4, 10), prevPos);
         Assert.True(map.GetBlock(prevPos).IsEmpty());
-        Assert.Equal(Vector3.Distance(new Vector3(10f, 3f, 10f), Down(10.5f, 10.5f).origin), hitDistance, 3);
+        // Where the ray entered the cell's top, not its corner.
+        Assert.Equal(5.5f, hitDistance, 3);
 
         // Leaves (permeable) and water (fluid) let the ray pass.
         Assert.True(MapRayIntersection.Raycast(map, Down(21.5f, 16.5f), 20f, out pos, out prevPos, out hitDistance));

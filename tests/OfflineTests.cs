@@ -37,10 +37,13 @@ public class OfflineTests
     public void MenuOpensForTheBundlesGame()
     {
         World.Boot("STEAM");
+        Prefs.SetInt("Experience", 1200, true);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("menu");
         World.Run("frames 2");
 
         Assert.StartsWith("PLAYER ", World.Find<InputField>("PlayerName").text);
-        Assert.Equal("1", World.Find<Text>("Level").text);
+        Assert.Equal("3", World.Find<Text>("Level").text);
+        Assert.Equal(0.4f, World.Find<Slider>("Experience").value, 3);
         Assert.Equal("background_2", World.Find<Image>("Background").sprite.name);
         Assert.Equal("logo_2", World.Find<Image>("Logo").sprite.name);
         Assert.Equal("Cog Harbour", World.Find<MapDefinition>("MapOffline").info.text);

@@ -239,12 +239,13 @@ public class OnlineTests
         Assert.Equal(1, Me.Death);
         Assert.Contains("RPC ConfirmKillRPC on view " + Me.viewID + " to player " + enemy, World.Sent());
 
-        // The interstitial loaded at death shows at once; the die screen waits for it.
-        World.Run("frames 3");
-        Assert.True(AdManager.isAdShown);
+        // The interstitial loaded at death waits for the respawn and covers it for 2 s.
         World.Run("wait 3.6");
+        Assert.False(AdManager.isAdShown);
         Assert.False(World.Find<Button>("Respawn").interactable);
-        World.Run("wait 3.6", "net clear", "click Respawn", "wait 1");
+        World.Run("wait 3.6", "net clear", "click Respawn");
+        Assert.True(AdManager.isAdShown);
+        World.Run("wait 1");
         Assert.False(Me.IsAlive);
         World.Run("wait 1.1");
         Assert.True(Me.IsAlive);
@@ -414,7 +415,7 @@ public class OnlineTests
         World.Boot();
         World.CreateRoom(GameMode.TeamDeathmatch);
         World.StartMatch();
-        AdManager.LoadInterstitial();
+        AdManager.LoadInterstitial(true);
         World.Run("frames 3");
         Assert.True(AdManager.isAdShown);
 

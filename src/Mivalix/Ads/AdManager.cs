@@ -50,7 +50,8 @@ namespace Mivalix.Ads {
                 if (adState.Equals("available")) {
                     if (OnInterstitialLoaded != null)
                         OnInterstitialLoaded(adTag);
-                    ShowInterstitial(adTag);
+                    if (adTag.StartsWith("_"))
+                        ShowInterstitial(adTag);
                 }
                 else if (adState.Equals("fetch_failed")) {
                     if (OnInterstitialFailedToLoad != null)
