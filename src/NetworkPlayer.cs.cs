@@ -466,7 +466,7 @@ public class NetworkPlayer : PlayerView {
                     break;
                 case PlayerProperty.Model:
                     SetModel(Model);
-                    boneDefiner = GetComponentInChildren<BoneDefiner>();
+                    boneDefiner = model != null ? model.GetComponentInChildren<BoneDefiner>(true) : null;
                     if (lateWeaponAssignment && AssignWeapon != null && !IsMine())
                     {
                         activeWeaponInfo = AssignWeapon.Invoke(boneDefiner.RightHand.gameObject, Weapon);

@@ -90,12 +90,19 @@ public class OnlineTests
         Assert.Contains("RPC SyncAllPropertiesOnMeRPC on view 1 to MasterClient", World.Sent());
         Assert.Equal(2, Prefs.GetInt("Map"));
 
-        World.SpawnRemotePlayer(1, "Host", Team.Red, new Vector3(6f, 4f, 6f));
-        World.Run("net rpc 1 1 SyncAllPropertiesRPC \"0:i:1;2:i:2;3:i:1;8:i:8\"", "frames 3");
+        // As a room delivers them: the master's player, then the answers in the order asked.
+        World.Run("net spawn 1 NetworkPrefabs/Player 6 4 6", "frames 2");
+        World.Run("net rpc 1 1 SyncAllPropertiesRPC \"0:i:1;1:f:100.5;2:i:2;3:i:1;8:i:8\"", "frames 2");
+        World.Run("net rpc 1 1001 SyncAllPropertiesRPC \"2:i:1;3:s:Host;7:i:2;8:i:1;9:i:1;14:b:True\"", "frames 2");
 
         Assert.Equal(Team.Blue, Me.Team);
         Assert.Equal(2, Room.BlueTeamCount);
         Assert.Contains("RPC SynchronizeRequestedNetwork on view 2 to player 1", World.Sent());
+        // The master comes from the room: a joiner announces none.
+        Assert.DoesNotContain("on view 1 to Others (0,", World.Sent());
+        // The master's level time, 300 s after the room's start.
+        World.Run("net rpc 1 1 SyncClock f:400.5", "frames 60");
+        Assert.InRange(GameManager.instance.Clock(), 300.9f, 301.1f);
         World.Run("net rpc 1 2 SynchronizeMapNetwork v[]:10,3,10 b[]:0 b[]:0 b[]:0", "frames 3");
         Assert.True(Map.instance.GetBlock(new Vector3i(10, 3, 10)).IsEmpty());
         Assert.Equal(MapState.Synchronized, MapManager.instance.MapState);

@@ -107,14 +107,13 @@ public static class World
 
     /// <summary>
     /// Remote player ACTOR instantiates its player and answers the sync request with its
-    /// properties (ID, name, team, era, ready, then model); its view is actor × 1000 + 1.
+    /// properties (ID, name, team, era, model, ready); its view is actor × 1000 + 1.
     /// </summary>
     public static void SpawnRemotePlayer(int actor, string name, Team team, Vector3 position)
     {
         string view = " " + actor + " " + (actor * 1000 + 1) + " ";
         Run("frames 2", "net spawn " + actor + " NetworkPrefabs/Player " + position.x + " " + position.y + " " + position.z, "frames 2");
-        Run("net rpc" + view + "SyncAllPropertiesRPC \"2:i:" + actor + ";3:s:" + name + ";7:i:" + (int)team + ";8:i:1;14:b:True\"", "frames 2");
-        Run("net rpc" + view + "SyncPropertyRPC b:9 1", "frames 2");
+        Run("net rpc" + view + "SyncAllPropertiesRPC \"2:i:" + actor + ";3:s:" + name + ";7:i:" + (int)team + ";8:i:1;9:i:1;14:b:True\"", "frames 2");
     }
 
     /// <summary>The remote side's sent list, one line a message.</summary>

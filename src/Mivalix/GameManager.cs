@@ -228,8 +228,8 @@ namespace Mivalix
             players.Add(playerView.ownerId, playerView);
             if (Networking.AmIMaster() && playerView.ownerId != player.ownerId)
             {
-                // Sends the master's absolute time (clock plus start) only to the new player. The
-                // receiver stores it as its DeltaTime.
+                // Sends the master's level time (clock plus start) only to the new player. The
+                // receiver stores how far its own level time is ahead as its DeltaTime.
                 room.RPC("SyncClock", playerView.ownerId, Clock() + room.StartTime);
             }
         }
@@ -573,16 +573,16 @@ namespace Mivalix
 
         private void SyncClock(float delay)
         {
-            player.DeltaTime = delay;
+            player.DeltaTime = Time.timeSinceLevelLoad - delay;
         }
 
         private void PlayerView_OnPlayerConnected(PlayerView newPlayer)
         {
             RegisterPlayer(newPlayer);
 
-            // If the recorded master is not registered here, the newest player takes over as
-            // master.
-            if (!players.ContainsKey(room.Master))
+            // On the Photon master, a recorded master that is not registered here gives way to the
+            // newest player; other clients take the master from the room's properties.
+            if (Networking.AmIMaster() && !players.ContainsKey(room.Master))
             {
                 room.Master = newPlayer.ownerId;
             }

@@ -4,8 +4,8 @@ namespace Mivalix.Network
 {
     /// <summary>
     /// The synced properties of a player. The owner sets them and is synced at once; the other
-    /// clients ask the owner for all of them, and the view announces itself through
-    /// OnPlayerConnected once synced.
+    /// clients ask the owner for all of them. The view announces itself through
+    /// OnPlayerConnected at its start, as players are known by their owner's id from then on.
     /// </summary>
     public class PlayerView : NetworkView
     {
@@ -14,8 +14,6 @@ namespace Mivalix.Network
         public static event Action OnMasterBusy;
 
         public static event Func<int> GetRoomMaster;
-
-        private bool announced;
 
         public int ID
         {
@@ -105,23 +103,14 @@ namespace Mivalix.Network
                 ID = ownerId;
                 Name = Networking.PlayerName;
                 State = SyncState.Synced;
-                Announce();
             }
             else
             {
                 RPC("SyncAllPropertiesOnMeRPC", ownerId, Networking.ID);
             }
-        }
-
-        private void Announce()
-        {
-            if (!announced)
+            if (OnPlayerConnected != null)
             {
-                announced = true;
-                if (OnPlayerConnected != null)
-                {
-                    OnPlayerConnected(this);
-                }
+                OnPlayerConnected(this);
             }
         }
 
@@ -190,7 +179,6 @@ namespace Mivalix.Network
             this.properties.Deserialize(properties);
             State = SyncState.Synced;
             OnStateSynced();
-            Announce();
         }
     }
 }

@@ -50,7 +50,7 @@ namespace UnityEngine
         /// <summary>What IMGUI drew in this frame's Repaint pass.</summary>
         public static readonly List<string> guiDraws = new List<string>();
 
-        /// <summary>Runs at the start of every frame's update, before Start and Update.</summary>
+        /// <summary>Runs at the start of every frame's update, after the pending Start calls and before Update.</summary>
         public static event Action FrameStarted;
 
         /// <summary>Runs when Reset clears the world, so that the other stand-ins clear theirs.</summary>
@@ -567,19 +567,13 @@ namespace UnityEngine
                 }
             }
 
+            StartPending();
             if (FrameStarted != null)
             {
                 FrameStarted();
             }
-
-            foreach (MonoBehaviour b in Running())
-            {
-                if (!b.started && b.isActiveAndEnabled)
-                {
-                    b.started = true;
-                    Send(b, "Start");
-                }
-            }
+            // What the frame's deliveries created starts before the updates too.
+            StartPending();
             foreach (MonoBehaviour b in Running())
             {
                 if (b.started)
@@ -608,6 +602,18 @@ namespace UnityEngine
                 DoLoadScene(scene);
                 // What the new scene's Awake destroyed is gone before its first Start, as in Unity.
                 ProcessDestroys();
+            }
+        }
+
+        static void StartPending()
+        {
+            foreach (MonoBehaviour b in Running())
+            {
+                if (!b.started && b.isActiveAndEnabled)
+                {
+                    b.started = true;
+                    Send(b, "Start");
+                }
             }
         }
 
