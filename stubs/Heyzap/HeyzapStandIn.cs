@@ -14,8 +14,8 @@ namespace Heyzap
         /// <summary>When set, rewarded videos end unwatched ("incentivized_result_incomplete").</summary>
         public static bool incompleteRewardedVideo;
 
-        /// <summary>Seconds of Time.realtimeSinceStartup that a shown ad stays up before "hide".</summary>
-        public static float adDuration = 3f;
+        // Seconds of Time.realtimeSinceStartup that a shown ad stays up before "hide".
+        const float ShownSeconds = 3f;
 
         internal sealed class Channel
         {
@@ -51,9 +51,9 @@ namespace Heyzap
                 Report(this, "show", tag, 0f);
                 if (incentivized)
                 {
-                    Report(this, incompleteRewardedVideo ? "incentivized_result_incomplete" : "incentivized_result_complete", tag, adDuration);
+                    Report(this, incompleteRewardedVideo ? "incentivized_result_incomplete" : "incentivized_result_complete", tag, ShownSeconds);
                 }
-                Report(this, "hide", tag, adDuration);
+                Report(this, "hide", tag, ShownSeconds);
             }
         }
 
@@ -85,7 +85,6 @@ namespace Heyzap
             }
             noAds = false;
             incompleteRewardedVideo = false;
-            adDuration = 3f;
         }
 
         static void Report(Channel channel, string state, string tag, float delay)

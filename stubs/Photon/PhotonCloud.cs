@@ -311,7 +311,7 @@ internal static class PhotonCloud
     {
         if (PhotonNetwork.room == null)
         {
-            Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + method + "\" is dropped.");
+            Debug.LogWarning("RPC \"" + method + "\" not sent: the client is not in a room");
             return;
         }
         args = args ?? new object[0];
@@ -434,12 +434,12 @@ internal static class PhotonCloud
         GameObject prefab = Resources.Load<GameObject>(prefabName);
         if (prefab == null)
         {
-            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". No prefab is registered for that path.");
+            Debug.LogError("Instantiate(\"" + prefabName + "\"): no prefab is registered for that path");
             return null;
         }
         if (prefab.GetComponentsInChildren<PhotonView>(true).Length == 0)
         {
-            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Prefab must have a PhotonView component.");
+            Debug.LogError("Instantiate(\"" + prefabName + "\"): the prefab has no PhotonView");
             return null;
         }
         return prefab;

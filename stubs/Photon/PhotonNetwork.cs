@@ -99,7 +99,7 @@ public static class PhotonNetwork
     {
         if (connected || connecting)
         {
-            Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while disconnected.");
+            Debug.LogWarning("PhotonNetwork.ConnectUsingSettings: the client is already connected or connecting");
             return false;
         }
         connecting = true;
@@ -140,7 +140,7 @@ public static class PhotonNetwork
     {
         if (!connected && !connecting)
         {
-            Debug.LogWarning("Can't execute Disconnect() while not connected. Nothing changed.");
+            Debug.LogWarning("PhotonNetwork.Disconnect: the client is not connected");
             return;
         }
         PhotonCloud.Post(() =>
@@ -368,7 +368,7 @@ public static class PhotonNetwork
     {
         if (room == null)
         {
-            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room.");
+            Debug.LogError("PhotonNetwork.Instantiate(\"" + prefabName + "\"): the client is not in a room");
             return null;
         }
         return PhotonCloud.Instantiate(prefabName, position, rotation, group, null, player.ID);
@@ -378,7 +378,7 @@ public static class PhotonNetwork
     {
         if (room == null || !isMasterClient)
         {
-            Debug.LogError("Failed to InstantiateSceneObject prefab: " + prefabName + ". Client is not the MasterClient in a room.");
+            Debug.LogError("PhotonNetwork.InstantiateSceneObject(\"" + prefabName + "\"): only the master of a room makes scene objects");
             return null;
         }
         return PhotonCloud.Instantiate(prefabName, position, rotation, group, data, 0);

@@ -30,6 +30,6 @@ public class PhotonPlayer
 
     public override string ToString()
     {
-        return string.Format("#{0:00} '{1}'{2}", ID, name, isMasterClient ? "(master)" : string.Empty);
+        return "player " + ID + " \"" + name + "\"" + (isMasterClient ? ", master" : string.Empty);
     }
 }

@@ -324,7 +324,7 @@ public static class PhotonRemote
         PhotonView view = PhotonCloud.FindView(viewId);
         if (view == null)
         {
-            Debug.LogWarning("Received " + what + " for viewID " + viewId + " but this PhotonView does not exist!");
+            Debug.LogWarning("PhotonRemote: no view " + viewId + " here to take the " + what);
         }
         return view;
     }

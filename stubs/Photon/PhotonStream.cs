@@ -30,7 +30,7 @@ public class PhotonStream
     {
         if (!write)
         {
-            Debug.LogError("Error: you cannot write/send to this stream as it's isReading: true");
+            Debug.LogError("PhotonStream.SendNext: this stream is being read, not written");
             return;
         }
         data.Add(obj);
@@ -40,7 +40,7 @@ public class PhotonStream
     {
         if (write)
         {
-            Debug.LogError("Error: you cannot read this stream for reading as it's isWriting: true");
+            Debug.LogError("PhotonStream.ReceiveNext: this stream is being written, not read");
             return null;
         }
         if (readIndex >= data.Count)

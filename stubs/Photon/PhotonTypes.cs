@@ -31,12 +31,11 @@ public struct PhotonMessageInfo
 
 public class ServerSettings
 {
-    public string AppID;
     public CloudRegionCode PreferredRegion = CloudRegionCode.none;
 
-    public void UseCloud(string cloudAppid, CloudRegionCode code)
+    // There is no cloud account here: the app id is not used.
+    public void UseCloud(string appId, CloudRegionCode region)
     {
-        AppID = cloudAppid;
-        PreferredRegion = code;
+        PreferredRegion = region;
     }
 }

@@ -44,11 +44,6 @@ namespace Photon
         {
             get { return data.properties; }
         }
-
-        public override string ToString()
-        {
-            return string.Format("Room: '{0}' {1},{2} {3}/{4} players {5}", name, visible ? "visible" : "hidden", open ? "open" : "closed", playerCount, maxPlayers, customProperties);
-        }
     }
 }
 

@@ -161,7 +161,7 @@ namespace UnityEngine
             AnimationState state = this[name];
             if (state == null)
             {
-                Debug.LogWarning("The animation state " + name + " could not be played because it couldn't be found!");
+                Debug.LogWarning("Animation: no clip '" + name + "' on '" + gameObject.name + "'");
             }
             return state;
         }

@@ -61,7 +61,7 @@ namespace UnityEngine
         {
             if (clip == null)
             {
-                Debug.LogError("PlayOneShot was called with a null AudioClip.");
+                Debug.LogError("AudioSource.PlayOneShot: no clip given");
                 return;
             }
             if (CanPlay())
@@ -74,7 +74,7 @@ namespace UnityEngine
         {
             if (!isActiveAndEnabled)
             {
-                Debug.LogWarning("Can not play a disabled audio source");
+                Debug.LogWarning("AudioSource: '" + name + "' is disabled or inactive, so it does not play");
                 return false;
             }
             return true;

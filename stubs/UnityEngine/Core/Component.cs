@@ -101,7 +101,7 @@ namespace UnityEngine
         {
             if (!gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+                Debug.LogError("StartCoroutine: '" + name + "' is not active in the hierarchy");
                 return null;
             }
             Coroutine co = new Coroutine(this, routine);

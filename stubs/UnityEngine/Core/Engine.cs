@@ -665,7 +665,7 @@ namespace UnityEngine
                         MethodInfo m = FindMethod(b.GetType(), inv.method, 0);
                         if (m == null)
                         {
-                            Debug.LogError("Trying to Invoke method: " + b.GetType().Name + "." + inv.method + " couldn't be called.");
+                            Debug.LogError("Invoke: " + b.GetType().Name + " has no method " + inv.method + " without parameters");
                             continue;
                         }
                         Send(b, inv.method);
@@ -722,7 +722,7 @@ namespace UnityEngine
             Action builder;
             if (!sceneBuilders.TryGetValue(name, out builder))
             {
-                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+                Debug.LogError("LoadScene: no builder is registered for the scene '" + name + "'");
                 return;
             }
             foreach (GameObject go in objects.ToArray())
@@ -749,7 +749,7 @@ namespace UnityEngine
         {
             if (original == null)
             {
-                throw new ArgumentException("The Object you want to instantiate is null.");
+                throw new ArgumentException("Instantiate: the original is null or destroyed");
             }
             Component component = original as Component;
             GameObject source = original as GameObject ?? component.gameObject;

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Transform (Unity's engine is not available here): the hierarchy with
 // local and world position, rotation and scale, as Unity computes them.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,7 +10,7 @@ namespace UnityEngine
         Self
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Vector3 localPositionValue;
         Quaternion localRotationValue = Quaternion.identity;
@@ -228,11 +227,6 @@ namespace UnityEngine
         public Vector3 InverseTransformVector(Vector3 vector)
         {
             return worldToLocalMatrix.MultiplyVector(vector);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<Transform>(children).GetEnumerator();
         }
 
         internal virtual void CopyFrom(Transform other)

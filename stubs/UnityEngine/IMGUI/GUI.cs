@@ -107,7 +107,7 @@ namespace UnityEngine
             CheckOnGUI();
             if (image == null)
             {
-                Debug.LogWarning("null texture passed to GUI.DrawTexture");
+                Debug.LogWarning("GUI.DrawTexture: no texture given, nothing drawn");
                 return;
             }
             Record("DrawTexture " + position + " " + image.name + " " + colorValue);
@@ -118,7 +118,7 @@ namespace UnityEngine
             CheckOnGUI();
             if (image == null)
             {
-                Debug.LogWarning("null texture passed to GUI.DrawTextureWithTexCoords");
+                Debug.LogWarning("GUI.DrawTextureWithTexCoords: no texture given, nothing drawn");
                 return;
             }
             Record("DrawTextureWithTexCoords " + position + " " + image.name + " texCoords " + texCoords + " " + colorValue);
@@ -179,7 +179,7 @@ namespace UnityEngine
         {
             if (Event.current == null)
             {
-                throw new ArgumentException("You can only call GUI functions from inside OnGUI.");
+                throw new ArgumentException("GUI drawing outside OnGUI: there is no current event");
             }
         }
 

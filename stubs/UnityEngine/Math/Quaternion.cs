@@ -7,8 +7,6 @@ namespace UnityEngine
     [Serializable]
     public struct Quaternion : IEquatable<Quaternion>
     {
-        private const float kEpsilon = 0.000001f;
-
         public float x;
         public float y;
         public float z;
@@ -167,8 +165,9 @@ namespace UnityEngine
         private static Quaternion FromToRotation(Vector3 from, Vector3 to)
         {
             float dot = Vector3.Dot(from, to);
-            if (dot < -1f + kEpsilon)
+            if (dot < -0.999999f)
             {
+                // Opposite directions: half a turn about any axis square to from.
                 Vector3 axis = Vector3.Cross(from, Vector3.right);
                 if (axis.sqrMagnitude < 0.000001f)
                 {
@@ -242,11 +241,12 @@ namespace UnityEngine
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
         }
 
-        // Angle in degrees between two rotations, 0..180.
+        // Angle in degrees of the turn from a to b, 0..180: twice the half angle of that turn's quaternion.
         public static float Angle(Quaternion a, Quaternion b)
         {
-            float dot = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
-            return dot > 1f - kEpsilon ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
+            Quaternion turn = Inverse(a) * b;
+            double axisPart = Math.Sqrt((double)turn.x * turn.x + (double)turn.y * turn.y + (double)turn.z * turn.z);
+            return (float)(Math.Atan2(axisPart, Math.Abs(turn.w)) * 2.0) * Mathf.Rad2Deg;
         }
 
         private static Quaternion Normalize(Quaternion q)

@@ -6,17 +6,17 @@ namespace UnityEngine
     // One generator for the whole game; InitState reseeds it so that a run can be repeated.
     public static class Random
     {
-        private static readonly object s_Lock = new object();
-        private static System.Random s_Generator = new System.Random();
+        private static readonly object sync = new object();
+        private static System.Random generator = new System.Random();
 
         // 2^24 steps: every value in [0, 1] is exactly representable as a float.
-        private const int kSteps = 1 << 24;
+        private const int Steps = 1 << 24;
 
         public static void InitState(int seed)
         {
-            lock (s_Lock)
+            lock (sync)
             {
-                s_Generator = new System.Random(seed);
+                generator = new System.Random(seed);
             }
         }
 
@@ -25,9 +25,9 @@ namespace UnityEngine
         {
             get
             {
-                lock (s_Lock)
+                lock (sync)
                 {
-                    return s_Generator.Next(kSteps + 1) / (float)kSteps;
+                    return generator.Next(Steps + 1) / (float)Steps;
                 }
             }
         }
@@ -49,11 +49,11 @@ namespace UnityEngine
             long span = (long)max - min;
             long width = Math.Abs(span);
             long offset;
-            lock (s_Lock)
+            lock (sync)
             {
                 offset = width <= int.MaxValue
-                    ? s_Generator.Next((int)width)
-                    : Math.Min((long)(s_Generator.NextDouble() * width), width - 1);
+                    ? generator.Next((int)width)
+                    : Math.Min((long)(generator.NextDouble() * width), width - 1);
             }
             return span > 0 ? (int)(min + offset) : (int)(min - offset);
         }

@@ -7,7 +7,8 @@ namespace UnityEngine
     [Serializable]
     public struct Vector2 : IEquatable<Vector2>
     {
-        private const float kEpsilon = 0.00001f;
+        // Shorter vectors count as zero (Normalize) and closer vectors as equal (==).
+        private const float NearZero = 0.00001f;
 
         public float x;
         public float y;
@@ -41,7 +42,7 @@ namespace UnityEngine
         public void Normalize()
         {
             float mag = magnitude;
-            if (mag > kEpsilon)
+            if (mag > NearZero)
             {
                 this = this / mag;
             }
@@ -85,9 +86,7 @@ namespace UnityEngine
         // Approximate, as Unity: equal when the difference is shorter than 1e-5.
         public static bool operator ==(Vector2 lhs, Vector2 rhs)
         {
-            float dx = lhs.x - rhs.x;
-            float dy = lhs.y - rhs.y;
-            return dx * dx + dy * dy < kEpsilon * kEpsilon;
+            return (lhs - rhs).magnitude < NearZero;
         }
 
         public static bool operator !=(Vector2 lhs, Vector2 rhs)

@@ -7,8 +7,8 @@ namespace UnityEngine
     [Serializable]
     public struct Vector3 : IEquatable<Vector3>
     {
-        private const float kEpsilon = 0.00001f;
-        private const float kEpsilonNormalSqrt = 1e-15f;
+        // Shorter vectors count as zero (Normalize) and closer vectors as equal (==).
+        private const float NearZero = 0.00001f;
 
         public float x;
         public float y;
@@ -53,7 +53,7 @@ namespace UnityEngine
         public void Normalize()
         {
             float mag = magnitude;
-            if (mag > kEpsilon)
+            if (mag > NearZero)
             {
                 this = this / mag;
             }
@@ -116,16 +116,10 @@ namespace UnityEngine
             return vector;
         }
 
-        // Unsigned angle in degrees, 0..180; 0 when either vector is (nearly) zero.
+        // Unsigned angle in degrees, 0..180, from the sine (cross) and cosine (dot) parts; 0 when either vector is zero.
         public static float Angle(Vector3 from, Vector3 to)
         {
-            float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (denominator < kEpsilonNormalSqrt)
-            {
-                return 0f;
-            }
-            float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-            return (float)Math.Acos(dot) * Mathf.Rad2Deg;
+            return (float)Math.Atan2(Cross(from, to).magnitude, Dot(from, to)) * Mathf.Rad2Deg;
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b)
@@ -161,10 +155,7 @@ namespace UnityEngine
         // Approximate, as Unity: equal when the difference is shorter than 1e-5.
         public static bool operator ==(Vector3 lhs, Vector3 rhs)
         {
-            float dx = lhs.x - rhs.x;
-            float dy = lhs.y - rhs.y;
-            float dz = lhs.z - rhs.z;
-            return dx * dx + dy * dy + dz * dz < kEpsilon * kEpsilon;
+            return (lhs - rhs).magnitude < NearZero;
         }
 
         public static bool operator !=(Vector3 lhs, Vector3 rhs)

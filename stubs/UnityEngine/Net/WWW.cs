@@ -120,11 +120,11 @@ namespace UnityEngine
                 }
                 else if (e.Status == WebExceptionStatus.NameResolutionFailure)
                 {
-                    failure = "Cannot resolve destination host";
+                    failure = "Unknown host name";
                 }
                 else if (e.Status == WebExceptionStatus.ConnectFailure)
                 {
-                    failure = "Cannot connect to destination host";
+                    failure = "The host refused the connection";
                 }
                 else if (e.Status == WebExceptionStatus.Timeout)
                 {

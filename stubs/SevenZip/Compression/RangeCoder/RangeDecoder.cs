@@ -5,31 +5,16 @@ namespace SevenZip.Compression.RangeCoder
 {
     public class Decoder
     {
-        public const uint TopValue = 1 << 24;
+        // Below this the range has lost a byte of precision, and the next input byte is shifted in.
+        private const uint RefillBelow = 1 << 24;
 
         internal uint range;
         internal uint code;
         private Stream stream;
 
-        // The stream starts with a zero byte, then the first four code bytes (big-endian).
-        public void Init(Stream stream)
-        {
-            this.stream = stream;
-            code = 0;
-            range = 0xFFFFFFFF;
-            if (ReadByte() != 0)
-            {
-                throw new DataErrorException();
-            }
-            for (int i = 0; i < 4; i++)
-            {
-                code = (code << 8) | ReadByte();
-            }
-        }
-
         public void Normalize()
         {
-            if (range < TopValue)
+            if (range < RefillBelow)
             {
                 range <<= 8;
                 code = (code << 8) | ReadByte();
@@ -50,32 +35,32 @@ namespace SevenZip.Compression.RangeCoder
     // One adaptive bit: prob is the chance of a 0 in 11-bit fixed point, moved by 1/32 of the gap after each bit.
     public struct BitDecoder
     {
-        public const int NumBitModelTotalBits = 11;
-        public const uint BitModelTotal = 1 << NumBitModelTotalBits;
-        public const int NumMoveBits = 5;
+        private const int ProbBits = 11;
+        private const uint ProbOne = 1 << ProbBits;
+        private const int AdaptShift = 5;
 
         private uint prob;
 
         public void Init()
         {
-            prob = BitModelTotal >> 1;
+            prob = ProbOne >> 1;
         }
 
         public uint Decode(Decoder rangeDecoder)
         {
-            uint bound = (rangeDecoder.range >> NumBitModelTotalBits) * prob;
+            uint bound = (rangeDecoder.range >> ProbBits) * prob;
             uint bit;
             if (rangeDecoder.code < bound)
             {
                 rangeDecoder.range = bound;
-                prob += (BitModelTotal - prob) >> NumMoveBits;
+                prob += (ProbOne - prob) >> AdaptShift;
                 bit = 0;
             }
             else
             {
                 rangeDecoder.range -= bound;
                 rangeDecoder.code -= bound;
-                prob -= prob >> NumMoveBits;
+                prob -= prob >> AdaptShift;
                 bit = 1;
             }
             rangeDecoder.Normalize();
