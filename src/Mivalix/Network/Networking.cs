@@ -7,7 +7,8 @@ namespace Mivalix.Network
     /// <summary>
     /// The static facade between the game and the network layer. Every request raises its event,
     /// which CommLayerActive answers; with no CommLayerActive subscribed, queries answer as "not
-    /// connected" (false, null or empty) and requests do nothing.
+    /// connected" (false, null or empty) and requests do nothing. Events of requests that the game
+    /// never makes stay for CommLayerActive's handlers, with nothing raising them.
     /// </summary>
     public static class Networking
     {
@@ -49,47 +50,66 @@ namespace Mivalix.Network
 
         public static void Connect(string gameVersion)
         {
-            OnConnectCalled?.Invoke(gameVersion);
+            if (OnConnectCalled != null)
+            {
+                OnConnectCalled(gameVersion);
+            }
         }
 
         public static void Disconnect()
         {
-            OnDisconnectCalled?.Invoke();
+            if (OnDisconnectCalled != null)
+            {
+                OnDisconnectCalled();
+            }
         }
 
         public static void JoinLobby(string lobbyName)
         {
-            OnJoinLobbyCalled?.Invoke(lobbyName);
+            if (OnJoinLobbyCalled != null)
+            {
+                OnJoinLobbyCalled(lobbyName);
+            }
         }
 
         public static void LeaveLobby()
         {
-            OnLeaveLobbyCalled?.Invoke();
+            if (OnLeaveLobbyCalled != null)
+            {
+                OnLeaveLobbyCalled();
+            }
         }
 
         public static void CreateRoom(string name, bool visible, bool open, int maxPlayers, string map, GameMode gameMode)
         {
-            OnCreateRoomCalled?.Invoke(new RoomInfo(name, visible, open, (byte)maxPlayers, 0, map, gameMode, GetServerTime()));
+            if (OnCreateRoomCalled != null)
+            {
+                OnCreateRoomCalled(new RoomInfo(name, visible, open, (byte)maxPlayers, 0, map, gameMode, GetServerTime()));
+            }
         }
 
         public static void JoinRoom(string roomName)
         {
-            OnJoinRoomCalled?.Invoke(roomName);
+            if (OnJoinRoomCalled != null)
+            {
+                OnJoinRoomCalled(roomName);
+            }
         }
 
         public static void JoinRandomRoom(Scene map, GameMode gameMode)
         {
-            OnJoinRandomRoomCalled?.Invoke(map, gameMode);
-        }
-
-        public static void JoinRandomRoom(Dictionary<object, object> customProperties)
-        {
-            OnJoinRandomRoomWithPropsCalled?.Invoke(customProperties);
+            if (OnJoinRandomRoomCalled != null)
+            {
+                OnJoinRandomRoomCalled(map, gameMode);
+            }
         }
 
         public static void LeaveRoom()
         {
-            OnLeaveRoomCalled?.Invoke();
+            if (OnLeaveRoomCalled != null)
+            {
+                OnLeaveRoomCalled();
+            }
         }
 
         public static RoomInfo[] GetRoomList()
@@ -99,22 +119,18 @@ namespace Mivalix.Network
 
         public static void SetMessageQueueRunning(bool isOn)
         {
-            OnSetMessageQueueRunningCalled?.Invoke(isOn);
-        }
-
-        public static void StartLoadingScene(string sceneName)
-        {
-            OnStartLoadingSceneCalled?.Invoke(sceneName);
+            if (OnSetMessageQueueRunningCalled != null)
+            {
+                OnSetMessageQueueRunningCalled(isOn);
+            }
         }
 
         public static void SetGameFinishTime(float duration)
         {
-            OnSetGameFinishTimeCalled?.Invoke(duration);
-        }
-
-        public static string Lobby
-        {
-            get { return Ask(OnGetLobby, null); }
+            if (OnSetGameFinishTimeCalled != null)
+            {
+                OnSetGameFinishTimeCalled(duration);
+            }
         }
 
         public static Room Room
@@ -135,7 +151,13 @@ namespace Mivalix.Network
         public static string PlayerName
         {
             get { return Ask(OnGetPlayerNameCalled, string.Empty); }
-            set { OnSetPlayerNameCalled?.Invoke(value); }
+            set
+            {
+                if (OnSetPlayerNameCalled != null)
+                {
+                    OnSetPlayerNameCalled(value);
+                }
+            }
         }
 
         public static bool Connected
@@ -153,44 +175,27 @@ namespace Mivalix.Network
             return Ask(OnAmIMasterCalled, false);
         }
 
-        public static bool AmIAlone()
-        {
-            return Ask(OnAmIAloneCalled, false);
-        }
-
         public static double GetServerTime()
         {
             return Ask(OnGetServerTimeCalled, 0.0);
         }
 
-        public static List<Player> GetPlayerList()
-        {
-            return Ask(OnGetPlayerListCalled, new List<Player>());
-        }
-
-        public static void DestroyPlayerObjects(int playerID)
-        {
-            OnDestroyPlayerObjectsCalled?.Invoke(playerID);
-        }
-
         public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group)
         {
-            return OnInstantiateCalled?.Invoke(prefabName, position, rotation, group);
-        }
-
-        public static GameObject Instantiate(string prefabName, int group)
-        {
-            return OnInstantiateDefaultCalled?.Invoke(prefabName, group);
+            if (OnInstantiateCalled != null)
+            {
+                return OnInstantiateCalled(prefabName, position, rotation, group);
+            }
+            return null;
         }
 
         public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, int group)
         {
-            return OnInstantiateSceneObjectCalled?.Invoke(prefabName, position, rotation, group);
-        }
-
-        public static GameObject InstantiateSceneObject(string prefabName, int group)
-        {
-            return OnInstantiateSceneObjectDefaultCalled?.Invoke(prefabName, group);
+            if (OnInstantiateSceneObjectCalled != null)
+            {
+                return OnInstantiateSceneObjectCalled(prefabName, position, rotation, group);
+            }
+            return null;
         }
     }
 }
