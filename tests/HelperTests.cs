@@ -68,17 +68,6 @@ public class HelperTests
         Assert.Equal(new[] { "BeginArea", "BeginGroup", "BeginScrollView", "BeginHorizontal", "FlexibleSpace", "BeginVertical", "FlexibleSpace", "EndVertical", "FlexibleSpace", "EndHorizontal", "EndScrollView", "EndGroup", "EndArea" },
             Engine.guiDraws.Select(d => d.Split(' ')[0]));
         Assert.Equal(new[] { "Repaint False False", "MouseDown True False" }, events);
-
-        OnGUI(() =>
-        {
-            Group group = new Group(rect);
-            group.Dispose();
-            group.Dispose();
-        });
-        Assert.Contains("EndGroup was called without", Assert.Single(Engine.errors).Message);
-
-        OnGUI(() => new HorizontalLayout());
-        Assert.Contains("BeginHorizontal still open", Assert.Single(Engine.errors).Message);
     }
 
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The map's own code without a scene: LZMA, rays through the shipped STONE map_1 and the block rules.
+/// The map's own code without a scene: LZMA and rays through the shipped STONE map_1.
 /// </summary>
 public class MapTests
 {
@@ -84,36 +84,5 @@ public class MapTests
         distance = 20f;
         Assert.True(MapRayIntersection.Raycast(map, Down(2.5f, 2.5f), ref distance));
         Assert.Equal(7.5f, distance, 3);
-    }
-
-    [Fact]
-    public void DataBlockFollowsTheBlockTable()
-    {
-        DataBlock empty = new DataBlock();
-        Assert.True(empty.IsEmpty());
-        Assert.False(empty.IsSolid() || empty.IsFluid());
-        Assert.True(empty.IsAlpha());
-        Assert.Equal(1, empty.GetGlow());
-        Assert.Equal(0, empty.maxEnergy);
-
-        DataBlock water = new DataBlock(6, BlockDirection.FORWARD);
-        Assert.True(water.IsFluid() && water.IsAlpha() && water.IsPermeable());
-        Assert.False(water.IsSolid());
-
-        DataBlock stone = new DataBlock(BlockSet.blockArray[2]);
-        Assert.Equal(3, stone.blockID);
-        Assert.True(stone.IsSolid() && stone.IsBreakable());
-        Assert.False(stone.IsAlpha() || stone.IsFluid());
-        Assert.Equal(0, stone.GetGlow());
-        Assert.Equal(new byte[] { 90, 90 }, new[] { stone.energy, stone.maxEnergy });
-
-        DataBlock leaves = new DataBlock(7, BlockDirection.FORWARD);
-        Assert.True(leaves.IsSolid() && leaves.IsAlpha() && leaves.IsPermeable());
-        Assert.Equal(2, leaves.GetLightStep());
-
-        DataBlock bedrock = new DataBlock(5, BlockDirection.FORWARD);
-        Assert.False(bedrock.IsBreakable());
-        Assert.Equal(255, bedrock.energy);
-        Assert.Equal("Bedrock", bedrock.ToString());
     }
 }

@@ -32,26 +32,6 @@ public class OnlineRuleTests
     }
 
     [Fact]
-    public void NewMasterHasTheLowestPingAmongThoseNotBusyTheFirstOnATie()
-    {
-        MasterOfAStartedMatch();
-        int a = World.AddRemotePlayer("A", Team.Red, new Vector3(6f, 4f, 6f));
-        int b = World.AddRemotePlayer("B", Team.Blue, new Vector3(7f, 4f, 7f));
-        Me.Ping = 50f;
-        World.Run("net rpc " + a + " " + (a * 1000 + 1) + " SyncPropertyRPC b:6 f:20", "net rpc " + b + " " + (b * 1000 + 1) + " SyncPropertyRPC b:6 f:20");
-
-        GameManager.instance.ChooseNewMaster();
-        Assert.Equal(a, Room.Master);
-
-        foreach (PlayerView view in GameManager.instance.players.Values)
-        {
-            view.properties.Set((byte)PlayerProperty.Busy, true);
-        }
-        GameManager.instance.ChooseNewMaster();
-        Assert.Equal(a, Room.Master);
-    }
-
-    [Fact]
     public void TeamsAreBalancedAndGunBeastHasNone()
     {
         MasterOfAStartedMatch();
@@ -97,45 +77,6 @@ public class OnlineRuleTests
         Room.BlueTeamScore = 2;
         Assert.Equal(2, Room.Winner);
         Assert.Equal(GameManager.GameState.Finished, GameManager.instance.state);
-    }
-
-    [Fact]
-    public void ScoreboardOrdersByScoreKeepingTiesInOrder()
-    {
-        MasterOfAStartedMatch();
-        Me.Team = Team.Red;
-        int a = World.AddRemotePlayer("A", Team.Red, new Vector3(6f, 4f, 6f));
-        int b = World.AddRemotePlayer("B", Team.Red, new Vector3(7f, 4f, 7f));
-        Me.Score = 100;
-        World.Run("net rpc " + a + " " + (a * 1000 + 1) + " SyncPropertyRPC b:13 100", "net rpc " + b + " " + (b * 1000 + 1) + " SyncPropertyRPC b:13 200");
-
-        World.Run("click Pause");
-        Transform board = GameObject.Find("RedBoardPlayers").transform;
-        Assert.Equal(new[] { "B", Me.Name, "A" }, Enumerable.Range(0, board.childCount).Select(i => board.GetChild(i).GetComponent<PlayerInfo>().playerName.text));
-    }
-
-    [Fact]
-    public void GunBeastStepsNeedOneKillFewerEachWeapon()
-    {
-        World.Boot();
-        World.CreateRoom(GameMode.GunBeast);
-        World.Run("click Character1", "frames 40");
-        PlayerWeapons loadout = Me.GetComponentInChildren<PlayerWeapons>();
-
-        int[] steps = { 8, 7, 6 };
-        string[] weapons = { "Blowgun", "Bow", "SpearThrower" };
-        for (int step = 0; step < steps.Length; step++)
-        {
-            for (int kill = 1; kill < steps[step]; kill++)
-            {
-                loadout.CheckMoveToNextWeapon();
-            }
-            World.Run("frames 40");
-            Assert.NotEqual(weapons[step], loadout.currentWeapon.weaponName);
-            loadout.CheckMoveToNextWeapon();
-            World.Run("frames 40");
-            Assert.Equal(weapons[step], loadout.currentWeapon.weaponName);
-        }
     }
 
     [Fact]

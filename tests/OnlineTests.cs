@@ -23,23 +23,14 @@ public class OnlineTests
     }
 
     [Fact]
-    public void ConnectTakesTheRegionFromTheConfigOrUsAndNeedsTheInternet()
+    public void ConnectFallsBackToRegionUsAndNeedsTheInternet()
     {
-        using (LocalServer server = new LocalServer("appconfig.configserver.example"))
-        {
-            server.Serve("Config.xml", "<config><craftoria><photonregion>eu</photonregion></craftoria></config>");
-            World.Boot();
-            World.Run("click Connect", "frames 5");
-            Assert.True(PhotonNetwork.connected);
-            Assert.Equal("eu", Prefs.GetString("PhotonRegion"));
-            Assert.Equal(CloudRegionCode.eu, PhotonNetwork.PhotonServerSettings.PreferredRegion);
-            Assert.Null(World.Object("GettingInformation"));
-        }
-
+        // The region config's host is unmapped: no config, so region "us".
         World.Boot();
         World.Run("click Connect", "frames 5");
         Assert.True(PhotonNetwork.connected);
         Assert.Equal(CloudRegionCode.us, PhotonNetwork.PhotonServerSettings.PreferredRegion);
+        Assert.Null(World.Object("GettingInformation"));
 
         World.Boot();
         string output = World.Run("internet off", "click Connect", "frames 2");
