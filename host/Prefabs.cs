@@ -45,7 +45,7 @@ public static class Prefabs
             Engine.RegisterPrefab("Weapons/" + weapon.name, () => Weapon(weapon));
             if (weapon.projectile != null)
             {
-                Engine.RegisterPrefab("Projectiles/" + weapon.projectile, () => Projectile(weapon.projectile, weapon.damage, 1.5f));
+                Engine.RegisterPrefab("Projectiles/" + weapon.projectile, () => Projectile(weapon.projectile, weapon.damage, 3f, 15f));
             }
         }
 
@@ -55,7 +55,7 @@ public static class Prefabs
         foreach (string name in siegeWeapons)
         {
             Engine.RegisterPrefab("SiegeWeapons/" + name, () => SiegeWeapon(name));
-            Engine.RegisterPrefab("Projectiles/" + name + "Shot", () => Projectile(name + "Shot", 60f, 1f));
+            Engine.RegisterPrefab("Projectiles/" + name + "Shot", () => Projectile(name + "Shot", 60f, 3f, 10f));
         }
 
         foreach (ParticleType type in System.Enum.GetValues(typeof(ParticleType)))
@@ -275,7 +275,7 @@ public static class Prefabs
         return go;
     }
 
-    static GameObject Projectile(string name, float damage, float blastRadius)
+    static GameObject Projectile(string name, float damage, float blastRadius, float speed)
     {
         GameObject go = new GameObject(name);
         go.AddComponent<ProjectileAmmo>();
@@ -286,8 +286,10 @@ public static class Prefabs
         manager.bulletMask = ~(1 << 2);
         manager.damage = damage;
         manager.force = damage / 10f;
-        manager.muzzleVelocity = 0.5f;
-        manager.distance = blastRadius * 20f;
+        // ProjectileAmmo aims distance ahead, flies that span muzzleVelocity times a second and blasts
+        // within distance.
+        manager.muzzleVelocity = speed / blastRadius;
+        manager.distance = blastRadius;
         SphereCollider collider = go.AddComponent<SphereCollider>();
         collider.isTrigger = true;
         collider.radius = 0.1f;

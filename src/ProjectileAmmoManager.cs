@@ -24,8 +24,42 @@ public class ProjectileAmmoManager : MonoBehaviour
     public float muzzleVelocity = 1f;
     public float distance = 30f;
 
+    private bool ownedByMe;
+
+    /// <summary>
+    /// Only the owner's projectile deals damage; Damage.HitObject holds the team rule against the
+    /// local player's team, which is the owner's team here.
+    /// </summary>
     public void Fire(Vector3 direction, bool ownedByMe, Team team)
     {
+        this.ownedByMe = ownedByMe;
         GetComponent<ProjectileAmmo>().Build(blastPrefab, bulletMask, transform.position + direction.normalized * distance, damage, force, muzzleVelocity, distance);
+    }
+
+    /// <summary>
+    /// Beside ProjectileAmmo's blast: the players within distance take the damage, and so does the
+    /// block met along the flight, as a shot's.
+    /// </summary>
+    protected void OnTriggerEnter(Collider other)
+    {
+        if (!ownedByMe)
+        {
+            return;
+        }
+        // One blast deals damage once, whatever else it touches in the same step.
+        ownedByMe = false;
+        foreach (RaycastHit hit in Physics.SphereCastAll(transform.position, distance, Vector3.zero))
+        {
+            if (hit.collider.CompareTag("Player"))
+            {
+                Damage.HitObject(hit, transform.forward, damage, force);
+            }
+        }
+        Vector3i mapHit, mapHitPrevious;
+        float mapHitDistance;
+        if (MapRayIntersection.Raycast(Map.instance, new Ray(transform.position - transform.forward, transform.forward), 2f, out mapHit, out mapHitPrevious, out mapHitDistance))
+        {
+            Mivalix.Maps.MapManager.instance.ApplyDamage(mapHit, 1, damage);
+        }
     }
 }

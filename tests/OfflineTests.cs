@@ -249,22 +249,22 @@ public class OfflineTests
     }
 
     [Fact]
-    public void LauncherFiresAProjectileThatBlastsOnACapsule()
+    public void LauncherFiresAProjectileThatBreaksTheBlockItMeets()
     {
         World.Boot();
         World.Run("click PlayOffline", "frames 5", "click Character1");
         World.Find<WeaponStartManager>("BoulderLauncherTile").Activate();
         World.StartOffline("BoulderLauncher");
         World.Run("wait 2.5");
-        GameObject.Find("MapOverlay(Clone)").transform.Find("RedCapsule").gameObject.SetActive(true);
-        Stand(10.5f, 8.5f);
+        Stand(10.5f, 8.5f, 30f);
 
-        World.Run("key f tap", "frames 10");
+        World.Run("key f tap", "frames 8");
         Assert.NotNull(World.Object("Boulder(Clone)"));
         World.Run("frames 40");
 
         Assert.Null(World.Object("Boulder(Clone)"));
         Assert.NotNull(World.Object("BoulderBlast(Clone)"));
+        Assert.Equal(0, Map.instance.GetBlock(new Vector3i(10, 3, 11)).blockID);
         Assert.Equal(0, World.Get<int>(Loadout.currentWeapon, "bulletsLeftInClip"));
     }
 

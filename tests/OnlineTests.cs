@@ -399,9 +399,16 @@ public class OnlineTests
         World.Run("axis Horizontal 1", "frames 30", "axis Horizontal 0", "frames 30");
         Assert.InRange(siege.transform.eulerAngles.y, 20f, 40f);
 
+        Vector3 ahead = siege.muzzle.position + siege.muzzle.forward * 4f;
+        int enemy = World.AddRemotePlayer("Eve", Enemy, new Vector3(ahead.x, 4f, ahead.z));
+        Vector3 aside = ahead + siege.muzzle.right * 1.5f;
+        int mate = World.AddRemotePlayer("Tom", Me.Team, new Vector3(aside.x, 4f, aside.z));
         World.Run("net clear", "key f tap");
         Assert.NotNull(World.Object(siege.projectileName + "(Clone)"));
         Assert.Contains("RPC FireSiegeWeaponNetwork on view " + Me.viewID + " to Others", World.Sent());
+        World.Run("wait 1");
+        Assert.Contains("RPC GotDamageNetwork on view " + (enemy * 1000 + 1) + " to player " + enemy, World.Sent());
+        Assert.DoesNotContain("GotDamageNetwork on view " + (mate * 1000 + 1), World.Sent());
 
         World.Run("key e tap");
         Assert.Equal(-1, siege.ControllingPlayer);

@@ -1,4 +1,4 @@
-// Stand-in for the VoxelEngine asset's Map (the asset is not available here): the cells in a fixed grid of chunks, the changes made to them, and the pending chunk rebuilds and light.
+// Stand-in for the VoxelEngine asset's Map (the asset is not available here): the cells in a fixed grid of chunks, the changes made to them, the pending chunk rebuilds and light, and one collider over the solid blocks in place of the chunks' colliders.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -53,6 +53,9 @@ public class Map : MonoBehaviour
                 }
             }
         }
+        // Triggers meet it; on the Ignore Raycast layer, as shots meet the map through MapRayIntersection.
+        gameObject.AddComponent<MapCollider>();
+        gameObject.layer = 2;
     }
 
     private static Material CreateMaterial(string name)
@@ -213,6 +216,41 @@ public class Map : MonoBehaviour
         if (chunk != null)
         {
             pendingChunks.Add(chunk);
+        }
+    }
+}
+
+public class MapCollider : Collider
+{
+    // The nearest point of a solid block: boxes of cells around position, doubled until the nearest point
+    // found lies within the box or the box holds the whole map.
+    public override Vector3 ClosestPoint(Vector3 position)
+    {
+        Map map = GetComponent<Map>();
+        Vector3 best = Vector3.one * Mathf.Infinity;
+        for (int reach = 1; ; reach *= 2)
+        {
+            Vector3i min = Vector3i.Floor(position - Vector3.one * reach), max = Vector3i.Floor(position + Vector3.one * reach);
+            min = new Vector3i(Mathf.Max(min.x, 0), Mathf.Max(min.y, 0), Mathf.Max(min.z, 0));
+            max = new Vector3i(Mathf.Min(max.x, map.sizeX - 1), Mathf.Min(max.y, map.sizeY - 1), Mathf.Min(max.z, map.sizeZ - 1));
+            for (int x = min.x; x <= max.x; x++)
+            {
+                for (int y = min.y; y <= max.y; y++)
+                {
+                    for (int z = min.z; z <= max.z; z++)
+                    {
+                        Vector3 point = new Vector3(Mathf.Clamp(position.x, x, x + 1), Mathf.Clamp(position.y, y, y + 1), Mathf.Clamp(position.z, z, z + 1));
+                        if (map.GetBlock(x, y, z).IsSolid() && (point - position).sqrMagnitude < (best - position).sqrMagnitude)
+                        {
+                            best = point;
+                        }
+                    }
+                }
+            }
+            if ((best - position).magnitude <= reach || (min.Equals(new Vector3i(0, 0, 0)) && max.Equals(new Vector3i(map.sizeX - 1, map.sizeY - 1, map.sizeZ - 1))))
+            {
+                return best;
+            }
         }
     }
 }

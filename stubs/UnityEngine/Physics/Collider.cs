@@ -26,6 +26,15 @@ namespace UnityEngine
             return new Physics.Shape { a = p, b = p };
         }
 
+        // The collider's point nearest to position, or position itself inside it. A collider of no
+        // primitive shape (the voxel map's) overrides it, and the physics meets it through it.
+        public virtual Vector3 ClosestPoint(Vector3 position)
+        {
+            Physics.Shape s = WorldShape();
+            Vector3 core = Physics.ClosestOnCore(s, position);
+            return (position - core).magnitude <= s.radius ? position : core + (position - core).normalized * s.radius;
+        }
+
         internal static float MaxAbs(float x, float y)
         {
             return Mathf.Max(Mathf.Abs(x), Mathf.Abs(y));

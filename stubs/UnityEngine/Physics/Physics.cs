@@ -79,7 +79,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    if ((a.isTrigger || b.isTrigger) && a.transform.root != b.transform.root && Overlap(shapes[i], shapes[j]))
+                    if ((a.isTrigger || b.isTrigger) && a.transform.root != b.transform.root && Overlap(a, shapes[i], b, shapes[j]))
                     {
                         now.Add(new KeyValuePair<Collider, Collider>(a, b));
                     }
@@ -167,7 +167,7 @@ namespace UnityEngine
         }
 
         // The nearest point to p of the shape's segment.
-        static Vector3 ClosestOnCore(Shape s, Vector3 p)
+        internal static Vector3 ClosestOnCore(Shape s, Vector3 p)
         {
             return ClosestOnSegment(s.a, s.b, p);
         }
@@ -175,6 +175,26 @@ namespace UnityEngine
         static float CoreDistance(Shape s, Vector3 p)
         {
             return (p - ClosestOnCore(s, p)).magnitude;
+        }
+
+        // A collider of no primitive shape (the voxel map's) is met where its ClosestPoint comes within the other's radius of the other's segment.
+        static bool Overlap(Collider a, Shape s, Collider b, Shape t)
+        {
+            if (!(b is SphereCollider || b is CapsuleCollider))
+            {
+                return Reaches(b, s);
+            }
+            if (!(a is SphereCollider || a is CapsuleCollider))
+            {
+                return Reaches(a, t);
+            }
+            return Overlap(s, t);
+        }
+
+        static bool Reaches(Collider c, Shape s)
+        {
+            Vector3 p = ClosestOnCore(s, c.ClosestPoint(Middle(s)));
+            return (c.ClosestPoint(p) - p).magnitude <= s.radius;
         }
 
         static bool Overlap(Shape s, Shape t)
