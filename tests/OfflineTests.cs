@@ -267,7 +267,7 @@ public class OfflineTests
 
         Assert.Null(World.Object("Boulder(Clone)"));
         Assert.NotNull(World.Object("BoulderBlast(Clone)"));
-        Assert.Equal(0, Map.instance.GetBlock(new Vector3i(10, 3, 11)).blockID);
+        Assert.Equal(0, Map.instance.GetBlock(new Vector3i(10, 3, 10)).blockID);
         Assert.Equal(0, World.Get<int>(Loadout.currentWeapon, "bulletsLeftInClip"));
     }
 
