@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -18,7 +19,7 @@ public static class Commands
   frames [N]                run N frames (default 1) of 1/60 s
   wait S                    run frames for S seconds
   show                      the scene, time and the active UI (texts, buttons, toggles, sliders, inputs, IMGUI)
-  inspect NAME              an object's components and their public values
+  inspect NAME              an object's components and their public values (a mixer group with its mixer's parameters)
   block X Y Z               a map cell: block id, energy, direction and light
   click NAME                click a button (NAME#2: the second one of that name)
   press NAME | release NAME press or release a touch button (fire, jump, reload ...)
@@ -322,6 +323,10 @@ public static class Commands
         if (value == null || (value is UnityEngine.Object && (UnityEngine.Object)value == null))
         {
             return "null";
+        }
+        if (value is AudioMixerGroup)
+        {
+            return "'" + ((AudioMixerGroup)value).name + "' of " + ((AudioMixerGroup)value).audioMixer;
         }
         if (value is UnityEngine.Object)
         {

@@ -23,6 +23,7 @@ public static class GameHost
         Engine.RegisterScene("menu", MenuScene.Build);
         Engine.RegisterScene("loading", LoadingScene.Build);
         Engine.RegisterScene("game", GameScene.Build);
+        Art.Mixer();
         Prefabs.Register();
 
         SceneManager.LoadScene("menu");

@@ -41,7 +41,7 @@ public static class GameScene
         InputControl input = levelObject.AddComponent<InputControl>();
         game.levelManager = level;
         level.watchCam = watchCam;
-        level.gameOverAudioClip = levelObject.AddComponent<AudioSource>();
+        level.gameOverAudioClip = Art.Source(levelObject, Art.sound);
         level.gameOverAudioClip.clip = Art.Clip("game_over", 3f);
         level.characterMaterials = new Material[9];
         for (int i = 0; i < 9; i++)
@@ -50,7 +50,7 @@ public static class GameScene
         }
 
         GameObject mapObject = new GameObject("MapManager");
-        mapObject.AddComponent<AudioSource>();
+        Art.Source(mapObject, Art.music);
         Mivalix.Network.NetworkView mapView = mapObject.AddComponent<Mivalix.Network.NetworkView>();
         mapView.viewID = MapViewID;
         mapView.AutoSyncPosition = mapView.AutoSyncRotation = mapView.AutoSyncScale = mapView.AutoSyncAnimation = false;

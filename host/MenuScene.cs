@@ -22,6 +22,10 @@ public static class MenuScene
         GameObject menuObject = new GameObject("MenuManager");
         MenuManager menu = menuObject.AddComponent<MenuManager>();
         menuObject.AddComponent<CommLayerPassive>();
+        // Wakes with the menu, so the saved sound and music options reach the mixer at startup.
+        OptionsManager manager = menuObject.AddComponent<OptionsManager>();
+        manager.musicMixer = Art.music;
+        manager.soundMixer = Art.sound;
 
         AdNetAds ads = new GameObject("AdNetAds").AddComponent<AdNetAds>();
         ads.appName = "game";
@@ -57,7 +61,7 @@ public static class MenuScene
         menu.mapDefinitions = new MapDefinition[4];
         menu.mapDefinitions[0] = MapPanel(canvas, "MapOffline", 1);
 
-        BuildOptions(canvas, menu);
+        BuildOptions(canvas, menu, manager);
         Ui.Button(canvas, "Info", "INFO", menu.InfoClick);
         Ui.Button(canvas, "Quit", "QUIT", menu.QuitApp);
 
@@ -98,12 +102,9 @@ public static class MenuScene
         return definition;
     }
 
-    static void BuildOptions(Transform canvas, MenuManager menu)
+    static void BuildOptions(Transform canvas, MenuManager menu, OptionsManager manager)
     {
         GameObject options = Ui.Object(canvas, "Options", false);
-        OptionsManager manager = options.AddComponent<OptionsManager>();
-        manager.musicMixer = new AudioMixerGroup { name = "Music", audioMixer = new AudioMixer { name = "Mixer" } };
-        manager.soundMixer = new AudioMixerGroup { name = "Sound", audioMixer = manager.musicMixer.audioMixer };
 
         Checked(Ui.Toggle(options.transform, "Sound", manager.OnSoundToggleChanged).gameObject, OptionType.Toggle, Options.SoundOn);
         Checked(Ui.Toggle(options.transform, "Music", manager.OnMusicToggleChanged, on => menu.PlayMusic()).gameObject, OptionType.Toggle, Options.MusicOn);

@@ -24,7 +24,7 @@ public static class Prefabs
 
     public static void Register()
     {
-        Engine.RegisterPrefab("MenuMusic", () => new GameObject("MenuMusic", typeof(AudioSource)));
+        Engine.RegisterPrefab("MenuMusic", () => Art.Source(new GameObject("MenuMusic"), Art.music).gameObject);
         foreach (Game game in System.Enum.GetValues(typeof(Game)))
         {
             for (int map = 1; map <= 6; map++)
@@ -80,7 +80,7 @@ public static class Prefabs
         particle.loop = loop;
         particle.duration = 1f;
         go.AddComponent<MeshRenderer>().sharedMaterial = Art.Material(name);
-        go.AddComponent<AudioSource>();
+        Art.Source(go, Art.sound);
         return go;
     }
 
@@ -127,7 +127,7 @@ public static class Prefabs
         networkPlayer.AutoSyncPosition = networkPlayer.AutoSyncRotation = networkPlayer.AutoSyncScale = networkPlayer.AutoSyncAnimation = false;
         networkPlayer.travelSound = Art.Clip("travel");
         networkPlayer.pickupSound = Art.Clip("pickup");
-        player.AddComponent<AudioSource>();
+        Art.Source(player, Art.sound);
         player.AddComponent<VoxelCharacterController>();
         player.AddComponent<CharacterMotor>();
         CapsuleCollider body = player.AddComponent<CapsuleCollider>();
@@ -183,7 +183,7 @@ public static class Prefabs
         GameObject traveller = Child(travel, "TimeTraveller", Vector3.zero);
         traveller.layer = 2;
         traveller.AddComponent<TimeTraveller>();
-        traveller.AddComponent<AudioSource>().clip = Art.Clip("time_travel");
+        Art.Source(traveller, Art.sound).clip = Art.Clip("time_travel");
         SphereCollider travellerZone = traveller.AddComponent<SphereCollider>();
         travellerZone.radius = 0.3f;
 
@@ -258,7 +258,7 @@ public static class Prefabs
         weapon.playerIdleAnimation = "idle_weapon";
         weapon.playerFireAnimation = "fire_weapon";
         weapon.playerReloadAnimation = "reload_weapon";
-        go.AddComponent<AudioSource>();
+        Art.Source(go, Art.sound);
         Art.Animation(go, "fire", "reload", "draw", "holster");
         Child(go, "RightHand", new Vector3(0f, -0.05f, -0.1f));
         Child(go, "RightHandRemote", new Vector3(0f, -0.05f, -0.1f));

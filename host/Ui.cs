@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
@@ -140,10 +141,29 @@ public class Slide : StateMachineBehaviour
 }
 
 /// <summary>
-/// Blank placeholders for the game's art: named sprites, sound clips, materials and textures.
+/// Blank placeholders for the game's art: named sprites, sound clips, materials and textures; and
+/// the game's one mixer.
 /// </summary>
 public static class Art
 {
+    /// <summary>The mixer asset's Music and Sound groups, shared by the scenes and prefabs.</summary>
+    public static AudioMixerGroup music, sound;
+
+    public static void Mixer()
+    {
+        AudioMixer mixer = new AudioMixer { name = "Mixer" };
+        music = new AudioMixerGroup { name = "Music", audioMixer = mixer };
+        sound = new AudioMixerGroup { name = "Sound", audioMixer = mixer };
+    }
+
+    /// <summary>An AudioSource that goes out through a group of the mixer.</summary>
+    public static AudioSource Source(GameObject go, AudioMixerGroup group)
+    {
+        AudioSource source = go.AddComponent<AudioSource>();
+        source.outputAudioMixerGroup = group;
+        return source;
+    }
+
     public static Sprite Sprite(string name)
     {
         Sprite sprite = UnityEngine.Sprite.Create(null, new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f));

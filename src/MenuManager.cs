@@ -508,8 +508,8 @@ public class MenuManager : NetworkBehaviour
 
     public void SetDefaultRoomCreate()
     {
-        SetBlueEra(mode + 1);
-        SetRedEra(mode + 1);
+        SetBlueEra(Prefs.GetInt("Era"));
+        SetRedEra(Prefs.GetInt("Era"));
         Prefs.SetInt("CreateOrJoin", 0);
     }
 

@@ -87,13 +87,19 @@ public class OfflineTests
     public void OptionsAreSavedAndApplied()
     {
         World.Boot();
+        Prefs.SetBool("Music", false, true);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("menu");
+        World.Run("frames 2");
+        // The saved "music off" reaches the mixer at the menu's start, the panel still closed.
+        OptionsManager options = World.Find<OptionsManager>("MenuManager");
+        float volume;
+        options.musicMixer.audioMixer.GetFloat("MusicVolume", out volume);
+        Assert.Equal(-80f, volume);
+
         World.Run("click OptionsButton");
         Assert.True(World.Find<Toggle>("Sound").isOn);
-        OptionsManager options = World.Find<OptionsManager>("Options");
-
         World.Run("toggle Sound off", "toggle Joystick off", "slide Sensitivity 2.5");
 
-        float volume;
         options.soundMixer.audioMixer.GetFloat("SoundVolume", out volume);
         Assert.Equal(-80f, volume);
         Assert.False(Prefs.GetBool("Sound", true));

@@ -127,6 +127,15 @@ public class OnlineRuleTests
     }
 
     [Fact]
+    public void ANewRoomTakesTheMenusEraForBothTeams()
+    {
+        World.Boot("CLASH");
+        World.Run("click SpaceAge", "click ConnectClash", "frames 5", "click TeamDeathmatch", "frames 5", "click NewRoom");
+        Assert.Equal(3, Prefs.GetInt("RedEra"));
+        Assert.Equal(3, Prefs.GetInt("BlueEra"));
+    }
+
+    [Fact]
     public void PropertiesSurviveTheirSerializedForm()
     {
         PropertyBase properties = new PropertyBase(null);

@@ -358,6 +358,7 @@ public class OnlineTests
         World.Run(Rpc(enemy, Me.viewID, "ConfirmKillRPC"), "frames 2");
         Assert.Equal(Me.ownerId, Room.Winner);
         Assert.Equal(GameManager.GameState.Finished, GameManager.instance.state);
+        World.NoErrors();
     }
 
     [Fact]
@@ -481,5 +482,6 @@ public class OnlineTests
         Assert.Contains("RPC PlayTravelSoundNetwork", World.Sent());
         Stand(12.5f, 4.5f);
         Assert.Equal(mySky, RenderSettings.skybox.name);
+        World.NoErrors();
     }
 }

@@ -31,6 +31,12 @@ namespace UnityEngine.Audio
             return true;
         }
 
+        // The mixer's name and its parameters, e.g. "Mixer (MusicVolume -80, SoundVolume 0)".
+        public override string ToString()
+        {
+            return name + " (" + string.Join(", ", parameters.ConvertAll(p => p.name + " " + p.value.ToString(System.Globalization.CultureInfo.InvariantCulture)).ToArray()) + ")";
+        }
+
         public bool GetFloat(string name, out float value)
         {
             Parameter p = parameters.Find(x => x.name == name);

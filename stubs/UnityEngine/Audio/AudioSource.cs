@@ -1,5 +1,8 @@
 // Stand-in for UnityEngine.AudioSource and AudioListener (Unity's engine is not available here):
-// what plays and for how long in game time, with the volume settings; no sound is made.
+// what plays and for how long in game time, with the volume settings and the mixer group it goes
+// out through; no sound is made.
+using UnityEngine.Audio;
+
 namespace UnityEngine
 {
     public class AudioSource : Behaviour
@@ -10,6 +13,8 @@ namespace UnityEngine
         float volumeValue = 1f;
         [SerializeField]
         float spatialBlendValue;
+        [SerializeField]
+        AudioMixerGroup outputValue;
         // Game times of the clip's play and of the end of the last one-shot; a clone doesn't play.
         float playStart = -1f;
         float playEnd = -1f;
@@ -31,6 +36,12 @@ namespace UnityEngine
         {
             get { return spatialBlendValue; }
             set { spatialBlendValue = Mathf.Clamp01(value); }
+        }
+
+        public AudioMixerGroup outputAudioMixerGroup
+        {
+            get { return outputValue; }
+            set { outputValue = value; }
         }
 
         public bool isPlaying

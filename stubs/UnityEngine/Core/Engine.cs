@@ -605,14 +605,21 @@ namespace UnityEngine
             }
         }
 
+        // Also what those Start calls create.
         static void StartPending()
         {
-            foreach (MonoBehaviour b in Running())
+            bool any = true;
+            while (any)
             {
-                if (!b.started && b.isActiveAndEnabled)
+                any = false;
+                foreach (MonoBehaviour b in Running())
                 {
-                    b.started = true;
-                    Send(b, "Start");
+                    if (!b.started && b.isActiveAndEnabled)
+                    {
+                        b.started = true;
+                        any = true;
+                        Send(b, "Start");
+                    }
                 }
             }
         }
