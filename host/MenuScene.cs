@@ -1,7 +1,6 @@
 using Mivalix;
 using Mivalix.Network;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
