@@ -152,7 +152,7 @@ public static class MenuScene
         MapDefinition quick = MapPanel(rooms.transform, "MapQuick", 4);
         menu.mapDefinitions[3] = quick;
         Ui.Button(rooms.transform, "QuickPlay", "QUICK PLAY", () => menu.gettingInformation.SetActive(true), () => JoinRandomRoom(quick));
-        Ui.Button(rooms.transform, "NewRoom", "CREATE ROOM", menu.SetDefaultRoomCreate, () => create.enabled = true);
+        Ui.Button(rooms.transform, "NewRoom", "CREATE ROOM", menu.SetDefaultRoomCreate, () => rooms.enabled = false, () => create.enabled = true);
         Ui.Button(rooms.transform, "LeaveLobby", "BACK", menu.LeaveLobby, () => rooms.enabled = false, () => lobbies.SetActive(true));
 
         menu.onlineCharSelectAnimator = Ui.Animator(create.gameObject);
@@ -164,7 +164,7 @@ public static class MenuScene
         Ui.Button(create.transform, "BlueSteamPunk", "BLUE: STEAM PUNK", () => menu.SetBlueEra(2));
         Ui.Button(create.transform, "BlueSpaceAge", "BLUE: SPACE AGE", () => menu.SetBlueEra(3));
         Ui.Button(create.transform, "Create", "CREATE", menu.StartOnlineGame);
-        Ui.Button(create.transform, "CancelCreate", "BACK", () => create.enabled = false);
+        Ui.Button(create.transform, "CancelCreate", "BACK", () => create.enabled = false, () => rooms.enabled = true);
     }
 
     static void Lobby(GameObject lobbies, Canvas rooms, MenuManager menu, string name, GameMode mode, out Text roomCount, out Text playerCount)

@@ -22,6 +22,7 @@ public static class OnlineCommands
   net spawn ID PREFAB [X Y Z]         remote player ID instantiates a prefab (prints its view id)
   net rpc ID VIEW METHOD [ARGS]       remote player ID calls an RPC on a view
   net stream ID VIEW [ARGS]           remote player ID sends a serialization stream to a view
+  net own ID VIEW                     remote player ID takes the ownership of a view
   net views                           the networked views here: id, owner, object
   net sent | net clear                what was sent to others, or forget it
   net drop                            the connection is lost
@@ -71,6 +72,9 @@ public static class OnlineCommands
                 break;
             case "stream":
                 Report(PhotonRemote.SendStream(int.Parse(words[1]), int.Parse(words[2]), words.Skip(3).Select(Parse).ToArray()), "sent");
+                break;
+            case "own":
+                Report(PhotonRemote.TransferOwnership(int.Parse(words[1]), int.Parse(words[2])), "view " + words[2] + " owned by player " + words[1]);
                 break;
             case "views":
                 foreach (PhotonView view in UnityEngine.Object.FindObjectsOfType<PhotonView>().Where(v => v.viewID != 0).GroupBy(v => v.viewID).Select(g => g.First()))

@@ -312,6 +312,8 @@ public static class Prefabs
         Art.Animation(flag.decorativeFlag, "shake");
         flag.carriedFlag = Child(go, "CarriedFlag", Vector3.zero);
         Art.Animation(flag.carriedFlag, "shake");
+        // The zone meets triggers only: on Ignore Raycast, shots pass it to the carrier.
+        go.layer = 2;
         SphereCollider zone = go.AddComponent<SphereCollider>();
         zone.isTrigger = true;
         zone.radius = 1f;
@@ -335,6 +337,7 @@ public static class Prefabs
         GameObject view = Child(barrel, "SiegeCamera", new Vector3(0f, 0.6f, -2.5f), "MainCamera");
         view.AddComponent<Camera>();
         weapon.cameraTransform = view.transform;
+        go.layer = 2;
         SphereCollider zone = go.AddComponent<SphereCollider>();
         zone.isTrigger = true;
         zone.radius = 2.5f;

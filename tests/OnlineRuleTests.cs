@@ -112,6 +112,22 @@ public class OnlineRuleTests
     }
 
     [Fact]
+    public void ShotsPassTheCarriedFlagsZoneToItsCarrier()
+    {
+        MasterOfAStartedMatch(GameMode.CaptureTheFlag);
+        FlagManager mine = Me.Team == Team.Red ? GameManager.instance.redFlag : GameManager.instance.blueFlag;
+        int enemy = World.AddRemotePlayer("Eve", mine.otherFlag.flagTeam, new Vector3(12.5f, 4f, 16.5f));
+        World.Run("net rpc " + enemy + " " + mine.viewID + " SyncPropertyRPC b:6 " + enemy, "net rpc " + enemy + " " + mine.viewID + " OnPickup", "frames 5");
+        Assert.Equal(enemy, mine.CarrierPlayerID);
+
+        Vector3 point;
+        float distance;
+        RaycastHit hit;
+        Assert.True(Damage.Raycast(new Vector3(12.5f, 5f, 13.5f), Vector3.forward, ~(1 << 2), out point, out distance, out hit, 10f));
+        Assert.Same(Remote(enemy).boneDefiner.gameObject, hit.collider.gameObject);
+    }
+
+    [Fact]
     public void RandomJoinTakesOnlyOpenRoomsOfTheModeAndMapWithSpaceLeft()
     {
         RoomInfo room = new RoomInfo("A", true, true, 4, 2, "1,1,2", GameMode.CaptureTheFlag, 0);

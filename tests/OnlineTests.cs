@@ -413,6 +413,13 @@ public class OnlineTests
         World.Run("key e tap");
         Assert.Equal(-1, siege.ControllingPlayer);
         Assert.Equal(CharacterState.Idle, Me.PlayerState);
+
+        // Eve takes the weapon over from her device, turns it, and this copy follows her stream.
+        Vector3 place = siege.transform.position;
+        World.Run("net own " + enemy + " " + siege.viewID, Rpc(enemy, siege.viewID, "SyncPropertyRPC b:0 " + enemy), "net stream " + enemy + " " + siege.viewID + " v:" + place.x + "," + place.y + "," + place.z + " q:0,90,0", "frames 30", "net clear", "frames 12");
+        Assert.Equal(enemy, siege.ownerId);
+        Assert.DoesNotContain("Stream of view " + siege.viewID + " ", World.Sent());
+        Assert.InRange(siege.transform.eulerAngles.y, 89f, 91f);
     }
 
     [Fact]

@@ -259,6 +259,26 @@ public static class PhotonRemote
         return true;
     }
 
+    /// <summary>A remote player takes a view of the current room, as its TransferOwnership would: this client's copy of the view gets it as owner.</summary>
+    public static bool TransferOwnership(int newOwner, int viewId)
+    {
+        PhotonPlayer p = RemotePlayer(newOwner, "TransferOwnership");
+        if (p == null)
+        {
+            return false;
+        }
+        PhotonCloud.CloudRoom r = PhotonNetwork.room.data;
+        PhotonCloud.Post(() =>
+        {
+            PhotonView view = PhotonCloud.InRoom(r) ? TargetView(viewId, "ownership") : null;
+            if (view != null)
+            {
+                view.ownerId = newOwner;
+            }
+        });
+        return true;
+    }
+
     /// <summary>Instantiates a prefab that a remote player owns, as its PhotonNetwork.Instantiate would; the id of the object's first view, or 0.</summary>
     public static int Spawn(int owner, string prefabName, Vector3 position, Quaternion rotation)
     {
