@@ -240,6 +240,7 @@ public class FlagManager : Mivalix.Network.NetworkView
         {
             NetworkPlayer player = GameManager.instance.players[playerID].GetComponent<NetworkPlayer>();
             carryingPlayer = player;
+            returnTimer = -1;
             decorativeFlag.SetActive(false);
             carriedFlag.SetActive(player.ID != Networking.ID);
         }

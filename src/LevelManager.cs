@@ -138,6 +138,7 @@ public class LevelManager : MonoBehaviour
         AdManager.OnRewardAdFailedToFetch -= OnRewardAdFailedToFetch;
         AdManager.OnRewardAdComplete -= OnRewardAdComplete;
         AdManager.OnRewardAdInComplete -= OnRewardAdInComplete;
+        NetworkPlayer.AssignWeapon -= ChangePlayerWeapon;
         StopMenuMusic();
     }
 
@@ -642,7 +643,7 @@ public class LevelManager : MonoBehaviour
         {
             Destroy(Map.instance.gameObject);
         }
-        StopMenuMusic();
+        StartCoroutine(StopMenuMusic());
 
         AdManager.LoadInterstitial(true);
 

@@ -44,6 +44,8 @@ public class Tracer {
 		trace.SetActive(true);
 		trace.transform.position = muzzle.position;
 		trace.transform.rotation = muzzle.rotation;
+		// A tracer still in flight starts a new trail at the muzzle.
+		trailRenderer.Clear();
 		direction = (target - muzzle.position).normalized;
 	}
 

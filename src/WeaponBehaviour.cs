@@ -414,11 +414,11 @@ public class WeaponBehaviour : MonoBehaviour
 		}
 		else if (isPlayerHit)
 		{
-			Damage.HitObject(playerHit, sprayDirection, damage, force);
+			Damage.HitObject(playerHit, sprayDirection, damage * Experience.GetXPDamageMultiplier(playerWeapons.weaponDamageCurve, Prefs.GetInt("Experience")), force);
 		}
 		else if (isMapHit)
 		{
-			characterController.ApplyDamageToMap(mapHit, 1, blockDamage);
+			characterController.ApplyDamageToMap(mapHit, 1, blockDamage * Experience.GetXPDamageMultiplier(playerWeapons.weaponDamageCurve, Prefs.GetInt("Experience")));
 		}
 	}
 

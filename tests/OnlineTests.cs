@@ -220,8 +220,11 @@ public class OnlineTests
         Stand(12.5f, 8.5f, 0f, 15f);
         Assert.Equal("cross_red", World.Find<Canvas>("GameCanvas").GetComponentsInChildren<Image>().First(i => i.name == "cross_blue").sprite.name);
 
+        // Level 20 doubles the Bow's 40, also with no block behind the player.
+        Prefs.SetInt("Experience", 9500, true);
+        Stand(12.5f, 8.5f);
         World.Run("net clear", "key f tap", "frames 2");
-        Assert.Contains("RPC GotDamageNetwork on view " + (enemy * 1000 + 1) + " to player " + enemy, World.Sent());
+        Assert.Contains("RPC GotDamageNetwork on view " + (enemy * 1000 + 1) + " to player " + enemy + " (80,", World.Sent());
     }
 
     [Fact]
@@ -301,6 +304,12 @@ public class OnlineTests
 
         World.Run("wait 7.5", "click Respawn", "wait 2.1");
         Stand(theirBase.x, theirBase.z);
+        Stand(12.5f, 12.5f);
+        World.Run(Rpc(enemy, Me.viewID, "GotDamageNetwork f:100 f:1 v:12,5,12 v:0,0,1 " + enemy), "frames 3", "wait 7.5", "click Respawn", "wait 2.1");
+        // Picked up again before its return time: it stays with the carrier past that time.
+        Stand(12.5f, 12.5f);
+        World.Run("wait 12");
+        Assert.Equal(Me.ID, theirs.CarrierPlayerID);
         Stand(myBase.x, myBase.z);
         Assert.Equal("2/2", (Me.Team == Team.Red ? GameManager.instance.redFlagText : GameManager.instance.blueFlagText).text);
         Assert.Equal(Me.Team == Team.Red ? 2 : 3, Room.Winner);
@@ -460,6 +469,8 @@ public class OnlineTests
         World.StartMatch();
         Assert.Contains("[Scene] menu loaded", World.Run("click Pause", "click LeaveMatch", "frames 5"));
         Assert.Null(PhotonNetwork.room);
+        // The game's level manager no longer hands out the weapons of the players.
+        Assert.Null(typeof(NetworkPlayer).GetField("AssignWeapon", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
         World.Run("frames 3");
         Assert.False(PhotonNetwork.connected);
 

@@ -142,5 +142,10 @@ namespace UnityEngine
             get { return timeValue; }
             set { timeValue = value; }
         }
+
+        /// <summary>Drops the trail's points; this stand-in keeps none.</summary>
+        public void Clear()
+        {
+        }
     }
 }
