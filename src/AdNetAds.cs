@@ -49,9 +49,11 @@ public class AdNetAds : MonoBehaviour {
 
 	void OnGUI(){
 		if (visible && adLoaded){
-			timer += Time.deltaTime;
+			// OnGUI runs once per GUI event; time moves on in the Repaint pass alone.
+			float deltaTime = Event.current.type == EventType.Repaint ? Time.deltaTime : 0;
+			timer += deltaTime;
 			float timer_mod = (int) (timer / 4) / 4f;
-			pos = Mathf.Lerp(pos, timer_mod, Time.deltaTime*8);
+			pos = Mathf.Lerp(pos, timer_mod, deltaTime*8);
 			GUI.depth = 10;
 			int height = (int)(Screen.height / 4.25f);
 			int width = height * 4;
@@ -67,7 +69,7 @@ public class AdNetAds : MonoBehaviour {
 					offset = Screen.height - height - (int)(height/8f);
 					break;
 			}
-			alpha = Mathf.Lerp(alpha, toAlpha, Time.deltaTime*4);
+			alpha = Mathf.Lerp(alpha, toAlpha, deltaTime*4);
 
 			if (alpha > 0.01f){
 				GUI.color = new Color(1, 1, 1, alpha);
