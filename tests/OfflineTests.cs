@@ -243,6 +243,15 @@ public class OfflineTests
         Assert.True(Map.instance.GetBlock(new Vector3i(10, 3, 10)).IsEmpty());
         Assert.Equal(30, Map.instance.GetBlock(new Vector3i(10, 3, 11)).energy);
         Assert.NotNull(World.Object("Particle_MEDIUM(Clone)"));
+
+        // The pooled effect plays again with the material copy it was given the first time.
+        Renderer effect = World.Object("Particle_MEDIUM(Clone)").GetComponent<Renderer>();
+        Material copy = effect.sharedMaterial;
+        Stand(10.5f, 11.5f, 90f);
+        World.Run("wait 2", "key f down", "frames 3", "key f up", "frames 5");
+        Assert.True(Map.instance.GetBlock(new Vector3i(10, 3, 11)).IsEmpty());
+        Assert.Equal(new Vector3(10.5f, 3.5f, 11.5f), effect.transform.position);
+        Assert.Same(copy, effect.sharedMaterial);
     }
 
     [Fact]

@@ -414,6 +414,16 @@ public class OnlineTests
         Assert.Equal(-1, siege.ControllingPlayer);
         Assert.Equal(CharacterState.Idle, Me.PlayerState);
 
+        // Shot dead while mounted: the camera drops once, and its place is kept for the respawn.
+        PlayerCharacterController controller = Me.GetComponent<PlayerCharacterController>();
+        World.Run("key e tap");
+        Vector3 eye = controller.mouseLook.transform.localPosition;
+        World.Run(Rpc(enemy, Me.viewID, "GotDamageNetwork f:100 f:10 v:8,5,8 v:0,0,1 " + enemy), "frames 2");
+        Assert.Equal(CharacterState.Die, Me.PlayerState);
+        Assert.Equal(-1, siege.ControllingPlayer);
+        Assert.Equal(eye.y - 1.4f, controller.mouseLook.transform.localPosition.y, 3);
+        Assert.Equal(eye, World.Get<Vector3>(controller, "mouseLookOriginal"));
+
         // Eve takes the weapon over from her device, turns it, and this copy follows her stream.
         Vector3 place = siege.transform.position;
         World.Run("net own " + enemy + " " + siege.viewID, Rpc(enemy, siege.viewID, "SyncPropertyRPC b:0 " + enemy), "net stream " + enemy + " " + siege.viewID + " v:" + place.x + "," + place.y + "," + place.z + " q:0,90,0", "frames 30", "net clear", "frames 12");

@@ -277,7 +277,7 @@ namespace Mivalix.Controllers
         {
             // Unlike move, this subtracts 5·dt linearly. A full stick at 60 fps reaches zero in
             // about 12 frames.
-            steerInput = steerInput.normalized * (steerInput.magnitude - Time.deltaTime * 5); // Joystick pushing back slowly.
+            steerInput = steerInput.normalized * Mathf.Max(0f, steerInput.magnitude - Time.deltaTime * 5); // Joystick pushing back slowly.
             if (steerInput.magnitude < 0.01f)
                 steerInput = Vector2.zero;
 

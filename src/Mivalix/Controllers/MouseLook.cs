@@ -17,6 +17,8 @@ namespace Mivalix.Controllers
 		private void Awake()
 		{
 			angles = transform.localEulerAngles;
+			if (angles.x > 180f)
+				angles.x -= 360f;
 			targetRotation = transform.localRotation;
 		}
 

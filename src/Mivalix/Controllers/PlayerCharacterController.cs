@@ -136,7 +136,7 @@ namespace Mivalix.Controllers
                 }
                 // The material array is cleared after use, so only the first controller to start
                 // with this level manager gets its arm materials set.
-                if (model < levelManager.characterMaterials.Length)
+                if (levelManager.characterMaterials != null && model < levelManager.characterMaterials.Length)
                 {
 
                     leftArmRenderer.material = levelManager.characterMaterials[model];
@@ -172,12 +172,11 @@ namespace Mivalix.Controllers
             if (sounds != null)
             {
                 // A clip is only restarted when nothing is playing or the picked name differs, so
-                // the same voice line doesn't cut itself off. The clip that actually plays is a
-                // second random pick and may differ from the one compared.
+                // the same voice line doesn't cut itself off.
                 AudioClip tempSound = sounds[UnityEngine.Random.Range(0, sounds.Length)];
                 if (!audioSource.isPlaying || tempSound.name != audioSource.clip.name)
                 {
-                    audioSource.clip = sounds[UnityEngine.Random.Range(0, sounds.Length)];
+                    audioSource.clip = tempSound;
                     audioSource.Play();
                 }
             }
@@ -544,9 +543,10 @@ namespace Mivalix.Controllers
                 ToggleControllableCamera(false);
                 controllingDevice.Controller = null;
             
-                // State goes to Idle before the Dismount event, and controllingDevice is cleared
-                // only after it, so listeners still see the device.
-                State = CharacterState.Idle;
+                // State goes to Idle (a dying character stays in Die) before the Dismount event,
+                // and controllingDevice is cleared only after it, so listeners still see the device.
+                if (state != CharacterState.Die)
+                    State = CharacterState.Idle;
 
                 if (Dismount != null)
                     Dismount(this, controllingDevice);

@@ -93,7 +93,7 @@ namespace Mivalix.Crosshair
 
         void OnGameResumed()
         {
-            ToggleCrosshair(true);
+            ToggleCrosshair(! scopeRect.gameObject.activeSelf);
         }
 
         void OnGamePaused()

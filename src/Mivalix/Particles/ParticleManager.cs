@@ -97,6 +97,8 @@ namespace Mivalix.Particles
 				particle.particleSystem = particle.go.GetComponent<ParticleSystem>();
 				particle.renderer = particle.particleSystem.GetComponent<Renderer>();
 				particle.sound = particle.go.GetComponent<AudioSource>();
+				// Assigned once: the reads below then reuse the renderer's own copy on every play.
+				particle.renderer.material = this.mapObjectMaterial;
 				this.particles[size].Add(particle);
 			}
 
@@ -104,7 +106,6 @@ namespace Mivalix.Particles
 
 			// Centres the effect in the block cell: block (2,5,7) plays at (2.5,5.5,7.5).
 			particle.go.transform.position = (Vector3)position + new Vector3(0.5f, 0.5f, 0.5f);
-			particle.renderer.material = this.mapObjectMaterial;
 			// Light is divided by 13 and floored at 0.3 so particles stay visible in the dark.
 			// Light 6 gives about 0.46.
 			float n = Mathf.Max(0.3f, LightComputerUtils.ComputeLight(position, SunLightmap.instance, Map.instance) / 13f);
