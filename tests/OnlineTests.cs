@@ -420,6 +420,7 @@ public class OnlineTests
         Assert.Equal(enemy, siege.ownerId);
         Assert.DoesNotContain("Stream of view " + siege.viewID + " ", World.Sent());
         Assert.InRange(siege.transform.eulerAngles.y, 89f, 91f);
+        World.NoErrors();
     }
 
     [Fact]

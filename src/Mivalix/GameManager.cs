@@ -159,10 +159,9 @@ namespace Mivalix
 
         private void Update()
         {
-            // The threshold is a literal 60 seconds; bestMasterCheckFrequency is not read here.
             // lastMasterCheck starts at 0, so the first election can run once the game has run
-            // past 60 seconds.
-            if (autoCheckForBestMaster && Time.time - lastMasterCheck > 60f)
+            // past bestMasterCheckFrequency seconds.
+            if (autoCheckForBestMaster && Time.time - lastMasterCheck > bestMasterCheckFrequency)
             {
                 ChooseNewMaster();
                 lastMasterCheck = Time.time;

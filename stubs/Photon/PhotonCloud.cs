@@ -526,8 +526,7 @@ internal static class PhotonCloud
             {
                 continue;
             }
-            // The game's NetworkView casts the stream it is handed to its NetworkStream, so streams are made as one.
-            PhotonStream stream = new Mivalix.Network.NetworkStream(true, null);
+            PhotonStream stream = new PhotonStream(true, null);
             PhotonMessageInfo info = new PhotonMessageInfo();
             foreach (UnityEngine.MonoBehaviour b in Observers(view))
             {
@@ -542,7 +541,7 @@ internal static class PhotonCloud
 
     internal static void ReadStream(PhotonView view, object[] data)
     {
-        PhotonStream stream = new Mivalix.Network.NetworkStream(false, data);
+        PhotonStream stream = new PhotonStream(false, data);
         PhotonMessageInfo info = new PhotonMessageInfo();
         foreach (UnityEngine.MonoBehaviour b in Observers(view))
         {

@@ -348,9 +348,9 @@ namespace Mivalix.Network
 					catch(Exception e)
 					{
 					}
-					www.Dispose();
-					www=null;
 				}
+				www.Dispose();
+				www=null;
 			}
 
 			// Falls back to "us" when no region was ever saved; a saved value that is not a

@@ -171,7 +171,7 @@ namespace Mivalix.Network
                 }
             }
 
-            OnStreamRead((NetworkStream)stream);
+            OnStreamRead(stream);
         }
 
         private void StreamWrite(PhotonStream stream)
@@ -205,7 +205,7 @@ namespace Mivalix.Network
             }
 
 
-            OnStreamWrite((NetworkStream)stream);
+            OnStreamWrite(stream);
         }
 
         private void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
@@ -238,8 +238,8 @@ namespace Mivalix.Network
         protected virtual void DSUpdateMine() { }
         protected virtual void DSUpdateOthers() { }
 
-        protected virtual void OnStreamRead(NetworkStream stream) { }
-        protected virtual void OnStreamWrite(NetworkStream stream) { }
+        protected virtual void OnStreamRead(PhotonStream stream) { }
+        protected virtual void OnStreamWrite(PhotonStream stream) { }
 
         protected virtual void OnStateSynced() { }
 
@@ -317,7 +317,7 @@ namespace Mivalix.Network
 
         public static object GetValue(Animator animator, int parameterID)
         {
-            // Lookup is by parameter nameHash. An unknown hash or Trigger type returns null.
+            // Lookup is by parameter nameHash. An unknown hash returns null; a Trigger reads as a bool.
             for (int i = 0; i < animator.parameters.Length; i++)
             {
                 if (animator.parameters[i].nameHash == parameterID)
@@ -326,6 +326,7 @@ namespace Mivalix.Network
                     switch (param.type)
                     {
                         case AnimatorControllerParameterType.Bool:
+                        case AnimatorControllerParameterType.Trigger:
                             return animator.GetBool(parameterID);
                         case AnimatorControllerParameterType.Float:
                             return animator.GetFloat(parameterID);
