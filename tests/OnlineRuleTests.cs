@@ -62,6 +62,9 @@ public class OnlineRuleTests
             Room.GameMode = (int)limit.Key;
             Assert.Equal(limit.Value, GameManager.instance.TimeLimit());
         }
+        // The last, ZombieInfection, has none: the match goes on.
+        World.Run("frames 2");
+        Assert.Equal(GameManager.GameState.Started, GameManager.instance.state);
     }
 
     [Fact]

@@ -169,9 +169,9 @@ namespace Mivalix
 
             if (isOnline)
             {
-                // Modes whose TimeLimit is 0 (Deathmatch, ZombieInfection, unknown) end on the
-                // first synced frame where the clock exceeds zero.
-                if (room.State == SyncState.Synced && Clock() > TimeLimit())
+                // Modes whose TimeLimit is 0 (Deathmatch, ZombieInfection, unknown) have no time
+                // limit.
+                if (room.State == SyncState.Synced && TimeLimit() > 0 && Clock() > TimeLimit())
                 {
                     EndGame();
                 }
@@ -261,8 +261,7 @@ namespace Mivalix
             if (!isOnline)
                 return 40 * 60;
 
-            // Values are in seconds. A return of 0 makes Update end the match almost at once for
-            // that mode.
+            // Values are in seconds. A return of 0 means no time limit for that mode.
             switch ((GameMode)room.GameMode)
             {
                 case GameMode.CaptureTheFlag:
