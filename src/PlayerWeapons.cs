@@ -115,10 +115,12 @@ public class PlayerWeapons : MonoBehaviour {
 		else {
 			if (characterController.State == CharacterState.ControlDevice) {
 				currentWeapon.gameObject.SetActive(false);
+				currentWeapon.weaponState = WeaponState.Holstered;
 				fpsHandsAnimation.CrossFade("siege_weapon_control", 0.5f);
 			}
 			else if (characterController.IsInWater()) {
 				currentWeapon.gameObject.SetActive(false);
+				currentWeapon.weaponState = WeaponState.Holstered;
 				fpsHandsAnimation.CrossFade("swim", 0.5f);
 				characterController.State = CharacterState.Swim;
 			}

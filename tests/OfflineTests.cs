@@ -201,6 +201,16 @@ public class OfflineTests
         World.Run("frames 30");
         Assert.Equal(CharacterState.Idle, Controller.State);
         Assert.True(Loadout.currentWeapon.gameObject.activeSelf);
+
+        // Into the water while the weapon is still being holstered for the next one, then out:
+        // the next switch is taken.
+        World.Run("key x tap");
+        Stand(2.5f, 2.5f);
+        Player.transform.position = new Vector3(8.5f, 4f, 8.5f);
+        World.Run("frames 30");
+        WeaponBehaviour drawn = Loadout.currentWeapon;
+        World.Run("key x tap", "frames 60");
+        Assert.NotSame(drawn, Loadout.currentWeapon);
     }
 
     [Fact]
