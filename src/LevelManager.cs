@@ -240,7 +240,7 @@ public class LevelManager : MonoBehaviour
                     break;
             }
 
-            player = (GameObject)Instantiate(Resources.Load<GameObject>("NetworkPrefabs/Player"), t.position + Vector3.up, t.rotation);
+            player = Instantiate(Resources.Load<GameObject>("NetworkPrefabs/Player"), t.position + Vector3.up, t.rotation);
 
             // Offline, the network components are removed from the shared player prefab so that it
             // runs only locally.
@@ -451,7 +451,7 @@ public class LevelManager : MonoBehaviour
         // case where no weapon is given.
         if (weapon != string.Empty)
         {
-            GameObject temp = (GameObject)Instantiate(Resources.Load<GameObject>("Weapons/" + weapon));
+            GameObject temp = Instantiate(Resources.Load<GameObject>("Weapons/" + weapon));
             temp.transform.parent = bone.transform;
             // The offset is negated so that the weapon's "RightHandRemote" point lands on the
             // bone's origin, which puts the grip in the hand.
@@ -825,7 +825,7 @@ public class LevelManager : MonoBehaviour
     {
         for (int i = 0; i < orderedPlayers.Count; i++)
         {
-            tempPlayerInfo = ((GameObject)Instantiate(playerInfoPrefab)).GetComponent<PlayerInfo>();
+            tempPlayerInfo = Instantiate(playerInfoPrefab).GetComponent<PlayerInfo>();
             tempPlayerInfo.transform.SetParent(parent, false);
             tempPlayerInfo.SetInfo(orderedPlayers[i].Name, orderedPlayers[i].Kill.ToString(), orderedPlayers[i].Death.ToString(), orderedPlayers[i].Score.ToString());
 
