@@ -451,19 +451,19 @@ public class LevelManager : MonoBehaviour
         // case where no weapon is given.
         if (weapon != string.Empty)
         {
-            GameObject temp = Instantiate(Resources.Load<GameObject>("Weapons/" + weapon));
-            temp.transform.parent = bone.transform;
+            GameObject weaponObject = Instantiate(Resources.Load<GameObject>("Weapons/" + weapon));
+            weaponObject.transform.parent = bone.transform;
             // The offset is negated so that the weapon's "RightHandRemote" point lands on the
             // bone's origin, which puts the grip in the hand.
-            temp.transform.localPosition = -temp.transform.FindChild("RightHandRemote").localPosition;
-            temp.transform.localRotation = temp.transform.FindChild("RightHandRemote").localRotation;
+            weaponObject.transform.localPosition = -weaponObject.transform.FindChild("RightHandRemote").localPosition;
+            weaponObject.transform.localRotation = weaponObject.transform.FindChild("RightHandRemote").localRotation;
 
             WeaponInfo wi;
-            wi.go = temp;
-            wi.animation = temp.GetComponentInChildren<Animation>();
-            wi.particle = temp.GetComponentInChildren<ParticleSystem>();
-            wi.audio = temp.GetComponentInChildren<AudioSource>();
-            wi.weaponBehaviour = temp.GetComponent<WeaponBehaviour>();
+            wi.go = weaponObject;
+            wi.animation = weaponObject.GetComponentInChildren<Animation>();
+            wi.particle = weaponObject.GetComponentInChildren<ParticleSystem>();
+            wi.audio = weaponObject.GetComponentInChildren<AudioSource>();
+            wi.weaponBehaviour = weaponObject.GetComponent<WeaponBehaviour>();
 
             return wi;
         }
@@ -513,10 +513,10 @@ public class LevelManager : MonoBehaviour
     {
         requestedRewardWeapon = weapon;
         rewardVideoButton.interactable = false;
-		Text button = rewardVideoButton.transform.FindChild("Text").GetComponent<Text>();
+		Text buttonText = rewardVideoButton.transform.FindChild("Text").GetComponent<Text>();
 		rewardVideoButton.transform.FindChild("Image").GetComponent<Image>().color = Color.gray;
-        button.text = "LOADING\nREWARD\nVIDEO...";
-		button.color = Color.green;
+        buttonText.text = "LOADING\nREWARD\nVIDEO...";
+		buttonText.color = Color.green;
 		rewardVideoAnimator.SetTrigger("slideInFromDown");
 		string adName = AdManager.LoadRewardAd();
 		// An empty ad name means the load failed immediately. The failure handler is called
@@ -531,20 +531,20 @@ public class LevelManager : MonoBehaviour
     {
         loadedRewarded = adId;
         rewardVideoButton.interactable = true;
-        Text button = rewardVideoButton.transform.FindChild("Text").GetComponent<Text>();
+        Text buttonText = rewardVideoButton.transform.FindChild("Text").GetComponent<Text>();
         rewardVideoButton.transform.FindChild("Image").GetComponent<Image>().color = Color.white;
-        button.text = "GET IT\nFREE FOR\nTHIS TIME";
-        button.color = Color.white;
+        buttonText.text = "GET IT\nFREE FOR\nTHIS TIME";
+        buttonText.color = Color.white;
     }
 
     public void OnRewardAdFailedToFetch(string adId)
     {
         loadedRewarded = null;
         rewardVideoButton.interactable = false;
-        Text button = rewardVideoButton.transform.FindChild("Text").GetComponent<Text>();
+        Text buttonText = rewardVideoButton.transform.FindChild("Text").GetComponent<Text>();
         rewardVideoButton.transform.FindChild("Image").GetComponent<Image>().color = Color.gray;
-        button.text = "REWARD\nNOT\nAVAILABLE";
-        button.color = Color.red;
+        buttonText.text = "REWARD\nNOT\nAVAILABLE";
+        buttonText.color = Color.red;
     }
 
     public void StartWatchingRewardVideo()
