@@ -46,7 +46,7 @@ namespace Mivalix.Ads {
 
         private static void AddListeners() {
 
-            HZInterstitialAd.AdDisplayListener iezapListener = delegate (string adState, string adTag) {
+            HZInterstitialAd.AdDisplayListener heyzapListener = delegate (string adState, string adTag) {
                 if (adState.Equals("available")) {
                     if (OnInterstitialLoaded != null)
                         OnInterstitialLoaded(adTag);
@@ -65,7 +65,7 @@ namespace Mivalix.Ads {
 
             };
 
-            HZInterstitialAd.SetDisplayListener(iezapListener);
+            HZInterstitialAd.SetDisplayListener(heyzapListener);
 
 
 
