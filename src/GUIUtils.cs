@@ -46,8 +46,7 @@ public class GUIUtils
         {
             for (int j = 0; j < xCount; j++)
             {
-                var rect = new Rect(mainRect.x + itemWidth * j, mainRect.y + itemHeight * i, itemWidth, itemHeight);
-                list.Add(rect);
+                list.Add(new Rect(mainRect.x + itemWidth * j, mainRect.y + itemHeight * i, itemWidth, itemHeight));
             }
         }
 

@@ -27,8 +27,7 @@ public class LoadingManager : MonoBehaviour
 
     private void CustomizeByAge()
     {
-        var modeAge = (int)Constants.gameMode;
-        background.sprite = backgrounds[modeAge];
+        background.sprite = backgrounds[(int)Constants.gameMode];
     }
 
     private IEnumerator LoadMap(int mapID)
@@ -38,8 +37,7 @@ public class LoadingManager : MonoBehaviour
 
         // Load asset
         var fileContents = Resources.Load<TextAsset>("Maps/" + Constants.gameMode.ToString() + "/map_" + mapID);
-        var bytes = fileContents.bytes;
-        MapLoader.Import(bytes);
+        MapLoader.Import(fileContents.bytes);
         yield return null;
 
         // Store

@@ -18,8 +18,7 @@ public class LookAtCamera : MonoBehaviour {
 		}
 		
 		if (camTransform != null) {
-			Quaternion newRotation = Quaternion.LookRotation (camTransform.forward);
-			gameObject.transform.rotation = newRotation;
+			gameObject.transform.rotation = Quaternion.LookRotation (camTransform.forward);
 		}
 	}
 }

@@ -215,8 +215,7 @@ public class MenuManager : NetworkBehaviour
     public void PopulateMapImages(int placement)
     {
         // Placements are 1-based, while mapDefinitions is 0-based.
-        MapDefinition md = mapDefinitions[placement - 1];
-        ChangeMap_ChangeMapEvent(md.gameObject, 0);
+        ChangeMap_ChangeMapEvent(mapDefinitions[placement - 1].gameObject, 0);
     }
 
     public void QuitApp()
