@@ -173,7 +173,7 @@ public class MenuManager : NetworkBehaviour
 
     public void PlayMusic()
     {
-        if (Prefs.GetBool("Music", true))
+        if (Prefs.GetBool(Options.MusicOn, true))
         {
             if (menuMusic == null)
             {
