@@ -49,9 +49,9 @@ public class PlayerWeapons : MonoBehaviour {
 		crosshair = GetComponentInParent<CrosshairBehaviour>();
 		characterController = GetComponentInParent<PlayerCharacterController>();
 
-		// Mode 4 loads the whole weapon array of the chosen era, in order. Other modes load four
+		// GunBeast loads the whole weapon array of the chosen era, in order. Other modes load four
 		// fixed slots: primary, secondary, melee, bare hands.
-		if (GameManager.instance.IsOnline() && GameManager.instance.room.GameMode == 4) {
+		if (GameManager.instance.IsOnline() && GameManager.instance.room.GameMode == (int)GameMode.GunBeast) {
 			weapons = new List<WeaponBehaviour>();
 			switch (Prefs.GetInt("Era")) {
 			case 1:
@@ -261,7 +261,7 @@ public class PlayerWeapons : MonoBehaviour {
 	}
 	
 	public void DropPickedupWeapons() {
-		if (GameManager.instance.room.GameMode != 4) {
+		if (GameManager.instance.room.GameMode != (int)GameMode.GunBeast) {
 			HolsterWeapon(false);
 			// Slots 0 to 3 are the fixed loadout; everything from index 4 up is removed.
 			for (int i = weapons.Count - 1; i > 3; i--) {
