@@ -54,13 +54,13 @@ public class PlayerWeapons : MonoBehaviour {
 		if (GameManager.instance.IsOnline() && GameManager.instance.room.GameMode == (int)GameMode.GunBeast) {
 			weapons = new List<WeaponBehaviour>();
 			switch (Prefs.GetInt("Era")) {
-			case 1:
+			case (int)TimeZone.StoneAge:
 				currentWeaponArray = stoneAgeWeapons;
 				break;
-			case 2:
+			case (int)TimeZone.SteamPunk:
 				currentWeaponArray = steamPunkWeapons;
 				break;
-			case 3:
+			case (int)TimeZone.SpaceZone:
 				currentWeaponArray = spaceAgeWeapons;
 				break;
 			}
