@@ -447,7 +447,7 @@ public class WeaponBehaviour : MonoBehaviour
 		}
 		else
 		{
-			GameObject projectile = (Instantiate(projectilePrefab, projectileMuzzle.position, projectileMuzzle.rotation) as GameObject);
+			GameObject projectile = Instantiate(projectilePrefab, projectileMuzzle.position, projectileMuzzle.rotation);
 			projectile.GetComponent<ProjectileAmmoManager>().Fire(cameraDirection, true, Team.None);
 		}
 

@@ -70,7 +70,7 @@ namespace Mivalix.Crosshair
                 // when the ray hits nothing within 250 units.
                 if (hitPlayer != null)
                 {
-                    switch ((GameMode) (byte)GameManager.instance.room.GameMode)
+                    switch ((GameMode)GameManager.instance.room.GameMode)
                     {
                         case GameMode.CaptureTheFlag:
                         case GameMode.TeamDeathmatch:

@@ -43,7 +43,7 @@ namespace Mivalix.Particles
 			if (particle == null)
 			{
 				particle = new ParticleData();
-				particle.go = GameObject.Instantiate(instance.particlePrefabs[size]) as GameObject;
+				particle.go = GameObject.Instantiate(instance.particlePrefabs[size]);
 				particle.particleSystem = particle.go.GetComponent<ParticleSystem>();
 				particle.renderer = particle.particleSystem.GetComponent<Renderer>();
 				particle.sound = particle.go.GetComponent<AudioSource>();
@@ -93,7 +93,7 @@ namespace Mivalix.Particles
 			if(particle == null)
 			{
 				particle = new ParticleData();
-				particle.go = GameObject.Instantiate(this.particlePrefabs[size]) as GameObject;
+				particle.go = GameObject.Instantiate(this.particlePrefabs[size]);
 				particle.particleSystem = particle.go.GetComponent<ParticleSystem>();
 				particle.renderer = particle.particleSystem.GetComponent<Renderer>();
 				particle.sound = particle.go.GetComponent<AudioSource>();
