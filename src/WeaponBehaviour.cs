@@ -580,7 +580,7 @@ public class WeaponBehaviour : MonoBehaviour
 		// Spread is in degrees and becomes an offset on a plane one unit ahead. For example, 2°
 		// gives a radius of up to tan(2°) ≈ 0.035. The radius is drawn uniformly rather than by
 		// area, so hits bunch toward the centre.
-		sprayDirectionRandomRadius = UnityEngine.Random.Range(0f, Mathf.Tan(currentSpread * 0.017453292f));
+		sprayDirectionRandomRadius = UnityEngine.Random.Range(0f, Mathf.Tan(currentSpread * Mathf.Deg2Rad));
 		sprayDirectionRandomAngle = UnityEngine.Random.Range(0f, 6.2831855f);
 		sprayDirectionVectorX = sprayDirectionRandomRadius * Mathf.Cos(sprayDirectionRandomAngle);
 		sprayDirectionVectorY = sprayDirectionRandomRadius * Mathf.Sin(sprayDirectionRandomAngle);
