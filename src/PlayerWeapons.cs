@@ -106,10 +106,10 @@ public class PlayerWeapons : MonoBehaviour {
 	/// weapons[currentIndex] is drawn. Otherwise the hands switch to the device or swim pose when
 	/// needed.
 	/// </summary>
-	public void OnWeaponHolstered(WeaponBehaviour w) {
+	public void OnWeaponHolstered(WeaponBehaviour weapon) {
 		if (draw) {
-			w.gameObject.SetActive(false);
-			w.weaponState = WeaponState.Holstered;
+			weapon.gameObject.SetActive(false);
+			weapon.weaponState = WeaponState.Holstered;
 			DrawWeapon();
 		}
 		else {
@@ -243,13 +243,13 @@ public class PlayerWeapons : MonoBehaviour {
 		go.transform.localPosition = -go.transform.FindChild("RightHand").localPosition * fpsCameraScale;
 		go.transform.localRotation = go.transform.FindChild("RightHand").localRotation;
 
-		WeaponBehaviour b = go.GetComponent<WeaponBehaviour>();
+		WeaponBehaviour weapon = go.GetComponent<WeaponBehaviour>();
 
-		b.Build(this, characterController);
+		weapon.Build(this, characterController);
 		// The weapon's state is forwarded to whoever subscribes to PlayerWeapons, now or later.
-		b.WeaponStateChanged += HandleAllWeaponEvents;
-		b.fpsHandAnimation = fpsHandsAnimation;
-		weapons.Add(b);
+		weapon.WeaponStateChanged += HandleAllWeaponEvents;
+		weapon.fpsHandAnimation = fpsHandsAnimation;
+		weapons.Add(weapon);
 		// Only the first weapon starts visible.
 		go.SetActive(index == 0);
 
