@@ -204,7 +204,7 @@ namespace Mivalix.Crosshair
             }
         }
 
-        Sprite tempCross;
+        Sprite crossSprite;
 
         private void SetCrosshairColor(CrosshairColor color)
         {
@@ -212,19 +212,19 @@ namespace Mivalix.Crosshair
             switch (color)
             {
                 case CrosshairColor.Blue:
-                    tempCross = crossBlue;
+                    crossSprite = crossBlue;
                     break;
                 case CrosshairColor.Red:
-                    tempCross = crossRed;
+                    crossSprite = crossRed;
                     break;
                 case CrosshairColor.Green:
-                    tempCross = crossGreen;
+                    crossSprite = crossGreen;
                     break;
             }
-            crossUpImage.sprite = tempCross;
-            crossDownImage.sprite = tempCross;
-            crossLeftImage.sprite = tempCross;
-            crossRightImage.sprite = tempCross;
+            crossUpImage.sprite = crossSprite;
+            crossDownImage.sprite = crossSprite;
+            crossLeftImage.sprite = crossSprite;
+            crossRightImage.sprite = crossSprite;
         }
         #endregion
     }
