@@ -17,20 +17,20 @@ namespace Mivalix.Particles
 		/// Uses the instance set in Awake, so a ParticleManager must have woken first. The last one
 		/// to wake serves every call.
 		/// </summary>
-		public static void InstantiateOne(ParticleType size, Vector3 position, Quaternion rotation)
+		public static void InstantiateOne(ParticleType type, Vector3 position, Quaternion rotation)
 		{
 			// Prefabs load on first use from Resources, named by enum value, e.g.
 			// CrackParticles/Particle_SMALL.
-			if (!instance.particlePrefabs.ContainsKey(size))
-				instance.particlePrefabs.Add(size, Resources.Load<GameObject>("CrackParticles/Particle_" + size.ToString()));
+			if (!instance.particlePrefabs.ContainsKey(type))
+				instance.particlePrefabs.Add(type, Resources.Load<GameObject>("CrackParticles/Particle_" + type.ToString()));
 
-			if (!instance.particles.ContainsKey(size))
-				instance.particles.Add(size, new List<ParticleData>());
+			if (!instance.particles.ContainsKey(type))
+				instance.particles.Add(type, new List<ParticleData>());
 
 			ParticleData particle = null;
-			for (int i = 0; i < instance.particles[size].Count; i++)
+			for (int i = 0; i < instance.particles[type].Count; i++)
 			{
-				ParticleData data = instance.particles[size][i];
+				ParticleData data = instance.particles[type][i];
 				// Only systems whose run has ended are free. If none is free, a new object is
 				// added to the pool.
 				if (Time.time > data.lastActivated + data.particleSystem.duration)
@@ -43,11 +43,11 @@ namespace Mivalix.Particles
 			if (particle == null)
 			{
 				particle = new ParticleData();
-				particle.go = GameObject.Instantiate(instance.particlePrefabs[size]);
+				particle.go = GameObject.Instantiate(instance.particlePrefabs[type]);
 				particle.particleSystem = particle.go.GetComponent<ParticleSystem>();
 				particle.renderer = particle.particleSystem.GetComponent<Renderer>();
 				particle.sound = particle.go.GetComponent<AudioSource>();
-				instance.particles[size].Add(particle);
+				instance.particles[type].Add(particle);
 			}
 
 			// Marks this object busy until lastActivated plus its duration.
@@ -108,7 +108,7 @@ namespace Mivalix.Particles
 			particle.go.transform.position = (Vector3)position + new Vector3(0.5f, 0.5f, 0.5f);
 			// Light is divided by 13 and floored at 0.3 so particles stay visible in the dark.
 			// Light 6 gives about 0.46.
-			float n = Mathf.Max(0.3f, LightComputerUtils.ComputeLight(position, SunLightmap.instance, Map.instance) / 13f);
+			float lightLevel = Mathf.Max(0.3f, LightComputerUtils.ComputeLight(position, SunLightmap.instance, Map.instance) / 13f);
 			Face[] faces = Face.GetFaceList(block.block);
 			if(faces.Length > 0)
 			{
@@ -120,7 +120,7 @@ namespace Mivalix.Particles
 				particle.renderer.material.mainTextureOffset = rect.position + new Vector2(rect.size.x * UnityEngine.Random.Range(3f, 9f) / 12f, rect.size.y * UnityEngine.Random.Range(3f, 9f) / 12f);
 				particle.renderer.material.mainTextureScale = rect.size / 6f;
 			}
-			particle.renderer.material.SetColor("_Light", new Color(n, n, n, 1f));
+			particle.renderer.material.SetColor("_Light", new Color(lightLevel, lightLevel, lightLevel, 1f));
 			particle.particleSystem.Play();
 			if (particle.sound != null && block.block != null)
 			{
