@@ -15,8 +15,7 @@ public class TracerBehaviour : MonoBehaviour {
 		tracers = new List<Tracer>();
 
 		for (int i = 0; i < 10; i++) {
-			Tracer t = new Tracer(this, material);
-			tracers.Add(t);
+			tracers.Add(new Tracer(this, material));
 		}
 		lastFiredTracer = 0;
 	}

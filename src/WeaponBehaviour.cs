@@ -735,9 +735,7 @@ public class WeaponBehaviour : MonoBehaviour
 
 	private void OnButtonDown(int keyCode)
 	{
-		WeaponKeyCode key = (WeaponKeyCode)keyCode;
-
-		switch (key)
+		switch ((WeaponKeyCode)keyCode)
 		{
 			case WeaponKeyCode.Fire:
 				isFirstShot = true;
@@ -752,9 +750,7 @@ public class WeaponBehaviour : MonoBehaviour
 
 	private void OnButtonHold(int keyCode)
 	{
-		WeaponKeyCode key = (WeaponKeyCode)keyCode;
-
-		switch (key)
+		switch ((WeaponKeyCode)keyCode)
 		{
 			case WeaponKeyCode.Fire:
 				if (weaponState == WeaponState.Drawn || weaponState == WeaponState.Firing)
@@ -767,9 +763,7 @@ public class WeaponBehaviour : MonoBehaviour
 
 	private void OnButtonUp(int keyCode)
 	{
-		WeaponKeyCode key = (WeaponKeyCode)keyCode;
-
-		switch (key)
+		switch ((WeaponKeyCode)keyCode)
 		{
 			case WeaponKeyCode.Fire:
 				// Only Melee and Rifle return to Drawn on release. Other types stay in Firing
