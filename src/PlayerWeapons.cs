@@ -49,18 +49,18 @@ public class PlayerWeapons : MonoBehaviour {
 		crosshair = GetComponentInParent<CrosshairBehaviour>();
 		characterController = GetComponentInParent<PlayerCharacterController>();
 
-		// Mode 4 loads the whole weapon array of the chosen era, in order. Other modes load four
+		// GunBeast loads the whole weapon array of the chosen era, in order. Other modes load four
 		// fixed slots: primary, secondary, melee, bare hands.
-		if (GameManager.instance.IsOnline() && GameManager.instance.room.GameMode == 4) {
+		if (GameManager.instance.IsOnline() && GameManager.instance.room.GameMode == (int)GameMode.GunBeast) {
 			weapons = new List<WeaponBehaviour>();
 			switch (Prefs.GetInt("Era")) {
-			case 1:
+			case (int)TimeZone.StoneAge:
 				currentWeaponArray = stoneAgeWeapons;
 				break;
-			case 2:
+			case (int)TimeZone.SteamPunk:
 				currentWeaponArray = steamPunkWeapons;
 				break;
-			case 3:
+			case (int)TimeZone.SpaceZone:
 				currentWeaponArray = spaceAgeWeapons;
 				break;
 			}
@@ -106,10 +106,10 @@ public class PlayerWeapons : MonoBehaviour {
 	/// weapons[currentIndex] is drawn. Otherwise the hands switch to the device or swim pose when
 	/// needed.
 	/// </summary>
-	public void OnWeaponHolstered(WeaponBehaviour w) {
+	public void OnWeaponHolstered(WeaponBehaviour weapon) {
 		if (draw) {
-			w.gameObject.SetActive(false);
-			w.weaponState = WeaponState.Holstered;
+			weapon.gameObject.SetActive(false);
+			weapon.weaponState = WeaponState.Holstered;
 			DrawWeapon();
 		}
 		else {
@@ -243,13 +243,13 @@ public class PlayerWeapons : MonoBehaviour {
 		go.transform.localPosition = -go.transform.FindChild("RightHand").localPosition * fpsCameraScale;
 		go.transform.localRotation = go.transform.FindChild("RightHand").localRotation;
 
-		WeaponBehaviour b = go.GetComponent<WeaponBehaviour>();
+		WeaponBehaviour weapon = go.GetComponent<WeaponBehaviour>();
 
-		b.Build(this, characterController);
+		weapon.Build(this, characterController);
 		// The weapon's state is forwarded to whoever subscribes to PlayerWeapons, now or later.
-		b.WeaponStateChanged += HandleAllWeaponEvents;
-		b.fpsHandAnimation = fpsHandsAnimation;
-		weapons.Add(b);
+		weapon.WeaponStateChanged += HandleAllWeaponEvents;
+		weapon.fpsHandAnimation = fpsHandsAnimation;
+		weapons.Add(weapon);
 		// Only the first weapon starts visible.
 		go.SetActive(index == 0);
 
@@ -261,7 +261,7 @@ public class PlayerWeapons : MonoBehaviour {
 	}
 	
 	public void DropPickedupWeapons() {
-		if (GameManager.instance.room.GameMode != 4) {
+		if (GameManager.instance.room.GameMode != (int)GameMode.GunBeast) {
 			HolsterWeapon(false);
 			// Slots 0 to 3 are the fixed loadout; everything from index 4 up is removed.
 			for (int i = weapons.Count - 1; i > 3; i--) {

@@ -447,7 +447,7 @@ public class WeaponBehaviour : MonoBehaviour
 		}
 		else
 		{
-			GameObject projectile = (Instantiate(projectilePrefab, projectileMuzzle.position, projectileMuzzle.rotation) as GameObject);
+			GameObject projectile = Instantiate(projectilePrefab, projectileMuzzle.position, projectileMuzzle.rotation);
 			projectile.GetComponent<ProjectileAmmoManager>().Fire(cameraDirection, true, Team.None);
 		}
 
@@ -580,7 +580,7 @@ public class WeaponBehaviour : MonoBehaviour
 		// Spread is in degrees and becomes an offset on a plane one unit ahead. For example, 2°
 		// gives a radius of up to tan(2°) ≈ 0.035. The radius is drawn uniformly rather than by
 		// area, so hits bunch toward the centre.
-		sprayDirectionRandomRadius = UnityEngine.Random.Range(0f, Mathf.Tan(currentSpread * 0.017453292f));
+		sprayDirectionRandomRadius = UnityEngine.Random.Range(0f, Mathf.Tan(currentSpread * Mathf.Deg2Rad));
 		sprayDirectionRandomAngle = UnityEngine.Random.Range(0f, 6.2831855f);
 		sprayDirectionVectorX = sprayDirectionRandomRadius * Mathf.Cos(sprayDirectionRandomAngle);
 		sprayDirectionVectorY = sprayDirectionRandomRadius * Mathf.Sin(sprayDirectionRandomAngle);
@@ -735,9 +735,7 @@ public class WeaponBehaviour : MonoBehaviour
 
 	private void OnButtonDown(int keyCode)
 	{
-		WeaponKeyCode key = (WeaponKeyCode)keyCode;
-
-		switch (key)
+		switch ((WeaponKeyCode)keyCode)
 		{
 			case WeaponKeyCode.Fire:
 				isFirstShot = true;
@@ -752,9 +750,7 @@ public class WeaponBehaviour : MonoBehaviour
 
 	private void OnButtonHold(int keyCode)
 	{
-		WeaponKeyCode key = (WeaponKeyCode)keyCode;
-
-		switch (key)
+		switch ((WeaponKeyCode)keyCode)
 		{
 			case WeaponKeyCode.Fire:
 				if (weaponState == WeaponState.Drawn || weaponState == WeaponState.Firing)
@@ -767,9 +763,7 @@ public class WeaponBehaviour : MonoBehaviour
 
 	private void OnButtonUp(int keyCode)
 	{
-		WeaponKeyCode key = (WeaponKeyCode)keyCode;
-
-		switch (key)
+		switch ((WeaponKeyCode)keyCode)
 		{
 			case WeaponKeyCode.Fire:
 				// Only Melee and Rifle return to Drawn on release. Other types stay in Firing
