@@ -37,17 +37,17 @@ public class FlagManager : Mivalix.Network.NetworkView
     {
         get
         {
-            var x = (float)properties.Get(0, 0f);
-            var y = (float)properties.Get(1, 0f);
-            var z = (float)properties.Get(2, 0f);
+            var x = (float)properties.Get((byte)FlagProperty.PositionX, 0f);
+            var y = (float)properties.Get((byte)FlagProperty.PositionY, 0f);
+            var z = (float)properties.Get((byte)FlagProperty.PositionZ, 0f);
             return new Vector3(x, y, z);
         }
 
         set
         {
-            properties.Sync(0, value.x);
-            properties.Sync(1, value.y);
-            properties.Sync(2, value.z);
+            properties.Sync((byte)FlagProperty.PositionX, value.x);
+            properties.Sync((byte)FlagProperty.PositionY, value.y);
+            properties.Sync((byte)FlagProperty.PositionZ, value.z);
         }
     }
 
@@ -56,25 +56,25 @@ public class FlagManager : Mivalix.Network.NetworkView
     {
         get
         {
-            var x = (float)properties.Get(3, 0f);
-            var y = (float)properties.Get(4, 0f);
-            var z = (float)properties.Get(5, 0f);
+            var x = (float)properties.Get((byte)FlagProperty.HomePositionX, 0f);
+            var y = (float)properties.Get((byte)FlagProperty.HomePositionY, 0f);
+            var z = (float)properties.Get((byte)FlagProperty.HomePositionZ, 0f);
             return new Vector3(x, y, z);
         }
 
         set
         {
-            properties.Sync(3, value.x);
-            properties.Sync(4, value.y);
-            properties.Sync(5, value.z);
+            properties.Sync((byte)FlagProperty.HomePositionX, value.x);
+            properties.Sync((byte)FlagProperty.HomePositionY, value.y);
+            properties.Sync((byte)FlagProperty.HomePositionZ, value.z);
         }
     }
 
     // syncvar
     public int CarrierPlayerID
     {
-        get { return (int)properties.Get(6, -1); }
-        set { properties.Sync(6, value); }
+        get { return (int)properties.Get((byte)FlagProperty.CarrierPlayerID, -1); }
+        set { properties.Sync((byte)FlagProperty.CarrierPlayerID, value); }
     }
 
     protected void Awake()
@@ -219,7 +219,7 @@ public class FlagManager : Mivalix.Network.NetworkView
     {
         if (CarrierPlayerID != -1)
         {
-            properties[6] = -1;
+            properties[(byte)FlagProperty.CarrierPlayerID] = -1;
         }
 
         carryingPlayer = null;
