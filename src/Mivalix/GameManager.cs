@@ -540,26 +540,26 @@ namespace Mivalix
                         {
                             // Winner 3 marks Blue and 2 marks Red. If both reach the target in the
                             // same update, Red is written last and wins; EndGame runs only once.
-                            room.Winner = 3;
+                            room.Winner = (int)Team.Blue;
                             EndGame();
                         }
 
                         if (room.RedTeamScore >= CAPTURE_THE_FLAG_POINTS)
                         {
-                            room.Winner = 2;
+                            room.Winner = (int)Team.Red;
                             EndGame();
                         }
                         break;
                     case GameMode.TeamDeathmatch:
                         if(room.BlueTeamScore >= TEAM_DEATHMATCH_POINTS)
                         {
-                            room.Winner = 3;
+                            room.Winner = (int)Team.Blue;
                             EndGame();
                         }
 
                         if(room.RedTeamScore >= TEAM_DEATHMATCH_POINTS)
                         {
-                            room.Winner = 2;
+                            room.Winner = (int)Team.Red;
                             EndGame();
                         }
                         break;
