@@ -252,7 +252,7 @@ public class NetworkPlayer : PlayerView {
         }
         
 		public void FireSiegeWeapon(string prefabName, Vector3 position, Quaternion rotation, Vector3 direction, bool ownedByMe, Vector3 offsetThirdParty) {
-			(Instantiate(UnityEngine.Resources.Load<GameObject>("Projectiles/" + prefabName), position, rotation) as GameObject).GetComponent<ProjectileAmmoManager>().Fire(direction, ownedByMe, Team);
+			Instantiate(UnityEngine.Resources.Load<GameObject>("Projectiles/" + prefabName), position, rotation).GetComponent<ProjectileAmmoManager>().Fire(direction, ownedByMe, Team);
 			if (ownedByMe) {
 				properties.view.RPC("FireSiegeWeaponNetwork", NetworkTarget.Others, prefabName, position + rotation * offsetThirdParty, rotation, direction);
 			}

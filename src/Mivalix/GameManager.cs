@@ -644,7 +644,7 @@ namespace Mivalix
             blueFlag.OnFlagCapture += (OnCaptureBlueFlag);
             redFlag.OnFlagCapture += (OnCaptureRedFlag);
 
-            if ((int)room.GameMode == (int)GameMode.CaptureTheFlag)
+            if (room.GameMode == (int)GameMode.CaptureTheFlag)
             {
                 flagsUI.SetActive(true);
                 redFlagText.text = room.RedTeamScore + "/" + CAPTURE_THE_FLAG_POINTS;
