@@ -252,8 +252,7 @@ namespace Mivalix
             // gives 12 minutes and 34 seconds.
             int minutes = (int)t / 60;
             int seconds = (int)t % 60;
-            string hhmmss = minutes.ToString("00") + ":" + seconds.ToString("00");
-            return hhmmss;
+            return minutes.ToString("00") + ":" + seconds.ToString("00");
         }
 
         public float TimeLimit()
