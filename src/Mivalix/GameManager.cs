@@ -568,9 +568,9 @@ namespace Mivalix
             }
         }
 
-        private void SyncClock(float delay)
+        private void SyncClock(float masterLevelTime)
         {
-            player.DeltaTime = Time.timeSinceLevelLoad - delay;
+            player.DeltaTime = Time.timeSinceLevelLoad - masterLevelTime;
         }
 
         private void PlayerView_OnPlayerConnected(PlayerView newPlayer)
