@@ -204,9 +204,9 @@ public class NetworkPlayer : PlayerView {
 			base.DSStart();
 		}
 
-        private void NetworkPlayer_WeaponChanged(WeaponBehaviour obj) {
-            if (obj != null) {
-                Weapon = obj.weaponPrefab;
+        private void NetworkPlayer_WeaponChanged(WeaponBehaviour weapon) {
+            if (weapon != null) {
+                Weapon = weapon.weaponPrefab;
             } else {
                 Weapon = string.Empty;
             }
@@ -280,9 +280,9 @@ public class NetworkPlayer : PlayerView {
 		protected void OnTriggerEnter(Collider col) {
 			if (IsMine() && PlayerState != CharacterState.Die) {
 				if (col.CompareTag("Weapon")) {
-					string preferedWeapon = col.GetComponent<WeaponBehaviour>().weaponPrefab;
-					if (!playerWeapons.HasWeapon(preferedWeapon)) {
-						playerWeapons.InstantiateWeapon(preferedWeapon, 1);
+					string weaponPrefab = col.GetComponent<WeaponBehaviour>().weaponPrefab;
+					if (!playerWeapons.HasWeapon(weaponPrefab)) {
+						playerWeapons.InstantiateWeapon(weaponPrefab, 1);
 						properties.view.RPC("WeaponGrabbedNetwork", NetworkTarget.Others, col.gameObject.name);
 						Destroy(col.gameObject);
 						LevelManager.PlayClipAtPoint(pickupSound, transform.position);
