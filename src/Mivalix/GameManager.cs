@@ -351,7 +351,7 @@ namespace Mivalix
             }
             else
             {
-                player.Era = player.Team == Team.Red ? Prefs.GetInt("RedEra") : Prefs.GetInt("BlueEra"); ;
+                player.Era = player.Team == Team.Red ? Prefs.GetInt("RedEra") : Prefs.GetInt("BlueEra");
             }
         }
 
