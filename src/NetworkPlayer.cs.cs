@@ -204,9 +204,9 @@ public class NetworkPlayer : PlayerView {
 			base.DSStart();
 		}
 
-        private void NetworkPlayer_WeaponChanged(WeaponBehaviour obj) {
-            if (obj != null) {
-                Weapon = obj.weaponPrefab;
+        private void NetworkPlayer_WeaponChanged(WeaponBehaviour weapon) {
+            if (weapon != null) {
+                Weapon = weapon.weaponPrefab;
             } else {
                 Weapon = string.Empty;
             }
@@ -252,7 +252,7 @@ public class NetworkPlayer : PlayerView {
         }
         
 		public void FireSiegeWeapon(string prefabName, Vector3 position, Quaternion rotation, Vector3 direction, bool ownedByMe, Vector3 offsetThirdParty) {
-			(Instantiate(UnityEngine.Resources.Load<GameObject>("Projectiles/" + prefabName), position, rotation) as GameObject).GetComponent<ProjectileAmmoManager>().Fire(direction, ownedByMe, Team);
+			Instantiate(UnityEngine.Resources.Load<GameObject>("Projectiles/" + prefabName), position, rotation).GetComponent<ProjectileAmmoManager>().Fire(direction, ownedByMe, Team);
 			if (ownedByMe) {
 				properties.view.RPC("FireSiegeWeaponNetwork", NetworkTarget.Others, prefabName, position + rotation * offsetThirdParty, rotation, direction);
 			}
@@ -280,9 +280,9 @@ public class NetworkPlayer : PlayerView {
 		protected void OnTriggerEnter(Collider col) {
 			if (IsMine() && PlayerState != CharacterState.Die) {
 				if (col.CompareTag("Weapon")) {
-					string preferedWeapon = col.GetComponent<WeaponBehaviour>().weaponPrefab;
-					if (!playerWeapons.HasWeapon(preferedWeapon)) {
-						playerWeapons.InstantiateWeapon(preferedWeapon, 1);
+					string weaponPrefab = col.GetComponent<WeaponBehaviour>().weaponPrefab;
+					if (!playerWeapons.HasWeapon(weaponPrefab)) {
+						playerWeapons.InstantiateWeapon(weaponPrefab, 1);
 						properties.view.RPC("WeaponGrabbedNetwork", NetworkTarget.Others, col.gameObject.name);
 						Destroy(col.gameObject);
 						LevelManager.PlayClipAtPoint(pickupSound, transform.position);

@@ -252,8 +252,7 @@ namespace Mivalix
             // gives 12 minutes and 34 seconds.
             int minutes = (int)t / 60;
             int seconds = (int)t % 60;
-            string hhmmss = minutes.ToString("00") + ":" + seconds.ToString("00");
-            return hhmmss;
+            return minutes.ToString("00") + ":" + seconds.ToString("00");
         }
 
         public float TimeLimit()
@@ -352,7 +351,7 @@ namespace Mivalix
             }
             else
             {
-                player.Era = player.Team == Team.Red ? Prefs.GetInt("RedEra") : Prefs.GetInt("BlueEra"); ;
+                player.Era = player.Team == Team.Red ? Prefs.GetInt("RedEra") : Prefs.GetInt("BlueEra");
             }
         }
 
@@ -540,26 +539,26 @@ namespace Mivalix
                         {
                             // Winner 3 marks Blue and 2 marks Red. If both reach the target in the
                             // same update, Red is written last and wins; EndGame runs only once.
-                            room.Winner = 3;
+                            room.Winner = (int)Team.Blue;
                             EndGame();
                         }
 
                         if (room.RedTeamScore >= CAPTURE_THE_FLAG_POINTS)
                         {
-                            room.Winner = 2;
+                            room.Winner = (int)Team.Red;
                             EndGame();
                         }
                         break;
                     case GameMode.TeamDeathmatch:
                         if(room.BlueTeamScore >= TEAM_DEATHMATCH_POINTS)
                         {
-                            room.Winner = 3;
+                            room.Winner = (int)Team.Blue;
                             EndGame();
                         }
 
                         if(room.RedTeamScore >= TEAM_DEATHMATCH_POINTS)
                         {
-                            room.Winner = 2;
+                            room.Winner = (int)Team.Red;
                             EndGame();
                         }
                         break;
@@ -569,9 +568,9 @@ namespace Mivalix
             }
         }
 
-        private void SyncClock(float delay)
+        private void SyncClock(float masterLevelTime)
         {
-            player.DeltaTime = Time.timeSinceLevelLoad - delay;
+            player.DeltaTime = Time.timeSinceLevelLoad - masterLevelTime;
         }
 
         private void PlayerView_OnPlayerConnected(PlayerView newPlayer)
@@ -644,7 +643,7 @@ namespace Mivalix
             blueFlag.OnFlagCapture += (OnCaptureBlueFlag);
             redFlag.OnFlagCapture += (OnCaptureRedFlag);
 
-            if ((int)room.GameMode == (int)GameMode.CaptureTheFlag)
+            if (room.GameMode == (int)GameMode.CaptureTheFlag)
             {
                 flagsUI.SetActive(true);
                 redFlagText.text = room.RedTeamScore + "/" + CAPTURE_THE_FLAG_POINTS;
