@@ -119,7 +119,7 @@ namespace Mivalix.Network
 		}
 		double OnGetServerTimeCalled()
 		{
-			return (double)PhotonNetwork.time;
+			return PhotonNetwork.time;
 		}
 		/// <summary>
 		/// Derives the end time on the server clock from the creator's start stamp plus local time
@@ -147,7 +147,7 @@ namespace Mivalix.Network
 			// duration.
 			double timeDiff = Time.realtimeSinceStartup - roomStartTimeRealtime;
 
-			h["GameEnd"] = roomStartTime + timeDiff + (double)duration;
+			h["GameEnd"] = roomStartTime + timeDiff + duration;
 
 
 			PhotonNetwork.room.SetCustomProperties(h);
@@ -161,7 +161,7 @@ namespace Mivalix.Network
 			ExitGames.Client.Photon.Hashtable props = new ExitGames.Client.Photon.Hashtable ();
 			props.Add ("MapToPlay", roomInfo.Map);
 			props.Add ("GameMode", (byte)roomInfo.GameMode);
-			props.Add ("GameEnd", (int)0);
+			props.Add ("GameEnd", 0);
 			props.Add ("ServerTime", PhotonNetwork.time);
 			props.Add ("RealTimeTimeCaptured", Time.realtimeSinceStartup);
 
