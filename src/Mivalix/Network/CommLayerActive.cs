@@ -131,26 +131,26 @@ namespace Mivalix.Network
 			// Needs to be inside a room; PhotonNetwork.room is null otherwise. The elapsed time
 			// uses this client's realtimeSinceStartup, so it only matches the stamp when called on
 			// the client that created the room.
-			ExitGames.Client.Photon.Hashtable h = PhotonNetwork.room.customProperties;
+			ExitGames.Client.Photon.Hashtable roomProperties = PhotonNetwork.room.customProperties;
 			double roomStartTime = 0;
-			if(h.ContainsKey("ServerTime"))
+			if(roomProperties.ContainsKey("ServerTime"))
 			{
-				roomStartTime = (double)h["ServerTime"];
+				roomStartTime = (double)roomProperties["ServerTime"];
 			}
 			float roomStartTimeRealtime = 0.0f;
-			if(h.ContainsKey("RealTimeTimeCaptured"))
+			if(roomProperties.ContainsKey("RealTimeTimeCaptured"))
 			{
-				roomStartTimeRealtime = (float)h["RealTimeTimeCaptured"];
+				roomStartTimeRealtime = (float)roomProperties["RealTimeTimeCaptured"];
 			}
 
 			// With neither key present, both stamps stay 0 and the result is local uptime plus
 			// duration.
 			double timeDiff = Time.realtimeSinceStartup - roomStartTimeRealtime;
 
-			h["GameEnd"] = roomStartTime + timeDiff + duration;
+			roomProperties["GameEnd"] = roomStartTime + timeDiff + duration;
 
 
-			PhotonNetwork.room.SetCustomProperties(h);
+			PhotonNetwork.room.SetCustomProperties(roomProperties);
 		}
 		/// <summary>
 		/// The start stamps stored here are what OnSetGameFinishTimeCalled later reads back;
