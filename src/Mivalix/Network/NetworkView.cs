@@ -55,7 +55,7 @@ namespace Mivalix.Network
         /// Set from the transform in Start. Until then, scale lerp would head toward zero.
         /// </summary>
         private Vector3 correctScale = Vector3.zero;
-        private Transform t;
+        private Transform cachedTransform;
         private SyncState _state;
 
         protected void Awake()
@@ -67,10 +67,10 @@ namespace Mivalix.Network
 
         void Start()
         {
-            t = GetComponent<Transform>();
-            correctPos = t.position;
-            correctRot = t.rotation;
-            correctScale = t.localScale;
+            cachedTransform = GetComponent<Transform>();
+            correctPos = cachedTransform.position;
+            correctRot = cachedTransform.rotation;
+            correctScale = cachedTransform.localScale;
 
             DSStart();
         }
@@ -81,17 +81,17 @@ namespace Mivalix.Network
             {
                 // Lerp factor is deltaTime times LerpSpeed. Example: at 60 fps and a speed of 10,
                 // it closes about one sixth of the gap per frame.
-                t.position = Vector3.Lerp(t.position, correctPos, Time.deltaTime * LerpSpeed);
+                cachedTransform.position = Vector3.Lerp(cachedTransform.position, correctPos, Time.deltaTime * LerpSpeed);
             }
 
             if (AutoSyncRotation && !isMine)
             {
-                t.rotation = Quaternion.Slerp(t.rotation, correctRot, Time.deltaTime * LerpSpeed);
+                cachedTransform.rotation = Quaternion.Slerp(cachedTransform.rotation, correctRot, Time.deltaTime * LerpSpeed);
             }
 
             if (AutoSyncScale && !isMine)
             {
-                t.localScale = Vector3.Lerp(t.localScale, correctScale, Time.deltaTime * LerpSpeed);
+                cachedTransform.localScale = Vector3.Lerp(cachedTransform.localScale, correctScale, Time.deltaTime * LerpSpeed);
             }
 
             if (AutoSyncAnimation && !isMine)
@@ -178,17 +178,17 @@ namespace Mivalix.Network
         {
             if (AutoSyncPosition)
             {
-                stream.SendNext(t.position);
+                stream.SendNext(cachedTransform.position);
             }
 
             if (AutoSyncRotation)
             {
-                stream.SendNext(t.rotation);
+                stream.SendNext(cachedTransform.rotation);
             }
 
             if (AutoSyncScale)
             {
-                stream.SendNext(t.localScale);
+                stream.SendNext(cachedTransform.localScale);
             }
 
             if (AutoSyncAnimation)
