@@ -290,7 +290,7 @@ namespace Mivalix.Network
 
         public virtual void SyncAllPropertiesOnMeRPC(int playerID) { }
 
-        public virtual void SyncAllPropertiesRPC(string roomProperties) { }
+        public virtual void SyncAllPropertiesRPC(string properties) { }
     }
 
     [Serializable]
