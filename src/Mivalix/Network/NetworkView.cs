@@ -322,8 +322,7 @@ namespace Mivalix.Network
             {
                 if (animator.parameters[i].nameHash == parameterID)
                 {
-                    AnimatorControllerParameter param = animator.parameters[i];
-                    switch (param.type)
+                    switch (animator.parameters[i].type)
                     {
                         case AnimatorControllerParameterType.Bool:
                         case AnimatorControllerParameterType.Trigger:
