@@ -264,7 +264,7 @@ namespace Mivalix.Controllers
             voxelController.height = height;
 
             //drop picked up weapons depending on the game mode
-            if (GameManager.instance.room.GameMode != 4)
+            if (GameManager.instance.room.GameMode != (int)GameMode.GunBeast)
                 playerWeapons.DropPickedupWeapons();
             playerWeapons.DrawWeapon();
         }
