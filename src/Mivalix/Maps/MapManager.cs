@@ -158,9 +158,7 @@ namespace Mivalix.Maps
             }
 
             // Particles
-            ParticleType particleSize = ParticleType.SMALL;
-            ParticleType particleSizeBig = ParticleType.MEDIUM;
-            particleManager.InstantiateOne(map, dammaged ? particleSizeBig : particleSize, new Vector3i(pos.x, pos.y, pos.z), originalBlock, currentTimeZone);
+            particleManager.InstantiateOne(map, dammaged ? ParticleType.MEDIUM : ParticleType.SMALL, new Vector3i(pos.x, pos.y, pos.z), originalBlock, currentTimeZone);
 
             // Networking
             if (synchronize && GameManager.instance.IsOnline())
