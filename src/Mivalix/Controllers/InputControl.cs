@@ -193,15 +193,15 @@ namespace Mivalix.Controllers
                 case InputMethod.Keyboard:
                     for (var i = 0; i < triggerData.Count; i++)
                     {
-                        TriggerData kv = triggerData[i];
+                        TriggerData trigger = triggerData[i];
 
-                        if (kv.keyCode != null && kv.keyCode.Length > 0)
+                        if (trigger.keyCode != null && trigger.keyCode.Length > 0)
                         {
                             // Trigger codes are list index + 1, so triggerData[0] maps to
                             // TriggerCode 1.
-                            if (Input.GetKeyDown(kv.keyCode))
+                            if (Input.GetKeyDown(trigger.keyCode))
                                 TriggerDown(i + 1);
-                            if (Input.GetKeyUp(kv.keyCode))
+                            if (Input.GetKeyUp(trigger.keyCode))
                                 TriggerUp(i + 1);                            
                         }
                     }
