@@ -93,7 +93,7 @@ namespace Mivalix.Controllers
 
         protected void Awake()
         {
-            lookSensitivity = Prefs.GetFloat("Sensitivity", 1);
+            lookSensitivity = Prefs.GetFloat(Options.Sensitivity, 1);
             touchSupported = Input.touchSupported;
 
             // Automatic is resolved once, here in Awake. A connected joystick wins over touch, and
