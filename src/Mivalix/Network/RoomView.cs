@@ -125,11 +125,11 @@ namespace Mivalix.Network
         }
 
         [NetworkRPC]
-        private void SyncClock(float delay)
+        private void SyncClock(float masterLevelTime)
         {
             if (OnSyncClock != null)
             {
-                OnSyncClock(delay);
+                OnSyncClock(masterLevelTime);
             }
         }
 
