@@ -915,7 +915,7 @@ public class LevelManager : MonoBehaviour
     {
         // Capture the Flag shows the room's own team scores, whereas Team Deathmatch shows the
         // kill totals summed above.
-        switch ((GameMode)(byte)PlayerPrefs.GetInt("GameMode"))
+        switch ((GameMode)PlayerPrefs.GetInt("GameMode"))
         {
             case GameMode.CaptureTheFlag:
                 redScoreUI.text = GameManager.instance.room.RedTeamScore.ToString();

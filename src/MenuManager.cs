@@ -441,7 +441,7 @@ public class MenuManager : NetworkBehaviour
     {
         // The lobby name is the GameMode member name, which has to match the case labels in
         // UpdateLobbyStatistics for the counts to show.
-        Networking.JoinLobby(((GameMode)(byte)lobby).ToString());
+        Networking.JoinLobby(((GameMode)lobby).ToString());
         Prefs.SetInt("GameMode", lobby);
     }
 
@@ -540,7 +540,7 @@ public class MenuManager : NetworkBehaviour
 
             newRoomInfoManager = currentGo.GetComponent<RoomInfoManager>();
 
-            newRoomInfoManager.Initialize(this, (GameMode)(byte)Prefs.GetInt("GameMode"), currentRoomInfo, delegate (string roomName, string map)
+            newRoomInfoManager.Initialize(this, (GameMode)Prefs.GetInt("GameMode"), currentRoomInfo, delegate (string roomName, string map)
             {
                 SelectJoinRoom(roomName, map);
             },
@@ -580,7 +580,7 @@ public class MenuManager : NetworkBehaviour
     {
         Prefs.SetBool("IsNewRoom", true);
          // Room names are a random six-digit suffix, so two rooms can end up with the same name.
-         Networking.CreateRoom("Name " + UnityEngine.Random.Range(100000, 999999), false, false, 16, Prefs.GetInt("Map") + "," + Prefs.GetInt("RedEra") + "," + Prefs.GetInt("BlueEra"), (GameMode)(byte)Prefs.GetInt("GameMode"));
+         Networking.CreateRoom("Name " + UnityEngine.Random.Range(100000, 999999), false, false, 16, Prefs.GetInt("Map") + "," + Prefs.GetInt("RedEra") + "," + Prefs.GetInt("BlueEra"), (GameMode)Prefs.GetInt("GameMode"));
     }
 
 
