@@ -245,17 +245,17 @@ public class MenuManager : NetworkBehaviour
 
                 switch (Prefs.GetInt("Era"))
                 {
-                    case 1:
+                    case (int)TimeZone.StoneAge:
                         md.mapRed.sprite = stoneMaps[currentMap];
                         md.mapBlue.sprite = stoneMaps[currentMap];
                         md.info.text = stoneMapNames[currentMap];
                         break;
-                    case 2:
+                    case (int)TimeZone.SteamPunk:
                         md.mapRed.sprite = steamMaps[currentMap];
                         md.mapBlue.sprite = steamMaps[currentMap];
                         md.info.text = steamMapNames[currentMap];
                         break;
-                    case 3:
+                    case (int)TimeZone.SpaceZone:
                         md.mapRed.sprite = spaceMaps[currentMap];
                         md.mapBlue.sprite = spaceMaps[currentMap];
                         md.info.text = spaceMapNames[currentMap];
@@ -270,15 +270,15 @@ public class MenuManager : NetworkBehaviour
 
                 switch (Prefs.GetInt("RedEra"))
                 {
-                    case 1:
+                    case (int)TimeZone.StoneAge:
                         md.mapRed.sprite = stoneMaps[currentMap];
                         md.info.text = stoneMapNames[currentMap];
                         break;
-                    case 2:
+                    case (int)TimeZone.SteamPunk:
                         md.mapRed.sprite = steamMaps[currentMap];
                         md.info.text = steamMapNames[currentMap];
                         break;
-                    case 3:
+                    case (int)TimeZone.SpaceZone:
                         md.mapRed.sprite = spaceMaps[currentMap];
                         md.info.text = spaceMapNames[currentMap];
                         break;
@@ -286,15 +286,15 @@ public class MenuManager : NetworkBehaviour
 
                 switch (Prefs.GetInt("BlueEra"))
                 {
-                    case 1:
+                    case (int)TimeZone.StoneAge:
                         md.mapBlue.sprite = stoneMaps[currentMap];
                         md.info.text = stoneMapNames[currentMap];
                         break;
-                    case 2:
+                    case (int)TimeZone.SteamPunk:
                         md.mapBlue.sprite = steamMaps[currentMap];
                         md.info.text = steamMapNames[currentMap];
                         break;
-                    case 3:
+                    case (int)TimeZone.SpaceZone:
                         md.mapBlue.sprite = spaceMaps[currentMap];
                         md.info.text = spaceMapNames[currentMap];
                         break;
@@ -306,17 +306,17 @@ public class MenuManager : NetworkBehaviour
 
                 switch (Prefs.GetInt("Era"))
                 {
-                    case 1:
+                    case (int)TimeZone.StoneAge:
                         md.mapRed.sprite = stoneMaps[currentMap];
                         md.mapBlue.sprite = stoneMaps[currentMap];
                         md.info.text = stoneMapNames[currentMap];
                         break;
-                    case 2:
+                    case (int)TimeZone.SteamPunk:
                         md.mapRed.sprite = steamMaps[currentMap];
                         md.mapBlue.sprite = steamMaps[currentMap];
                         md.info.text = steamMapNames[currentMap];
                         break;
-                    case 3:
+                    case (int)TimeZone.SpaceZone:
                         md.mapRed.sprite = spaceMaps[currentMap];
                         md.mapBlue.sprite = spaceMaps[currentMap];
                         md.info.text = spaceMapNames[currentMap];
@@ -482,13 +482,13 @@ public class MenuManager : NetworkBehaviour
 
         switch (era)
         {
-            case 1:
+            case (int)TimeZone.StoneAge:
                 name = stoneMapNames[mapId - 1];
                 break;
-            case 2:
+            case (int)TimeZone.SteamPunk:
                 name = steamMapNames[mapId - 1];
                 break;
-            case 3:
+            case (int)TimeZone.SpaceZone:
                 name = spaceMapNames[mapId - 1];
                 break;
         }

@@ -683,13 +683,13 @@ namespace Mivalix
 
                 switch (eraRed)
                 {
-                    case 1:
+                    case (int)TimeZone.StoneAge:
                         weaponName = stoneAgeSiegeWeaponNames[(i + offSet) % stoneAgeSiegeWeaponNames.Length];
                         break;
-                    case 2:
+                    case (int)TimeZone.SteamPunk:
                         weaponName = steampunkSiegeWeaponNames[(i + offSet) % steampunkSiegeWeaponNames.Length];
                         break;
-                    case 3:
+                    case (int)TimeZone.SpaceZone:
                         weaponName = spaceAgeSiegeWeaponNames[(i + offSet) % spaceAgeSiegeWeaponNames.Length];
                         break;
                     default:
@@ -710,13 +710,13 @@ namespace Mivalix
 
                 switch (eraBlue)
                 {
-                    case 1:
+                    case (int)TimeZone.StoneAge:
                         weaponName = stoneAgeSiegeWeaponNames[(i + offSet) % stoneAgeSiegeWeaponNames.Length];
                         break;
-                    case 2:
+                    case (int)TimeZone.SteamPunk:
                         weaponName = steampunkSiegeWeaponNames[(i + offSet) % steampunkSiegeWeaponNames.Length];
                         break;
-                    case 3:
+                    case (int)TimeZone.SpaceZone:
                         weaponName = spaceAgeSiegeWeaponNames[(i + offSet) % spaceAgeSiegeWeaponNames.Length];
                         break;
                     default:
