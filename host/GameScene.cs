@@ -158,7 +158,7 @@ public static class GameScene
         GameObject weapons = Ui.SlidingPanel(ui, "WeaponSelection", out level.weaponSelectAnimator);
         level.weaponSelectionUI = weapons;
         List<Weapons.Data> offered = new List<Weapons.Data>();
-        if (Constants.gameMode == Game.CLASH)
+        if (Constants.game == Game.CLASH)
         {
             offered.AddRange(Weapons.StoneAge);
             offered.AddRange(Weapons.SteamPunk);
@@ -166,7 +166,7 @@ public static class GameScene
         }
         else
         {
-            offered.AddRange(Weapons.OfEra((int)Constants.gameMode + 1));
+            offered.AddRange(Weapons.OfEra((int)Constants.game + 1));
         }
         foreach (Weapons.Data data in offered)
         {

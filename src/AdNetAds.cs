@@ -31,7 +31,7 @@ public class AdNetAds : MonoBehaviour {
 	void Start(){
 			platform = "android";	
 	
-		    appName = appName+"_" + Constants.gameMode.ToString();
+		    appName = appName+"_" + Constants.game.ToString();
 			LoadAd();	
 		
 	}

@@ -27,7 +27,7 @@ public class LoadingManager : MonoBehaviour
 
     private void CustomizeByAge()
     {
-        background.sprite = backgrounds[(int)Constants.gameMode];
+        background.sprite = backgrounds[(int)Constants.game];
     }
 
     private IEnumerator LoadMap(int mapID)
@@ -36,7 +36,7 @@ public class LoadingManager : MonoBehaviour
         yield return null;
 
         // Load asset
-        var fileContents = Resources.Load<TextAsset>("Maps/" + Constants.gameMode.ToString() + "/map_" + mapID);
+        var fileContents = Resources.Load<TextAsset>("Maps/" + Constants.game.ToString() + "/map_" + mapID);
         MapLoader.Import(fileContents.bytes);
         yield return null;
 

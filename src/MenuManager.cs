@@ -85,7 +85,7 @@ public class MenuManager : NetworkBehaviour
         string[] separatedName = Application.bundleIdentifier.Split('.');
         // The last dot-separated segment of the bundle identifier, upper-cased, must match a Game
         // member exactly, or Enum.Parse throws and Awake stops before the menu is set up.
-        Constants.gameMode = (Game)Enum.Parse(typeof(Game), separatedName[separatedName.Length - 1].ToUpperInvariant());
+        Constants.game = (Game)Enum.Parse(typeof(Game), separatedName[separatedName.Length - 1].ToUpperInvariant());
 
         Time.timeScale = 1f;
         Application.targetFrameRate = 60;
@@ -129,7 +129,7 @@ public class MenuManager : NetworkBehaviour
         SetRedEra(mode + 1);
 
 
-        if (Constants.gameMode == Game.CLASH)
+        if (Constants.game == Game.CLASH)
         {
             offlineButtons[0].SetActive(false);
             offlineButtons[1].SetActive(true);
@@ -150,11 +150,11 @@ public class MenuManager : NetworkBehaviour
 
         // mode indexes backgrounds, logos and musics, so each of those arrays needs an entry for
         // every Game value.
-        mode = (int)Constants.gameMode;
+        mode = (int)Constants.game;
 
         // For CLASH the eras stay at 1 from the calls above; other games reseed them from their
         // own mode.
-        if (Constants.gameMode != Game.CLASH)
+        if (Constants.game != Game.CLASH)
         {
             SetEra(mode + 1);
             SetRedEra(mode + 1);
@@ -428,7 +428,7 @@ public class MenuManager : NetworkBehaviour
             return;
         }
 
-        Networking.Connect("v2." + Constants.gameMode.ToString());
+        Networking.Connect("v2." + Constants.game.ToString());
     }
 
     public void Disconnect()

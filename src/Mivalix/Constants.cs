@@ -5,6 +5,6 @@ namespace Mivalix
         /// <summary>
         /// The game this build is, read from the bundle identifier by MenuManager.
         /// </summary>
-        public static Game gameMode;
+        public static Game game;
     }
 }

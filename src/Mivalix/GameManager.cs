@@ -731,7 +731,7 @@ namespace Mivalix
         {
             // Path is "MapOverlays/<mode>/map_<Map>". All position lookups below depend on this
             // overlay's tagged objects.
-            Instantiate(Resources.Load<GameObject>("MapOverlays/" + Constants.gameMode.ToString() + "/map_" + Prefs.GetInt("Map")));
+            Instantiate(Resources.Load<GameObject>("MapOverlays/" + Constants.game.ToString() + "/map_" + Prefs.GetInt("Map")));
             redFlagPosition = GameObject.FindGameObjectWithTag("RedFlagPosition");
             blueFlagPosition = GameObject.FindGameObjectWithTag("BlueFlagPosition");
             redPlayerPositions = GameObject.FindGameObjectsWithTag("RedSpawn");
